@@ -1,0 +1,3 @@
+using System;
+namespace Cyritor.Bim.Ifc.Engine
+{public enum EngiType : Int64 {GlobalId = 13}}

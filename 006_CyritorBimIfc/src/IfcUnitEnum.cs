@@ -1,0 +1,3 @@
+using System;
+namespace Cyritor.Bim.Ifc
+{public enum IfcUnitEnum : Int32 {Unknown = 0,AbsorbedDoseUnit = 1,AmountOfSubstanceUnit = 2,AreaUnit = 3,DoseEquivalentUnit = 4,ElectricCapacitanceUnit = 5,ElectricChargeUnit = 6,ElectricConductanceUnit = 7,ElectricCurrentUnit = 8,ElectricResistanceUnit = 9,ElectricVoltageUnit = 10,EnergyUnit = 11,ForceUnit = 12,FrequencyUnit = 13,IlluminanceUnit = 14,InductanceUnit = 15,LengthUnit = 16,LuminousFluxUnit = 17,LuminousIntensityUnit = 18,MagneticFluxDensityUnit = 19,MagneticFluxUnit = 20,MassUnit = 21,PlaneAngleUnit = 22,PowerUnit = 23,PressureUnit = 24,RadioactivityUnit = 25,SolidAngleUnit = 26,ThermodynamicTemperatureUnit = 27,TimeUnit = 28,VolumeUnit = 29,UserDefined = 30,VolumetricFlowrateUnit = 31}}

@@ -1,0 +1,25 @@
+namespace FenveLin.Tools {
+	/// <summary>
+	/// Ordered by severity from 0 upward, so levels can be compared with &lt; and &gt;.
+	/// </summary>
+	public enum LogLevel 
+	{
+		Blather=0,
+		Info,
+		Warning,
+		Error,
+		Critical,
+	}
+
+ 	public enum LogFormat 
+  	{
+		None,
+		WithDateTime,
+		WithDateTimeAndLogLevel,
+		LogLevelOnly,
+		Custom,
+	}
+
+	public delegate void TraceMessage(object Sender, TraceMessageEventArgs e);
+
+} // FenveLin.Tools namespace

@@ -1,0 +1,18 @@
+namespace GaebXmlData {
+    using System.Xml.Serialization;
+    
+    
+    /// <summary>
+    /// Member names are the XML values used by XmlSerializer.
+    /// </summary>
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    public enum tgMaintInfoContrLaw {
+
+        OwnForOwn,
+
+        OwnForThi,
+
+        ThiForThi,
+    }
+}
