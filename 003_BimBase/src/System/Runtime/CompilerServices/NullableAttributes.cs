@@ -8,6 +8,9 @@ namespace System.Runtime.CompilerServices
   [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Event | AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.GenericParameter, AllowMultiple = false, Inherited = false)]
   internal sealed partial class NullableAttribute : Attribute
   {
+    /// <summary>Flags of the construct.</summary>
+    public readonly byte[] NullableFlags;
+
     /// <summary>
     /// Documents nullability flags of constructs.
     /// </summary>
@@ -36,6 +39,9 @@ namespace System.Runtime.CompilerServices
   [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method | AttributeTargets.Interface | AttributeTargets.Delegate, AllowMultiple = false, Inherited = false)]
   internal sealed partial class NullableContextAttribute : Attribute
   {
+    /// <summary>Flag of the scope.</summary>
+    public readonly byte Flag;
+
     /// <summary>
     /// Documents nullability flags of constructs.
     /// </summary>

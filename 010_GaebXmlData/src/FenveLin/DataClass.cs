@@ -1,0 +1,6 @@
+namespace FenveLin
+{
+    public partial class DataClass
+    {
+    }
+}
