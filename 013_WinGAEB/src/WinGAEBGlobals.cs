@@ -1,12 +1,4 @@
-using BauForms;
-using BauCost;
-using BauMs;
-using BauMs.Properties;
 using FenveLin;
-using GaebImport;
-using Common;
-using SecundenPreis.Model.PreisManagement;
-using BauXml;
 
 namespace WinGAEB
 {

@@ -25,8 +25,6 @@ namespace WinGAEB {
     using FenveLin.Tools;
     using BimBase;
     using PrintDll;
-    using PrintDll.Interfaces;
-    using WinGAEB.Interfaces;
     using WinGAEB.Tools;
     using WinGAEB.Settings;
     using WinGAEB.Controls;
@@ -151,9 +149,9 @@ namespace WinGAEB {
    public void UpdateRecentDocumentList() {
             RibbonGallery recentDocumentsGallery = MainMenu.AuxiliaryPaneContent as RibbonGallery;
             if (recentDocumentsGallery == null) {
-                // If the auxiliary pane does not hold a gallery, the new instance is filled but
-                // never attached to the menu.
+                // The first call attaches the gallery to the menu's auxiliary pane.
                 recentDocumentsGallery = new RibbonGallery();
+                MainMenu.AuxiliaryPaneContent = recentDocumentsGallery;
             }
             recentDocumentsGallery.Items.Clear();
             foreach (RecentDocument recentDoc in WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.RecentDocumentManager.RecentDocuments) {

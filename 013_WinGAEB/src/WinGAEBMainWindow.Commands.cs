@@ -13,7 +13,6 @@ using FenveLin.Tools;
 using WinGAEB.CopyProtection;
 using System.Reflection;
 using Microsoft.Win32;
-using W3CTypes;
 using WinGAEB.Settings;
 using WinGAEB.Tools;
 using FenveLin.CopyProtection;
@@ -700,7 +699,7 @@ namespace WinGAEB
                         // the same main file as an original file, and the UI is refreshed while
                         // keeping the files open.
                         _myDataHandler.UpdateDataContext(loadStatistics, _myDataHandler.CurrentMainFile, _myDataHandler.MyGAEB.MainFileType, InfoClass.FileLoadedType.OriginalFile, _myDataHandler.MyGAEB.GaebFormatType, null);
-                        SetUIAfterOpen(keepFilesOpen: true);
+                        SetUIAfterOpen(true, null, false, true);
                     }
                 }
 

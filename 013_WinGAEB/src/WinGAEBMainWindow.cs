@@ -27,18 +27,16 @@ namespace WinGAEB
     using WinGAEB.Controls;
     using DalreRel;
     using WinGAEB.LVView;
-    using WinGAEB.Properties;
     using PrintDll;
     using FenveLin;
     using FenveLin.CopyProtection;
     using FenveLin.Tools;
     using FenveLin.LoadStatistics;
-    using FenveLin.Classes;
     using WinGAEB.Tools;
     using System.Windows.Controls.Ribbon;
     using System.Windows.Controls.Ribbon.Primitives;
 
-    public partial class WinGAEBMainWindow : RibbonWindow, INotifyPropertyChanged, System.Windows.Markup.IComponentConnector
+    public partial class WinGAEBMainWindow : RibbonWindow, INotifyPropertyChanged
     {
         private GAEB_XML_Handler _myDataHandler;
         private FileOpenMutex _myFileOpenMutex;
@@ -65,12 +63,6 @@ namespace WinGAEB
         private int _currentProgress;
         private LinkFileEntities _links;
 
-        #pragma warning disable 1591
-        
-        public static readonly System.Windows.RoutedEvent NullEvent;
-        
-        #pragma warning restore 1591
-        
         public event PropertyChangedEventHandler PropertyChanged;
 
         public static void AllowUIToUpdate()
@@ -276,7 +268,7 @@ namespace WinGAEB
             string additionalfileName = WinGAEBGlobals.Instance.AdditionalFileToOpen;
 
             bool onlyViewer = WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.IsViewerOnly;
-            if (!string.IsNullOrEmpty(fileName) && this.ReadLicenseFromFile(fileName) != null)
+            if (!string.IsNullOrEmpty(fileName) && ReadLicenseFromFile(fileName) != null)
             {
                 onlyViewer = true;
             }

@@ -12,20 +12,9 @@ using System.Windows.Controls.Ribbon;
 using System.Windows.Input;
 using System.Windows.Threading;
 
-using HLCSModLib;
-using BimBaseLib.BasicFunctions;
-using BimBaseLib.Classes;
-using BimBaseLib.PrintPaginateElements;
-using BimBaseLib.Variables;
-using BimBaseLib.WPFDock;
-using BimBaseLib.Window;
 
-using WinFormsButtons;
 
-using WinGAEB.Properties;
-using WinGAEB.ViewHelpers ;
 
-using GAEBXMLCommonLib;
 using Microsoft.Win32;
 using PrintDll;
 using System.Reflection.Emit;

@@ -7,7 +7,6 @@ using FenveLin;
 using FenveLin.Tools;
 using System.Windows.Controls;
 using WinGAEB.Tools;
-using WinGAEBBanner;
 
 namespace WinGAEB
 {

@@ -678,7 +678,7 @@ public struct Item : IEquatable<Item>
     {
         // The attribute is read as an ADB so its type path can be asked for, rather than its
         // value.
-        Core.SdaiGetAttrBN(Handle, name, SdaiType.Adb, out var adb);
+        Core.SdaiGetAttrBN(Handle, name, SdaiType.Adb, out long adb);
         Core.SdaiGetADBTypePath(adb, SdaiType.Magic0, out var ptr);
         // The engine returns a UTF-16 string. A zero pointer yields null despite the
         // null-forgiving operator.

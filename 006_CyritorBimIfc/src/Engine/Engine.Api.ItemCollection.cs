@@ -81,7 +81,7 @@ public struct ItemCollection : IEnumerable<Item>, ICollection, IEquatable<ItemCo
     {
         // The engine's status result is discarded, so the returned item wraps whatever handle the
         // engine wrote out.
-        _ = Core.EngiGetAggrElement(Handle, index, SdaiType.Instance, out var pInstance);
+        _ = Core.EngiGetAggrElement(Handle, index, SdaiType.Instance, out long pInstance);
         return new Item(Model, pInstance);
     }
 

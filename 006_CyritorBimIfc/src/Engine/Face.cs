@@ -22,16 +22,16 @@ namespace Cyritor.Bim.Ifc.Engine
             // The engine reports each face as start/count ranges into the shared index buffer; the
             // uv range is read but not kept.
             Core.GetConceptualFaceEx(collection.Shape.Item, index,
-                out trianglesStart,
-                out triangleCnt,
-                out linesStart,
-                out linesCnt,
-                out pointsStart,
-                out pointsCnt,
-                out polygonsStart,
-                out polygonsCnt,
-                out uvStart,
-                out uvCnt);
+                ref trianglesStart,
+                ref triangleCnt,
+                ref linesStart,
+                ref linesCnt,
+                ref pointsStart,
+                ref pointsCnt,
+                ref polygonsStart,
+                ref polygonsCnt,
+                ref uvStart,
+                ref uvCnt);
 
             TrianglesStart = trianglesStart;
             TriangleCount = triangleCnt;

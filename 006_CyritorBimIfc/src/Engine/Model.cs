@@ -6,6 +6,23 @@ namespace Cyritor.Bim.Ifc.Engine
     /// </summary>
     public class Model
     {
+        /// <summary>
+        /// Header item indices of the step file, in the order SetSPFFHeader takes them.
+        /// </summary>
+        public enum SPF
+        {
+            MODEL_VIEW_DEFINITION = 0,
+            IMPL_LEVEL = 1,
+            FILE_NAME = 2,
+            TIME_STAMP = 3,
+            AUTHOR_NAME = 4,
+            ORGANIZATION = 5,
+            PREPROCESS_VERSION = 6,
+            CREATING_APPLICATION = 7,
+            AUTHORIZATION = 8,
+            FILE_SCHEMA = 9
+        }
+
         public long Handle
         {
             get;

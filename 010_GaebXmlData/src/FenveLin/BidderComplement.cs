@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using GaebXmlData;
 using FenveLin.LoadStatistics;
-using FenveLin.MarkupElements;
 using FenveLin.Import;
 
 namespace FenveLin

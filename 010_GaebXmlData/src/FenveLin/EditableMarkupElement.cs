@@ -12,6 +12,7 @@ namespace FenveLin
     {
         /*** Members ***/
         object _hook;
+        EditableElementType _editType;
 
         /*** Properties ***/
         public object Hook
@@ -19,6 +20,17 @@ namespace FenveLin
             get { return (_hook); }
             set { _hook = value; }
         }
+
+        public EditableElementType EditType
+        {
+            get { return (_editType); }
+        }
+
+        /// <summary>
+        /// Text and command name of an extra context menu entry of the input field.
+        /// </summary>
+        public string ButtonText { get; set; }
+        public string ButtonCommand { get; set; }
 
         /// <summary>
         /// Is the default c'tor for use by e.g. dotNet producing setter/getter stub.

@@ -7,7 +7,6 @@ using GaebXmlData;
 using FenveLin.LoadStatistics;
 using FenveLin.Tools;
 
-using __MsgCntnr = FenveLin.LoadStatistics.tMessageContainer;
 using __Msg = FenveLin.LoadStatistics.tMessage;
 
 using FenveLin.Import;

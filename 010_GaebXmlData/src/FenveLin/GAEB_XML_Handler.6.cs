@@ -11,9 +11,6 @@ using GaebXmlData;
 using GaebXmlX31Data;
 
 using FenveLin.LoadStatistics;
-using FenveLin.Messages;
-using FenveLin.MyLogging;
-using FenveLin.PrintLV;
 using FenveLin.Tools;
 
 namespace FenveLin

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 
 namespace GaebXmlData
 {
-    using BoQ;
     using System.Collections.Generic;
     using System.Linq;
     using FenveLin;

@@ -9,22 +9,9 @@ using System.Xml.Serialization;
 using System.Xml.XPath;
 using FenveLin;
 using FenveLin.DataObjects;
-using FenveLin.DataObjects.Base;
-using FenveLin.DataObjects.DA83;
-using FenveLin.DataObjects.DA83.Enums;
-using FenveLin.DataObjects.DA83.Purchase;
-using FenveLin.DataObjects.Quantities;
-using FenveLin.DataObjects.Tables;
-using FenveLin.DataObjects.Texts;
-using FenveLin.DataObjects.Trade;
-using FenveLin.DataObjects.Tree;
 using FenveLin.ImExport;
 using FenveLin.Import;
 using FenveLin.LoadStatistics;
-using FenveLin.Login;
-using FenveLin.SpecAdmin;
-using FenveLin.SpecAdmin.CopyProtection;
-using FenveLin.XmlExport;
 
 namespace GaebXmlData
 {

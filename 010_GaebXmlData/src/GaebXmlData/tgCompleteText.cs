@@ -6,8 +6,6 @@ namespace GaebXmlData {
     using FenveLin;
     using FenveLin.Tools;
     using FenveLin.LoadStatistics;
-    using FenveLin.BAK;
-    using FenveLin.Export.EBD83;
     using FenveLin.Import;
 
     /// <summary>

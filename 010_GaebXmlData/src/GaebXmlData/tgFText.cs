@@ -5,8 +5,6 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Linq;
 
-using EasyGAEB;
-using EasyGAEB.enums;
 
 using FenveLin.Tools;
 using FenveLin;

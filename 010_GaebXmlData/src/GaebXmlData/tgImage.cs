@@ -6,7 +6,6 @@ namespace GaebXmlData
     using System.Xml;
     using System.Xml.Serialization;
     using FenveLin;
-    using FenveLin.InternTypes;
     using FenveLin.LoadStatistics;
     using FenveLin.Tools;
 

@@ -5,7 +5,6 @@ using System.Xml.Schema;
 using System;
 using System.Collections.Generic;
 using FenveLin;
-using GAEB_DA_XML.Convert;
 public partial class tgItem : IXml2Tree, ILineImporter, IAddFormulaRow
 {
 

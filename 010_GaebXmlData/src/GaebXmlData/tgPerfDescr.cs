@@ -1,5 +1,4 @@
 namespace GaebXmlData {
-    using BimGaeb;
     using System;
     using System.Linq;
     using System.Xml.Serialization;

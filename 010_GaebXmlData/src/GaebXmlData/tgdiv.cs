@@ -7,7 +7,6 @@ namespace GaebXmlData
     using FenveLin;
     using FenveLin.Tools;
     using FenveLin.LoadStatistics;
-    using FenveLin.InternTypes;
 
     // note: all properties need to be null as soon as the tags are empty
     [System.Xml.Serialization.XmlTypeAttribute()]

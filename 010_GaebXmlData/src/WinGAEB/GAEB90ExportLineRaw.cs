@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using WinGAEB.Tools;
+using FenveLin.Tools;
 
-namespace WinGAEB {
+namespace FenveLin {
   /// <summary>
   /// Base of all fixed-width record types. Every field is kept as a preformatted string and
   /// concatenated as is, so each caller must supply values of the exact field width. Nothing here
@@ -1206,5 +1206,93 @@ namespace WinGAEB {
         OZ, Summin, Summe, Aufabfak, Aufabdmm, Aufabdm, lineNo);
       return result;
     }
+  }
+
+  /// <summary>
+  /// GAEB90 Line 33, the summary line of a Lot. The lot node formats it itself from these fields.
+  /// </summary>
+  public class GAEB90ExportLine33 : GAEB90ExportLineRaw {
+    private string _summe;
+    private string _summin;
+    private string _aufabfak;
+    private string _aufabdm;
+    private string _aufabdmm;
+
+    public GAEB90ExportLine33()
+      : base() {
+      LineType = "33";
+      _summe = "            ";
+      _summin = " ";
+      _aufabfak = "       ";
+      _aufabdm = "            ";
+      _aufabdmm = " ";
+      SumPriceGross = "            ";
+    }
+
+    public string Summe {
+      get { return _summe; }
+      set {
+        if (_summe != value) {
+          _summe = value;
+          Filled = true;
+        }
+      }
+    }
+    public string Summin {
+      get { return _summin; }
+      set { _summin = value; }
+    }
+    public string Aufabfak {
+      get { return _aufabfak; }
+      set {
+        if (_aufabfak != value) {
+          _aufabfak = value;
+          Filled = true;
+        }
+      }
+    }
+    public string Aufabdm {
+      get { return _aufabdm; }
+      set {
+        if (_aufabdm != value) {
+          _aufabdm = value;
+          Filled = true;
+        }
+      }
+    }
+    public string Aufabdmm {
+      get { return _aufabdmm; }
+      set { _aufabdmm = value; }
+    }
+    public string SumPriceGross { get; set; }
+    public string Vat { get; set; }
+    public string CashDiscountPercent { get; set; }
+    public string CashDiscountDays { get; set; }
+  }
+
+  /// <summary>
+  /// GAEB90 Line 99, the end of the LV. The end node formats it itself from these fields; VAT and
+  /// cash discount stay null until set, so the node writes its defaults.
+  /// </summary>
+  public class GAEB90ExportLine99 : GAEB90ExportLineRaw {
+    public GAEB90ExportLine99()
+      : base() {
+      LineType = "99";
+      Summe = "            ";
+      Summin = " ";
+      SumPriceGross = "            ";
+      SumPriceGrossSign = " ";
+    }
+
+    public string Summe { get; set; }
+    public string Summin { get; set; }
+    public string SumPriceGross { get; set; }
+    public string SumPriceGrossSign { get; set; }
+    public string Aufabfak { get; set; }
+    public string Aufabdm { get; set; }
+    public string Aufabdmm { get; set; }
+    public string Vat { get; set; }
+    public string CashDiscountPercent { get; set; }
+    public string CashDiscountDays { get; set; }
   }
 }

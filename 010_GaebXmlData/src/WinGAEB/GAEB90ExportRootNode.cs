@@ -3,11 +3,10 @@ using System.CodeDom;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Windows.Forms;
-using WinGAEB.Import;
-using WinGAEB.LoadStatistics;
+using FenveLin.Import;
+using FenveLin.LoadStatistics;
 
-namespace WinGAEB {
+namespace FenveLin {
   /// <summary>
   /// Remembers some global data for GAEB90Export
   /// </summary>

@@ -4,10 +4,10 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using WinGAEB.LoadStatistics;
-using WinGAEB.BackgroundWorkers;
+using FenveLin.LoadStatistics;
+using FenveLin.Import;
 
-namespace WinGAEB
+namespace FenveLin
 {
     public partial class GAEB_XML_Handler : System.ComponentModel.INotifyPropertyChanged
     {
@@ -33,7 +33,7 @@ namespace WinGAEB
 
             try
             {
-                WinGAEBGlobals.FileLog.LogInfo("Open file", filePath);
+                ParserGlobals.Instance.FileLog.LogInfo("Open file", filePath);
                 // Filled in before detection so that any failure path below still reports the file
                 // name and a default version text. Only the GAEB 2000 and other-XML branches
                 // overwrite the version text.
@@ -130,16 +130,16 @@ namespace WinGAEB
                             {
                                 // A freshly opened file starts out unmodified.
                                 DataContext.Edited = false;
-                                WinGAEBGlobals.FileLog.LogInfo("File open success!", filePath);
+                                ParserGlobals.Instance.FileLog.LogInfo("File open success!", filePath);
                                 if (parDA.Baum.DP() == "83") // all prices were in LV so we are ready to edit prices...
                                 {
                                     // Only exchange phase 83 allows price entry. Any other phase
                                     // opens the file read-only.
-                                    WinGAEBGlobals.CurrentState = State.EditingPrices;
+                                    ParserGlobals.Instance.CurrentState = State.EditingPrices;
                                 }
                                 else
                                 {
-                                    WinGAEBGlobals.CurrentState = State.ReadOnlyFileOpen;
+                                    ParserGlobals.Instance.CurrentState = State.ReadOnlyFileOpen;
                                 }
 
                                 UpdateDataContext(erg, filePath, 
@@ -165,7 +165,7 @@ namespace WinGAEB
                                     erg.MessagesAward.AddError(parStat);
                                 }
 
-                                WinGAEBGlobals.FileLog.LogInfo("UpdateDataContext success!", filePath);
+                                ParserGlobals.Instance.FileLog.LogInfo("UpdateDataContext success!", filePath);
                             }
                         }
                         else
@@ -388,16 +388,16 @@ namespace WinGAEB
                         if (CurrentMainFile != null)
                         {
                             DataContext.Edited = false;
-                            WinGAEBGlobals.FileLog.LogInfo("File open success!", filePath);
+                            ParserGlobals.Instance.FileLog.LogInfo("File open success!", filePath);
 
                             // A null phase counts as not DA83, so the file opens read-only.
                             if (_myGAEB.IsDA83() ?? false)
                             {
-                                WinGAEBGlobals.CurrentState = State.EditingPrices;
+                                ParserGlobals.Instance.CurrentState = State.EditingPrices;
                             }
                             else
                             {
-                                WinGAEBGlobals.CurrentState = State.ReadOnlyFileOpen;
+                                ParserGlobals.Instance.CurrentState = State.ReadOnlyFileOpen;
                             }
 
                             UpdateDataContext(erg, filePath, 
@@ -427,7 +427,7 @@ namespace WinGAEB
                                 erg.MessagesAward.AddError(parStat);
                             }
 
-                            WinGAEBGlobals.FileLog.LogInfo("UpdateDataContext success!", filePath);
+                            ParserGlobals.Instance.FileLog.LogInfo("UpdateDataContext success!", filePath);
                         }
                     }
                     else

@@ -4,22 +4,11 @@ using System.IO;
 using System.ComponentModel;
 using System.Linq;
 using System.Diagnostics;
-using WinGAEB.Classe_Baum;
-using WinGAEB.Import;
 using GaebXmlData;
-using GaebXmlData.VolumeTableContainer;
-using GaebXmlData.OutlineInformation;
-using GaebXmlData.BoqInfoContainer;
-using GaebXmlData.BoqBodyContainer;
-using GaebXmlData.BoQBase;
-using GaebXmlData.BoqCtgy;
-using GaebXmlData.BoqCtgyHierarchy;
-using GaebXmlData.Boq;
-using WinGAEB.LoadStatistics;
+using FenveLin.Import;
+using FenveLin.ImExport;
 
-using GAEBImportExport;
-
-namespace WinGAEB
+namespace FenveLin
 {
     public partial class GAEB_XML_Handler {
 
@@ -31,6 +20,48 @@ namespace WinGAEB
         /// <param name="sFirstLine">die Überschrift der Datei</param>
         /// <param name="sFileString">die ersten Zeilen der Datei</param>
         /// <returns>ein benannter Dateityp</returns>
+        public static string FileType(string filePath, out Exception exception) {
+            exception = null;
+            try {
+                using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read)) {
+                    return FileType(fs, out exception);
+                }
+            } catch (Exception e) {
+                exception = e;
+                return FILETYPE_UNKNOWN;
+            }
+        }
+
+        /// <summary>
+        /// Reads the first FILETYPE_SEARCH_CHARS characters; the stream is left open.
+        /// </summary>
+        public static string FileType(Stream stream, out Exception exception) {
+            exception = null;
+            try {
+                using (StreamReader sr = new StreamReader(stream, System.Text.Encoding.UTF8, true, 1024, true)) {
+                    char[] buffer = new char[FILETYPE_SEARCH_CHARS];
+                    int count = sr.ReadBlock(buffer, 0, buffer.Length);
+                    return FileType_S(new string(buffer, 0, count), out exception);
+                }
+            } catch (Exception e) {
+                exception = e;
+                return FILETYPE_UNKNOWN;
+            }
+        }
+
+        public static string FileType_S(string fileContent, out Exception exception) {
+            exception = null;
+            try {
+                string start = fileContent.Length > FILETYPE_SEARCH_CHARS ? fileContent.Substring(0, FILETYPE_SEARCH_CHARS) : fileContent;
+                start = start.TrimStart('\uFEFF');
+                string firstLine = start.Split(new char[] { '\r', '\n' })[0];
+                return FileType(firstLine, start);
+            } catch (Exception e) {
+                exception = e;
+                return FILETYPE_UNKNOWN;
+            }
+        }
+
         private static string FileType(string sFirstLine, string sFileString) {
             string ret = FILETYPE_UNKNOWN;
             if (sFileString.Length < 10) {
@@ -430,10 +461,10 @@ namespace WinGAEB
             string ret = null;
             try {
                 InfoClass.GAEBType gaebType = C_ReadGaebXmlString(input, extensionWithDot);
-                if(gaebType != InfoClass.GAEBType.Unknown) {
+                if(gaebType != InfoClass.GAEBType.none) {
                     // The state is set to read-only because the content is only reduced here, not
                     // edited.
-                    WinGAEBGlobals.CurrentState = State.ReadOnlyFileOpen;
+                    ParserGlobals.Instance.CurrentState = State.ReadOnlyFileOpen;
                     InfoClass infoClass = new InfoClass(_loadStatistics, new VatRateCenter(), _myGAEB.MainFileType, InfoClass.FileLoadedType.none, gaebType);
                     GaebXmlData.tgGAEB reducedGAEB = _myGAEB.GetReducedXML(_loadStatistics, infoClass);
                     // The backup is cleared before serializing, so it does not end up in the
@@ -462,11 +493,11 @@ namespace WinGAEB
             string ret = null;
             try {
                 InfoClass.GAEBType gaebTypeX86 = C_ReadGaebXmlString(input86, ".x86");
-                if (gaebTypeX86 != InfoClass.GAEBType.Unknown) {
+                if (gaebTypeX86 != InfoClass.GAEBType.none) {
                     // The state must be set to quantity editing before the additional content is
                     // loaded, and the quantities of the main file are set to zero. That way the
                     // X31 quantities that follow replace the old values and are not added to them.
-                    WinGAEBGlobals.CurrentState = State.EditingQuantities;
+                    ParserGlobals.Instance.CurrentState = State.EditingQuantities;
                     _myGAEB.ZeroQty(_loadStatistics);
                     LoadStatistics.LoadStatistics loadStatisticsNEU = C_LoadAdditionalOffer(input31);
                     // The statistics are merged in both branches. Only when there are no fatal
@@ -511,11 +542,11 @@ namespace WinGAEB
             GaebXmlData.tgGAEB._counter = 1;
             // The merge flag is combined into the application arguments with OR and is never
             // cleared here, so it stays set for later calls in this process.
-            WinGAEBGlobals.AppArgs |= ApplicationArguments.MergeOrders;
+            ParserGlobals.Instance.AppArgs |= ApplicationArguments.MergeOrders;
             try {
                 InfoClass.GAEBType gaebTypeX86New = C_ReadGaebXmlString(input86New, ".x86");
-                if (gaebTypeX86New != InfoClass.GAEBType.Unknown) {
-                    WinGAEBGlobals.CurrentState = State.EditingQuantities;
+                if (gaebTypeX86New != InfoClass.GAEBType.none) {
+                    ParserGlobals.Instance.CurrentState = State.EditingQuantities;
                     // The new content is loaded as the main document, and the old content is
                     // loaded on top of it as additional content.
                     LoadStatistics.LoadStatistics loadStatisticsX86Old = C_LoadAdditionalOffer(input86Old);
@@ -551,7 +582,7 @@ namespace WinGAEB
             string ret = null;
             try {
                 InfoClass.GAEBType gaebTypeX83 = C_ReadGaebXmlString(input83, ".x83");
-                if (gaebTypeX83 != InfoClass.GAEBType.Unknown) {
+                if (gaebTypeX83 != InfoClass.GAEBType.none) {
                     LoadStatistics.LoadStatistics loadStatisticsX84 = C_LoadAdditionalOffer(input84);
                     if (loadStatisticsX84.HasFatalErrors()) {
                         _loadStatistics.AddAllStats(loadStatisticsX84);
@@ -594,7 +625,7 @@ namespace WinGAEB
         /// </summary>
         /// <param name="fileContent"></param>
         /// <returns>die eingelesene Aufmaß-Datei als Objekt</returns>
-        public LoadStatistics.LoadStatistics C_LoadAdditionalOffer(string fileContent) {
+        public LoadStatistics.LoadStatistics C_LoadAdditionalOffer(string fileContent, string fileName = null) {
             LoadStatistics.LoadStatistics ret = new LoadStatistics.LoadStatistics();
             // hier Zeichenanzahl vom "fileContent" übergeben
             AddCharCountToLoadStatistics(ret, fileContent.Length);
@@ -620,7 +651,7 @@ namespace WinGAEB
                 // When an editable DA 86 is being loaded, GAEB 90 content is rejected. Otherwise
                 // it is loaded as a DA 84 offer, but only if a main document exists. Without one,
                 // the result holds only the character count and no error.
-                if (WinGAEBGlobals.LoadingEditableDA86) {
+                if (ParserGlobals.Instance.LoadingEditableDA86) {
                     ret.AddFatalError("Ladefehler");
                     string msg = "Fehler beim Lesen der GAEB-Struktur als String\"[nl]" + "GAEB 90 Dateien werden an dieser Stelle nicht unterstützt.";
                     ret.AddFatalError(msg);
@@ -630,7 +661,7 @@ namespace WinGAEB
                 } else if (_myGAEB != null) {
                     // The loader returns a new statistics object, which replaces the one built so
                     // far. The character count is therefore added again.
-                    ret = OpenD84String(fileContent);
+                    ret = OpenD84String(fileContent, fileName);
                     AddCharCountToLoadStatistics(ret, fileContent.Length);
                 }
             }else if (fileType == FILETYPE_GAEB2000) {
@@ -642,7 +673,7 @@ namespace WinGAEB
                 ret.MessagesQuote.AddError(meldung);
                 // Only GAEB 2000 content records bad-file details. The file name is a fixed label
                 // because there is no real path.
-                _badFileInformation.FileName = "from String";
+                _badFileInformation.FileName = fileName ?? "from String";
                 _badFileInformation.GaebVersion = FILETYPE_GAEB2000;
             }else if (fileType == FILETYPE_OTHERXML || fileType == FILETYPE_SAPXML) {
                 ret.AddFatalError("Ladefehler");
@@ -653,7 +684,7 @@ namespace WinGAEB
             }else if (fileType == FILETYPE_GAEBCSV) {
                 // Both branches reject CSV content. They differ only in the message code (E1088 or
                 // E1089), which tells the two load modes apart.
-                if (WinGAEBGlobals.LoadingEditableDA86) {
+                if (ParserGlobals.Instance.LoadingEditableDA86) {
                     ret.AddFatalError("Ladefehler");
                     string msg = "Fehler beim Lesen der GAEB-Struktur als String\"[nl]" + "CSV / TXT Dateien werden an dieser Stelle nicht unterstützt.";
                     ret.AddFatalError(msg);
@@ -666,7 +697,7 @@ namespace WinGAEB
                     LoadStatistics.tMessage meldung = new LoadStatistics.tMessage("E1089", "GAEB_XML_Handler", "GAEB_XML_Handler", "C_LoadAdditionalOffer()", "Error", "Ladefehler", msg);
                     ret.MessagesQuote.AddError(meldung);
                 }
-            }else if (WinGAEBGlobals.LoadingEditableDA86) {
+            }else if (ParserGlobals.Instance.LoadingEditableDA86) {
                 if (fileType == FILETYPE_GAEBXML) {
                     ret = OpenChangedX86String(fileContent);
                     AddCharCountToLoadStatistics(ret, fileContent.Length);
@@ -676,13 +707,12 @@ namespace WinGAEB
                     AddCharCountToLoadStatistics(ret, fileContent.Length);
                 }
             } else {
-                ret = OpenX84String(fileContent);
+                ret = OpenX84String(fileContent, fileName);
                 AddCharCountToLoadStatistics(ret, fileContent.Length);
             }
             if(ret != null) {
-                // The last-loaded name is cleared because content read from a string has no file
-                // name.
-                ret.Last_file_loaded = "";
+                // Content read from a string has no file name unless the caller gives one.
+                ret.Last_file_loaded = fileName ?? "";
             }
             return ret;
         }
@@ -697,4 +727,4 @@ namespace WinGAEB
 
     } // GAEB_XML_Handler
 
-} // Wingaeb
+} // FenveLin

@@ -2,6 +2,7 @@ namespace WinGAEB
 {
     using System.Collections.Generic;
     using System.ComponentModel;
+    using FenveLin;
 
     /// <summary>
     /// Group of fields controlling the quantity field, which stays locked while any member has

@@ -4,7 +4,6 @@ using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Forms = System.Windows.Forms;
-using WinGAEB.Tools.ClipboardReplacement;
 using WinGAEBGlobals = WinGAEB.WinGAEBGlobals;
 using FenveLin.Tools;
 

@@ -14,7 +14,6 @@ using WinGAEB.Styles;
 using WinGAEB.Tools;
 using FenveLin;
 using FenveLin.Tools;
-using PositionViewMain = WinGAEB.PositionView.PositionViewMain;
 using DataClass = FenveLin.DataClass;
 
 namespace WinGAEB.Controls

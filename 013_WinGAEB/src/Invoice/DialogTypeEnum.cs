@@ -1,4 +1,3 @@
-using DataChanges;
 using System.Windows;
 using System.Windows.Controls;
 using WinGAEB.Controls;

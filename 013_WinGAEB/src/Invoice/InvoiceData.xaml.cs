@@ -1,6 +1,5 @@
-using BimApplication;
 using GaebXmlData;
-using GaebXmlData.tgspan;
+using static GaebXmlData.tgspan;
 using Microsoft.Win32;
 using System;
 using System.Text.RegularExpressions;
@@ -9,7 +8,6 @@ using System.Windows.Controls;
 using FenveLin;
 using System.Windows.Media;
 using BimBase;
-using GaebXml;
 using System.Xml.Serialization;
 using DalreRel;
 using System.Windows.Input;

@@ -6,12 +6,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Media;
 using PrintDll;
-using DOM.GAEB;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Windows.Input;
 using WinGAEB.Controls;
-using DOM;
 using FenveLin;
 using FenveLin.Tools;
 

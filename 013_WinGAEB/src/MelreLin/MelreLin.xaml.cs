@@ -12,31 +12,28 @@ using System.Collections.Generic;
 
 using GaebXmlData;
 using FenveLin;
-using FenveLin.Calc;
 using FenveLin.Tools;
-using FenveLin.InfoClass;
+using static FenveLin.InfoClass;
 using FenveLin.LoadStatistics;
-using FenveLin.SchemaValidation;
-using FenveLin.Text;
 using DalreRel;
 using FenveLin.Import;
 
 using System.Globalization;
 using PrintDll;
 using System.Windows.Threading;
-namespace MelreLin
+namespace WinGAEB
 {
     /// <summary>
-    /// Interaction logic for MelreLinMainWindow.xaml
+    /// Interaction logic for WinGAEBMainWindow.xaml
     /// </summary>
-    public partial class MelreLinMainWindow : RibbonWindow, INotifyPropertyChanged, System.Windows.Markup.IComponentConnector
+    public partial class WinGAEBMainWindow : RibbonWindow, INotifyPropertyChanged
     {
         #region SaveCommandHandler
         private void SaveAsReducedXMLCommandHandler(object sender, RoutedEventArgs e)
         {
             // The whole try/catch is the body of this if, so without the Convert license no dialog
             // opens and the else branch shows the license window instead.
-            if(MelreLinGlobals.Instance.GlobalCopyProtection.Convert)
+            if(WinGAEBGlobals.Instance.GlobalCopyProtection.Convert)
             try
             {
                 // Stays null unless the reduced save reports success, so the "open the new file?"
@@ -121,7 +118,7 @@ namespace MelreLin
                     }
                     catch(Exception ex)
                     {
-                        MelreLinGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "SaveAsReducedXMLCommandHandler", ex);
+                        WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "SaveAsReducedXMLCommandHandler", ex);
                     }
                 }
 
@@ -133,7 +130,7 @@ namespace MelreLin
 
             catch (Exception Ex)
             {
-                MelreLinGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "MainWindow::SaveAsReducedXMLCommandHandler", Ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "MainWindow::SaveAsReducedXMLCommandHandler", Ex);
             }
             else
             {
@@ -150,7 +147,7 @@ namespace MelreLin
         /// </summary>
         void ShowNeedsLicenseWindow(string title, string message, string specificLink , string alternativeLinkToVisit)
         {
-            var dlg = new CustMsgboxNamespace.CustMsgbox() { Owner = this, Height = 200, Width = 460 };
+            var dlg = new CustMsgbox() { Owner = this, Height = 200, Width = 460 };
             dlg.MessageboxText = message;
 
             if (!string.IsNullOrWhiteSpace(specificLink))
@@ -183,12 +180,12 @@ namespace MelreLin
             Window parent = null;
             foreach (Window window in Application.Current.Windows)
             {
-                if (window is MelreLinMainWindow)
+                if (window is WinGAEBMainWindow)
                 {
-                    parent = window;// Will be the last MelreLinmainWindow;
+                    parent = window;// Will be the last WinGAEBMainWindow;
                 }
             }
-            MelreLinMainWindow parentMW = parent as MelreLinMainWindow;
+            WinGAEBMainWindow parentMW = parent as WinGAEBMainWindow;
             if (parentMW != null) { parentMW.ShowNeedsLicenseWindow(title, specificMessage, specificLink, alternativeLinkToVisit); }
         }
         
@@ -201,12 +198,12 @@ namespace MelreLin
             Window parent = null;
             foreach (Window window in Application.Current.Windows)
             {
-                if (window is MelreLinMainWindow)
+                if (window is WinGAEBMainWindow)
                 {
-                    parent = window;// Will be the last MelreLinmainWindow;
+                    parent = window;// Will be the last WinGAEBMainWindow;
                 }
             }
-            if (parent is MelreLinMainWindow) { 
+            if (parent is WinGAEBMainWindow) { 
                 MessageBox.Show(message, "Information", MessageBoxButton.OK, MessageBoxImage.Information); }
         }
 
@@ -248,7 +245,7 @@ namespace MelreLin
             {
                 if (!File.Exists(helppath))
                 {
-                    MessageBox.Show(this, "Die melrelin xml-Hilfe konnte nicht gefunden werden.", "Hilfe nicht gefunden", MessageBoxButton.OK, MessageBoxImage.Stop);
+                    MessageBox.Show(this, "Die wingaeb xml-Hilfe konnte nicht gefunden werden.", "Hilfe nicht gefunden", MessageBoxButton.OK, MessageBoxImage.Stop);
                 }
                 else
                 {
@@ -272,7 +269,7 @@ namespace MelreLin
             {
                 if (!File.Exists(helppath))
                 {
-                    MessageBox.Show(this, "Die melrelin xml-Hilfe zur Mengenerfassung konnte nicht gefunden werden.", "Hilfe nicht gefunden", MessageBoxButton.OK, MessageBoxImage.Stop);
+                    MessageBox.Show(this, "Die wingaeb xml-Hilfe zur Mengenerfassung konnte nicht gefunden werden.", "Hilfe nicht gefunden", MessageBoxButton.OK, MessageBoxImage.Stop);
                 }
                 else
                 {
@@ -355,7 +352,7 @@ namespace MelreLin
             {
                 if (!File.Exists(helppath))
                 {
-                    MessageBox.Show(this, "Die melrelin xml-Versionshinweise konnten nicht gefunden werden.", "Readme nicht gefunden", MessageBoxButton.OK, MessageBoxImage.Stop);
+                    MessageBox.Show(this, "Die wingaeb xml-Versionshinweise konnten nicht gefunden werden.", "Readme nicht gefunden", MessageBoxButton.OK, MessageBoxImage.Stop);
                 }
                 else
                 {
@@ -377,7 +374,7 @@ namespace MelreLin
             {
                 // The settings dialog works on the stored printer settings, so choices made there
                 // persist.
-                var pdsettings = new MelreLin.Settings.PrintSettings(MelreLinGlobals.Instance.SettingsManager.MelreLinPrinterSettings);
+                var pdsettings = new WinGAEB.Settings.PrintSettings(WinGAEBGlobals.Instance.SettingsManager.WinGAEBPrinterSettings);
 
                 pdsettings.Owner = this;
                 if (pdsettings.ShowDialog() == true)
@@ -426,7 +423,7 @@ namespace MelreLin
                                 {
                                     MessageBox.Show(this, "Der Drucker \"Microsoft Print To PDF\" konnte nicht gefunden werden. Dieser ist erst ab Windows 10 verfügbar.", "Fehler", MessageBoxButton.OK, MessageBoxImage.Stop);
                                 }
-                                else if (MelreLinGlobals.Instance.GlobalCopyProtection.HasPrintLicense)
+                                else if (WinGAEBGlobals.Instance.GlobalCopyProtection.HasPrintLicense)
                                 {
                                     pd.PrintQueue = pq;
                                     _dllPrinter.PrintPrepare(_allPages, _currentVisibilityCache);// _allPages is global and initialized in the ctor before InitializeComponent();
@@ -444,7 +441,7 @@ namespace MelreLin
                                 pd.UserPageRangeEnabled = true;
                                 if (pd.ShowDialog() == true)
                                 {
-                                    if (MelreLinGlobals.Instance.GlobalCopyProtection.HasPrintLicense) 
+                                    if (WinGAEBGlobals.Instance.GlobalCopyProtection.HasPrintLicense) 
                                     {
                                         _dllPrinter.PrintPrepare(pd.PageRange, _currentVisibilityCache);
                                         pd.PrintDocument(_dllPrinter.LvPrinter.XpsDocument.GetFixedDocumentSequence().DocumentPaginator, _dllPrinter.LvPrinter.LVInformation.DocumentName);
@@ -476,7 +473,7 @@ namespace MelreLin
             }
             catch (Exception ex)
             {
-                MelreLinGlobals.Instance.FileLog.LogException(LogLevel.ERROR,"MainWindow::PrintCommandHandler", ex); 
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR,"MainWindow::PrintCommandHandler", ex); 
             }
             LVView.FocusElement();
         }
@@ -558,7 +555,7 @@ namespace MelreLin
                             if (_myDataHandler.MyGAEB != null)
                                 _myDataHandler.MyGAEB.ZeroQty(locStatistic);
 
-                            locStatistic = _myDataHandler.LoadAdditionalOffer(od.GetFileName_WindowsForms(), MelreLinGlobals.Instance.GlobalCopyProtection.D84WriteAllowed);
+                            locStatistic = _myDataHandler.LoadAdditionalOffer(od.GetFileName_WindowsForms(), WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowed);
                             // On fatal errors the UI is still refreshed without statistics, and
                             // the new billing period question below is asked anyway.
                             if (!locStatistic.HasFatalErrors())
@@ -623,7 +620,7 @@ namespace MelreLin
                     }
 
                     //if we allow the D84 writing
-                    if (MelreLinGlobals.Instance.GlobalCopyProtection.D84WriteAllowed)
+                    if (WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowed)
                     {
                         //Filter GAEB-Format
                         od.Filter = "GAEB X84-Dokumente (*.x84)|*.x84|CSV Dateien (*.txt/*.csv)|*.txt;*.csv|GAEB 90 Dateien (*.d84)|*.d84|Alle Dateien|*.*";
@@ -662,7 +659,7 @@ namespace MelreLin
 
                         // The license flag is passed on so the loader can decide whether D84
                         // output is allowed.
-                        locStatistic = _myDataHandler.LoadAdditionalOffer(od.GetFileName_WindowsForms(), MelreLinGlobals.Instance.GlobalCopyProtection.D84WriteAllowed);
+                        locStatistic = _myDataHandler.LoadAdditionalOffer(od.GetFileName_WindowsForms(), WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowed);
 
                         if (locStatistic.HasFatalErrors())
                         {
@@ -732,7 +729,7 @@ namespace MelreLin
             {
                 // Loading is enabled by the external D84 license or by editable DA86 data, even
                 // though the handler checks the internal D84 flag for the filter.
-                if (MelreLinGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal || ParserGlobals.Instance.LoadingEditableDA86)
+                if (WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal || ParserGlobals.Instance.LoadingEditableDA86)
                 {
                     e.CanExecute = true;
                 }
@@ -764,7 +761,7 @@ namespace MelreLin
             }
             catch (Exception ex)
             {
-                MelreLinGlobals.Instance.FileLog.LogException(LogLevel.ERROR,"MainWindow::PageViewCommandHandler", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR,"MainWindow::PageViewCommandHandler", ex);
             }
             LVView.FocusElement();
         }
@@ -783,7 +780,7 @@ namespace MelreLin
         private void QuickPrintCommandHandler(object sender, RoutedEventArgs e)
         {
             // Without a print license nothing is prepared or printed.
-            if (MelreLinGlobals.Instance.GlobalCopyProtection.HasPrintLicense == true)
+            if (WinGAEBGlobals.Instance.GlobalCopyProtection.HasPrintLicense == true)
             {
                 try
                 {
@@ -804,7 +801,7 @@ namespace MelreLin
                 }
                 catch (Exception ex)
                 {
-                    MelreLinGlobals.Instance.FileLog.LogException(LogLevel.ERROR,"MainWindow::QuickPrintCommandHandler", ex);
+                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR,"MainWindow::QuickPrintCommandHandler", ex);
                 }
                 finally
                 {
@@ -833,7 +830,7 @@ namespace MelreLin
 
         private void ConvertToExcelCommandHandler(object sender, RoutedEventArgs e)
         {
-            if (MelreLinGlobals.Instance.GlobalCopyProtection.ExcelImportExport)
+            if (WinGAEBGlobals.Instance.GlobalCopyProtection.ExcelImportExport)
             {
                 if(_myDataHandler != null && _myDataHandler.IsFileOpen)
                 {
@@ -842,35 +839,35 @@ namespace MelreLin
                     ExcelExportWindow exportWindow = new ExcelExportWindow();
                     exportWindow.Owner = this;
                     exportWindow.GAEBHandler = _myDataHandler;
-                    exportWindow.DataContext = MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings;
+                    exportWindow.DataContext = WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings;
 
                     // The planned and current quantities are always switched on in the stored
                     // settings before the dialog opens, overriding the user's last choice.
-                    MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.ExcelExportOptionsEnum |= ((ExportType.IncludeCurrentQty | ExportType.IncludePlanedQty ));
+                    WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.ExcelExportOptionsEnum |= ((ExportType.IncludeCurrentQty | ExportType.IncludePlanedQty ));
                     // Bill quantities need the quantity capture license and award data (editable
                     // DA86 or X86 with quantities); otherwise they are switched off and the
                     // checkbox is locked.
-                    if (MelreLinGlobals.Instance.GlobalCopyProtection.QtyCapture)
+                    if (WinGAEBGlobals.Instance.GlobalCopyProtection.QtyCapture)
                     {
                         if (ParserGlobals.Instance.LoadingEditableDA86 ||
                             _myDataHandler.MyGAEB.MainFileType == FileLoadedType.X86WHOleAward ||
                             _myDataHandler.MyGAEB.MainFileType == FileLoadedType.X86WithData)
                         {
                             //Export bill qty
-                            MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.ExcelExportOptionsEnum |= ExportType.IncludeBillQty;
+                            WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.ExcelExportOptionsEnum |= ExportType.IncludeBillQty;
                             exportWindow.ExcelExportCtrl.BillQtyChkBox.IsEnabled = true;
                         }
                         else
                         {
                             //NO export bill qty
-                            MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.ExcelExportOptionsEnum &= ~ExportType.IncludeBillQty;
+                            WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.ExcelExportOptionsEnum &= ~ExportType.IncludeBillQty;
                             exportWindow.ExcelExportCtrl.BillQtyChkBox.IsEnabled = false;
                         }
                     }
                     else
                     {
                         //NO export bill qty
-                        MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.ExcelExportOptionsEnum &= ~ExportType.IncludeBillQty;
+                        WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.ExcelExportOptionsEnum &= ~ExportType.IncludeBillQty;
                         exportWindow.ExcelExportCtrl.BillQtyChkBox.IsEnabled = false;
                     }
                     

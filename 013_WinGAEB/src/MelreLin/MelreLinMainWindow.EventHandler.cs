@@ -10,12 +10,12 @@ using System.Windows;
 using System.Windows.Controls.Ribbon;
 using System.Windows.Input;
 
-namespace MelreLin
+namespace WinGAEB
 {
     /// <summary>
-    /// Eventhandlingteil von MelreLinMainWindow mit der Definition der Callbacks für Menüs, Ibbons etc.
+    /// Eventhandlingteil von WinGAEBMainWindow mit der Definition der Callbacks für Menüs, Ibbons etc.
     /// </summary>
-    public partial class MelreLinMainWindow : RibbonWindow, INotifyPropertyChanged
+    public partial class WinGAEBMainWindow : RibbonWindow, INotifyPropertyChanged
     {
         private void SaveAsCommandHandler(object sender, RoutedEventArgs e)
         {
@@ -36,7 +36,7 @@ namespace MelreLin
                     StaticShowNeedsLicenseWindow("Plus-Lizenz erforderlich", text, url,plus_cp_req_url);
                     e.Handled = true;
                 }
-                else if (MelreLinGlobals.Instance.GlobalCopyProtection.D84WriteAllowed || ParserGlobals.Instance.LoadingEditableDA86)
+                else if (WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowed || ParserGlobals.Instance.LoadingEditableDA86)
                 {
                     using (System.Windows.Forms.SaveFileDialog dlg = new System.Windows.Forms.SaveFileDialog())
                     {
@@ -185,7 +185,7 @@ namespace MelreLin
                                 var filterX84 = $"X84 GAEB XML Angebot inkl. LV (*.x84)|*.x84|X84 GAEB XML Angebot ohne LV (*.x84)|*.x84;*.xml";
                                 // The compound flag on the data handler follows the X84ContainsLV
                                 // setting each time this dialog opens.
-                                if (MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.X84ContainsLV)
+                                if (WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.X84ContainsLV)
                                 {
                                     _myDataHandler.SaveDA84FileAsCompound = true;
                                 }
@@ -194,7 +194,7 @@ namespace MelreLin
                                     _myDataHandler.SaveDA84FileAsCompound = false;
                                 }
 
-                                if (MelreLinGlobals.Instance.GlobalCopyProtection.Convert)
+                                if (WinGAEBGlobals.Instance.GlobalCopyProtection.Convert)
                                 {
                                     filterX84 += "|X84 GAEB XML reduziertes Angebot (*.reduced.x84)|*.reduced.x84;*.x84";
                                     // Needed so that "*.reduced.x84" counts as one extension
@@ -223,7 +223,7 @@ namespace MelreLin
                             // Only when both FixedAN and FixedAG are set is the name checked for
                             // eight trailing digits. A name of eight characters or fewer always
                             // gets a date suffix.
-                            if (MelreLinGlobals.Instance.GlobalCopyProtection.FixedAN && MelreLinGlobals.Instance.GlobalCopyProtection.FixedAG)
+                            if (WinGAEBGlobals.Instance.GlobalCopyProtection.FixedAN && WinGAEBGlobals.Instance.GlobalCopyProtection.FixedAG)
                             {
                                 var AngebotsNummerLen = dlg.GetFileName_WindowsForms().Length;
                                 if (AngebotsNummerLen > 8)
@@ -344,7 +344,7 @@ namespace MelreLin
                                 if (System.Windows.MessageBox.Show("Soll das Angebot auf Vollständigkeit geprüft werden?", "Frage",
                                         MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                                 {
-                                    BuildAndShowValidationProtokoll(isExtensive: true);
+                                    BuildAndShowValidationProtokoll(withAdditionalFile: true);
                                 }
                             }
                         }
@@ -365,7 +365,7 @@ namespace MelreLin
             {
                 // All errors are logged rather than shown, so a failing save only appears in the
                 // file log.
-                MelreLinGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::SaveAsCommandHandler", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::SaveAsCommandHandler", ex);
             }
         }
 
@@ -375,8 +375,8 @@ namespace MelreLin
             {
                 // The && binds tighter than ||, so LoadingEditableDA86 alone enables the command,
                 // even in viewer mode or without the external write right.
-                e.CanExecute = MelreLinGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal &&
-                               !MelreLinGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.Viewer) ||
+                e.CanExecute = WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal &&
+                               !WinGAEBGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.Viewer) ||
                                ParserGlobals.Instance.LoadingEditableDA86;
 
             }
@@ -388,7 +388,7 @@ namespace MelreLin
         {
             // X83 export needs the Plus licence and a loaded document. In all other cases the
             // licence window is shown.
-            if (MelreLinGlobals.Instance.GlobalCopyProtection.IsPlusLicense && _myDataHandler.MyGAEB!=null)
+            if (WinGAEBGlobals.Instance.GlobalCopyProtection.IsPlusLicense && _myDataHandler.MyGAEB!=null)
             {
                 try
                 {
@@ -435,7 +435,7 @@ namespace MelreLin
                         }
                         catch (Exception ex)
                         {
-                            MelreLinGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveAsReducedXMLCommandHandler", ex);
+                            WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveAsReducedXMLCommandHandler", ex);
                         }
 
                     }
@@ -443,7 +443,7 @@ namespace MelreLin
                 }
                 catch (Exception ex)
                 {
-                    MelreLinGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::SaveAsX83CommandHandler", ex);
+                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::SaveAsX83CommandHandler", ex);
                 }
             }
             else // no plus license
@@ -462,7 +462,7 @@ namespace MelreLin
                 // For DA81, 82, 83, 85 or 86 documents read by the XML 81 parser, the raw write
                 // right decides. GAEB 90 documents are always allowed.
                 if (_myDataHandler.MyGAEB.IsDA8_01256_() == true && _myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GaebParser81)
-                    e.CanExecute = MelreLinGlobals.Instance.GlobalCopyProtection.D84WriteAllowedRaw;
+                    e.CanExecute = WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowedRaw;
                 else
                     e.CanExecute = _myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GaebParser90; // for 90
             }
@@ -507,7 +507,7 @@ namespace MelreLin
                     }
                     catch (Exception ex)
                     {
-                        MelreLinGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveAsReducedXMLCommandHandler", ex);
+                        WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveAsReducedXMLCommandHandler", ex);
                     }
 
                 }
@@ -516,7 +516,7 @@ namespace MelreLin
             }
             catch (Exception ex)
             {
-                MelreLinGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::SaveAsX86CommandHandler", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::SaveAsX86CommandHandler", ex);
             }
         }
 
@@ -527,7 +527,7 @@ namespace MelreLin
                 // X86 export needs a DA83 document with an additional file loaded, plus the Plus
                 // licence.
                 if (_myDataHandler.MyGAEB.IsDA83() == true && !String.IsNullOrEmpty(_myDataHandler.CurrentAdditionalFile))
-                    e.CanExecute = MelreLinGlobals.Instance.GlobalCopyProtection.Plus;
+                    e.CanExecute = WinGAEBGlobals.Instance.GlobalCopyProtection.Plus;
                 else
                     e.CanExecute = false;
             }
@@ -537,7 +537,7 @@ namespace MelreLin
 
         private void SaveAsGAEB90CommandHandler(object sender, RoutedEventArgs e)
         {
-            if (MelreLinGlobals.Instance.GlobalCopyProtection.Convert)
+            if (WinGAEBGlobals.Instance.GlobalCopyProtection.Convert)
             {
                 try
                 {
@@ -635,7 +635,7 @@ namespace MelreLin
                             }
                             catch (Exception ex)
                             {
-                                MelreLinGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveAsReducedXMLCommandHandler", ex);
+                                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveAsReducedXMLCommandHandler", ex);
                             }
 
                         }
@@ -647,7 +647,7 @@ namespace MelreLin
                 }
                 catch (Exception ex)
                 {
-                    MelreLinGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::SaveAsX83CommandHandler", ex);
+                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::SaveAsX83CommandHandler", ex);
                 }
             }
             else // no plus license

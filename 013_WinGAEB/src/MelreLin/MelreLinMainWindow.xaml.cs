@@ -1,4 +1,4 @@
-namespace MelreLin
+namespace WinGAEB
 {
     using BimBase;
     using PrintDll;
@@ -13,9 +13,9 @@ namespace MelreLin
     using FenveLin.LoadStatistics;
 
     /// <summary>
-    /// Interaction logic for MelreLinMainWindow.xaml
+    /// Interaction logic for WinGAEBMainWindow.xaml
     /// </summary>
-    public partial class MelreLinMainWindow : RibbonWindow, System.ComponentModel.INotifyPropertyChanged
+    public partial class WinGAEBMainWindow : RibbonWindow, System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>
         /// Liest aus einem link bzw. ifc-link file alle vorhandenen Zuordnungen
@@ -58,7 +58,7 @@ namespace MelreLin
                     {
                         foreach (string key in keys)
                         {
-                            _ = MelreLinGlobals.Instance.BimLinksFromLinkFile.Add(key);
+                            _ = WinGAEBGlobals.Instance.BimLinksFromLinkFile.Add(key);
                         }
                     }
                 }
@@ -96,7 +96,7 @@ namespace MelreLin
                     _ = MessageBox.Show(this, string.Format(CultureInfo.CurrentCulture, "Die Datei '{0}' konnte nicht gefunden werden.", filePath), "Fehler beim Öffnen der Datei", MessageBoxButton.OK, MessageBoxImage.Error);
                     // A recent-documents entry whose file no longer exists is removed, and the
                     // list is refreshed so the user does not pick it again.
-                    MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.RecentDocumentManager.DelUnknownsDocuments();
+                    WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.RecentDocumentManager.DelUnknownsDocuments();
                     UpdateRecentDocumentList();
                     return returnCode;
                 }
@@ -104,7 +104,7 @@ namespace MelreLin
                 string result = GAEB_XML_Handler.FileType(filePath, out Exception? ex);
                 if (ex != null)
                 {
-                    MelreLinGlobals.Instance.FileLog.LogException(FenveLin.Tools.LogLevel.Error, "Opening file", ex);
+                    WinGAEBGlobals.Instance.FileLog.LogException(FenveLin.Tools.LogLevel.Error, "Opening file", ex);
                     _ = MessageBox.Show(this, GaebXmlData.StringHelper.Message(ex, 3), "Fehler beim Öffnen der Datei \"" + filePath + "\"", MessageBoxButton.OK, MessageBoxImage.Error);
                     return returnCode;
                 }
@@ -113,14 +113,14 @@ namespace MelreLin
                 // for GAEB 90 content.
                 if (result == "unknown")
                 {
-                    MelreLinGlobals.Instance.FileLog.Log(FenveLin.Tools.LogLevel.Error, "Opening file", "unknown");
+                    WinGAEBGlobals.Instance.FileLog.Log(FenveLin.Tools.LogLevel.Error, "Opening file", "unknown");
                     _ = MessageBox.Show(this, "Der Dateityp wird nicht unterstützt.", "Fehler beim Öffnen der Datei \"" + filePath + "\"", MessageBoxButton.OK, MessageBoxImage.Error);
                     return returnCode;
                 }
 
                 else if (result == "GAEB90")
                 {
-                    MelreLinGlobals.Instance.FileLog.Log(FenveLin.Tools.LogLevel.Error, "Opening file", "Aufmaß für GAEB 90 Dateien ist nicht implementiert");
+                    WinGAEBGlobals.Instance.FileLog.Log(FenveLin.Tools.LogLevel.Error, "Opening file", "Aufmaß für GAEB 90 Dateien ist nicht implementiert");
                     _ = MessageBox.Show(this, "Aufmaß für GAEB 90 Dateien ist nicht implementiert", "Fehler bei Öffnen der Datei zum Erfassen von Mengen", MessageBoxButton.OK, MessageBoxImage.Error);
                     return returnCode;
                 }
@@ -130,7 +130,7 @@ namespace MelreLin
                 // prompt, the new file is opened anyway.
                 if (_myDataHandler.IsFileOpen)
                 {
-                    RoutedEventArgs routedEventArgsAlt = new(MelreLinMainWindow.NullEvent);
+                    RoutedEventArgs routedEventArgsAlt = new(WinGAEBMainWindow.NullEvent);
                     this.CloseCommandHandler(null, routedEventArgsAlt);
                 }
 
@@ -139,7 +139,7 @@ namespace MelreLin
                 // A bidder comment is only saved if the license allows it and, when a GAEB
                 // document is loaded, the document itself requests bidder comments. A missing flag
                 // counts as not requested.
-                this._saveBidCom = MelreLinGlobals.Instance.GlobalCopyProtection.BidderCommentAllowed;
+                this._saveBidCom = WinGAEBGlobals.Instance.GlobalCopyProtection.BidderCommentAllowed;
                 if (this._saveBidCom && _myDataHandler.MyGAEB != null)
                 {
                     this._saveBidCom = _myDataHandler.MyGAEB.ShowBidcomm ?? false;
@@ -254,7 +254,7 @@ namespace MelreLin
             }
             catch (Exception ex)
             {
-                MelreLinGlobals.Instance.FileLog.LogException(FenveLin.Tools.LogLevel.Error, "OpenFile", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(FenveLin.Tools.LogLevel.Error, "OpenFile", ex);
             }
 
             return returnCode;
@@ -290,13 +290,13 @@ namespace MelreLin
 
             // With a manual license or a DA 8 document, external write access also needs the Excel
             // import/export right and an editable DA86 load. Everything else may always write.
-            if (MelreLinGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.ManualLicense) || (_myDataHandler.CurrentMainFile != null && (this._myDataHandler.MyGAEB?.IsDA8_01256_() ?? false)))
+            if (WinGAEBGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.ManualLicense) || (_myDataHandler.CurrentMainFile != null && (this._myDataHandler.MyGAEB?.IsDA8_01256_() ?? false)))
             {
-                MelreLinGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal = MelreLinGlobals.Instance.GlobalCopyProtection.ExcelImportExport && FenveLin.ParserGlobals.Instance.LoadingEditableDA86;
+                WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal = WinGAEBGlobals.Instance.GlobalCopyProtection.ExcelImportExport && FenveLin.ParserGlobals.Instance.LoadingEditableDA86;
             }
             else
             {
-                MelreLinGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal = true;
+                WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal = true;
             }
 
             this.SetApplicationTitle();
@@ -321,12 +321,12 @@ namespace MelreLin
                 ErrorWindow? errorWindow = null;
                 if (moreActualStats != null)
                 {
-                    if (!MelreLinGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.NoBALErrorWindow) && (moreActualStats.HasInfo() || moreActualStats.HasWarnings()))
+                    if (!WinGAEBGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.NoBALErrorWindow) && (moreActualStats.HasInfo() || moreActualStats.HasWarnings()))
                     {
                         errorWindow = new ErrorWindow(moreActualStats, moreActualStats.Last_file_loaded ?? this._myDataHandler.CurrentAdditionalFile ?? this._myDataHandler.CurrentMainFile);
                     }
                 }
-                else if (this._loadStatistics != null && !MelreLinGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.NoBALErrorWindow))
+                else if (this._loadStatistics != null && !WinGAEBGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.NoBALErrorWindow))
                 {
                     if (this._loadStatistics.HasInfo() || this._loadStatistics.HasWarnings())
                     {
@@ -602,8 +602,8 @@ namespace MelreLin
                 this._currentProgress = 0;
 
                 // Without a license key, viewer-only mode gets the start view without a license.
-                if (string.IsNullOrWhiteSpace(MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.ActiveLicenseKey?.LicenseKey) &&
-                    MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.IsViewerOnly)
+                if (string.IsNullOrWhiteSpace(WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.ActiveLicenseKey?.LicenseKey) &&
+                    WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.IsViewerOnly)
                 {
                     this.SetView(Tools.Views.StartViewNoLicense);
                 }
@@ -625,21 +625,21 @@ namespace MelreLin
                 // close.
                 if (this.ribbonBar.ShowQuickAccessToolBarOnTop)
                 {
-                    if (MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.RibbonToolbarPosition != 0)
+                    if (WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.RibbonToolbarPosition != 0)
                     {
                         changed = true;
-                        MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.RibbonToolbarPosition = 0;
+                        WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.RibbonToolbarPosition = 0;
                     }
                 }
-                else if (MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.RibbonToolbarPosition != 1)
+                else if (WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.RibbonToolbarPosition != 1)
                 {
                     changed = true;
-                    MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.RibbonToolbarPosition = 1;
+                    WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.RibbonToolbarPosition = 1;
                 }
 
                 if (changed)
                 {
-                    MelreLinGlobals.Instance.SettingsManager.SaveApplicationSettings();
+                    WinGAEBGlobals.Instance.SettingsManager.SaveApplicationSettings();
                 }
 
                 // The validation window's state belongs to the closed document and is dropped.
@@ -662,7 +662,7 @@ namespace MelreLin
         {
             bool save = this._saveBidCom;
 
-            if (save && MelreLinGlobals.Instance.GlobalCopyProtection.BidderCommentAllowed)
+            if (save && WinGAEBGlobals.Instance.GlobalCopyProtection.BidderCommentAllowed)
             {
                 bool? showBidCom = this._myDataHandler.MyGAEB?.ShowBidcomm;
                 if (showBidCom == false)
@@ -684,7 +684,7 @@ namespace MelreLin
         private bool BidderNameEmptyCheck()
         {
             bool isEmpty;
-            if (MelreLinGlobals.Instance.GlobalCopyProtection.FixedAN && MelreLinGlobals.Instance.GlobalCopyProtection.FixedAG)
+            if (WinGAEBGlobals.Instance.GlobalCopyProtection.FixedAN && WinGAEBGlobals.Instance.GlobalCopyProtection.FixedAG)
             {
                 isEmpty = false;
             }
@@ -749,11 +749,11 @@ namespace MelreLin
                 return;
             }
 
-            if (MelreLinGlobals.Instance.GlobalCopyProtection.D84WriteAllowed || FenveLin.ParserGlobals.Instance.LoadingEditableDA86)
+            if (WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowed || FenveLin.ParserGlobals.Instance.LoadingEditableDA86)
             {
                 // If a Save As is needed and automatic saving is allowed, the file is saved under
                 // a new name instead.
-                if (this._myDataHandler.SaveAsNeeded == true && !MelreLinGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.AutoSaveAfterCloseProhibited))
+                if (this._myDataHandler.SaveAsNeeded == true && !WinGAEBGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.AutoSaveAfterCloseProhibited))
                 {
                     this.SaveAsCommandHandler(sender, e);
                 }
@@ -794,7 +794,7 @@ namespace MelreLin
             {
                 // The command is enabled using the external permission set in SetUIAfterOpen, not
                 // D84WriteAllowed, so the two can differ.
-                e.CanExecute = MelreLinGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal || FenveLin.ParserGlobals.Instance.LoadingEditableDA86;
+                e.CanExecute = WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal || FenveLin.ParserGlobals.Instance.LoadingEditableDA86;
             }
             else
             {

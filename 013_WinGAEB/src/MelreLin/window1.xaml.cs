@@ -12,36 +12,28 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Navigation;
 using System.Windows.Threading;
-using MelreLin.Common;
-using MelreLin.Controls;
-using MelreLin.Invoice;
-using MelreLin.LVView;
+using WinGAEB.Controls;
+using WinGAEB.Invoice;
+using WinGAEB.LVView;
 using FenveLin;
-using FenveLin.Common;
-using FenveLin.Export;
 using FenveLin.Import;
-using FenveLin.InfoClass;
-using FenveLin.Iterator;
+using static FenveLin.InfoClass;
 using FenveLin.LoadStatistics;
 using FenveLin.Settings;
-using FenveLin.Shared.Core.Util;
-using FenveLin.TaskPane;
-using FenveLin.TaskPane.PositionsInfo;
 using FenveLin.Tools;
-using TalvoFenXml;
 using mshtml;
-namespace MelreLin
+namespace WinGAEB
 {
-    public partial class MelreLinMainWindow : RibbonWindow, INotifyPropertyChanged
+    public partial class WinGAEBMainWindow : RibbonWindow, INotifyPropertyChanged
     {
-        private static MelreLinStyle _styleHelper = new MelreLinStyle();
+        private static WinGAEBStyle _styleHelper = new WinGAEBStyle();
 
         public static readonly RoutedEvent NullEvent =
-        EventManager.RegisterRoutedEvent("NullEvent", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MelreLinMainWindow));
+        EventManager.RegisterRoutedEvent("NullEvent", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(WinGAEBMainWindow));
 
         private delegate void ExitFrameHandler(DispatcherFrame frame);
 
-        internal MelreLinMainWindow MyMainWindow;
+        internal WinGAEBMainWindow MyMainWindow;
         internal DockPanel MainDockPanel;
         internal Ribbon ribbonBar;
         internal RibbonQuickAccessToolBar qaToolBar;
@@ -232,9 +224,9 @@ namespace MelreLin
                     // from the main file, so validating with and without the additional file can
                     // write to the same temp name.
                     if (_validationWithAdditionalFile)
-                        xmlInputFile = Path.Combine(MelreLinGlobals.Instance.MelrelinTempPath, _myDataHandler.CurrentAdditionalFileInfo != null ? _myDataHandler.CurrentAdditionalFileInfo.Name : _myDataHandler.CurrentMainFileInfo.Name);
+                        xmlInputFile = Path.Combine(WinGAEBGlobals.Instance.WingaebTempPath, _myDataHandler.CurrentAdditionalFileInfo != null ? _myDataHandler.CurrentAdditionalFileInfo.Name : _myDataHandler.CurrentMainFileInfo.Name);
                     else
-                        xmlInputFile = Path.Combine(MelreLinGlobals.Instance.MelrelinTempPath, _myDataHandler.CurrentMainFileInfo.Name);
+                        xmlInputFile = Path.Combine(WinGAEBGlobals.Instance.WingaebTempPath, _myDataHandler.CurrentMainFileInfo.Name);
 
                     xmlProtokoll = xmlInputFile + ".xml";
                     htmlProtokoll = xmlInputFile + ".html";
@@ -253,7 +245,7 @@ namespace MelreLin
                     string sAdd = string.Empty;
                     // The command-line license is passed on only when the app was started with the
                     // Admin flag, so the child instance runs under the same license.
-                    if ((MelreLinGlobals.Instance.AppArgs & CommandLineArgRelatedValues.Admin) == CommandLineArgRelatedValues.Admin)
+                    if ((WinGAEBGlobals.Instance.AppArgs & ApplicationArguments.Admin) == ApplicationArguments.Admin)
                         sLic = string.Format(CultureInfo.InvariantCulture, " -k \"{0}\"", (System.Windows.Application.Current as App).CommandLineLicense);
                     if (_validationWithAdditionalFile)
                         sAdd = string.Format(CultureInfo.InvariantCulture, " -a \"{0}\"", addFile);
@@ -269,7 +261,7 @@ namespace MelreLin
                 }
                 catch (Exception exc)
                 {
-                    MelreLinGlobals.Instance.FileLog.LogException(LogLevel.Error, "ValidateAwardCommandHandler", exc);
+                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "ValidateAwardCommandHandler", exc);
                 }
             }
             return null;
@@ -312,7 +304,7 @@ namespace MelreLin
             }
             catch (Exception exc)
             {
-                MelreLinGlobals.Instance.FileLog.LogException(LogLevel.Error, "ShowValidationProtokoll", exc);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "ShowValidationProtokoll", exc);
             }
         }
 
@@ -331,7 +323,7 @@ namespace MelreLin
                         }
                         catch (Exception exc)
                         {
-                            MelreLinGlobals.Instance.FileLog.LogException(LogLevel.Error, "Hyperlink_RequestNavigate", exc);
+                            WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "Hyperlink_RequestNavigate", exc);
                         }
                     }
                     else
@@ -353,7 +345,7 @@ namespace MelreLin
             if (e != null)
             {
                 if (_myDataHandler != null && _myDataHandler.MyGAEB != null)
-                    e.CanExecute = MelreLinGlobals.Instance.GlobalCopyProtection.Plus;
+                    e.CanExecute = WinGAEBGlobals.Instance.GlobalCopyProtection.Plus;
                 else
                     e.CanExecute = false;
             }
@@ -396,7 +388,7 @@ namespace MelreLin
                 if (_myDataHandler != null && _myDataHandler.MyGAEB != null)
                 {
                     if ((_myDataHandler.MyGAEB.IsDA83() == true || _myDataHandler.MyGAEB.IsDA86() == true) && (!string.IsNullOrEmpty(_myDataHandler.CurrentAdditionalFile)))
-                        e.CanExecute = MelreLinGlobals.Instance.GlobalCopyProtection.Plus;
+                        e.CanExecute = WinGAEBGlobals.Instance.GlobalCopyProtection.Plus;
                     else
                         e.CanExecute = false;
                 }
@@ -418,7 +410,7 @@ namespace MelreLin
             if (e != null)
             {
                 if (_myDataHandler != null && _myDataHandler.MyGAEB != null && _myDataHandler.MyGAEB.IsDA86() == true)
-                    e.CanExecute = MelreLinGlobals.Instance.GlobalCopyProtection.Plus;
+                    e.CanExecute = WinGAEBGlobals.Instance.GlobalCopyProtection.Plus;
                 else
                     e.CanExecute = false;
             }
@@ -518,10 +510,10 @@ namespace MelreLin
             Window thisWindow = null;
             foreach (Window w in System.Windows.Application.Current.Windows)
             {
-                if (w is MelreLinMainWindow)
+                if (w is WinGAEBMainWindow)
                     thisWindow = w;
             }
-            MelreLinMainWindow mainWindow = thisWindow as MelreLinMainWindow;
+            WinGAEBMainWindow mainWindow = thisWindow as WinGAEBMainWindow;
             if (mainWindow != null)
             {
                 bool? res = mainWindow.ShowInvoiceDialog(true, null);
@@ -543,7 +535,7 @@ namespace MelreLin
         public static string UpdateAvailable()
         {
             String currVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            int feature = (int)MelreLinGlobals.Instance.GlobalCopyProtection.CurrentKey.Features;
+            int feature = (int)WinGAEBGlobals.Instance.GlobalCopyProtection.CurrentKey.Features;
             string culture = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
             string checkUrl = string.Format(CultureInfo.InvariantCulture, "http://www.product-site.example/currentVersion.php?P1={0}&P2={1:X8}&P3={2}",
                                                         currVersion, feature, culture);
@@ -594,7 +586,7 @@ namespace MelreLin
         private void OpenUpdateDialog(string availableVersion)
         {
             LoadStatistics ls = new LoadStatistics();
-            string msg = string.Format(CultureInfo.CurrentCulture, "Es ist eine aktuellere Version von melrelin xml verfügbar ({0})[nl]Um diese herunterzuladen besuchen Sie bitte die die folgende Seite:", availableVersion);
+            string msg = string.Format(CultureInfo.CurrentCulture, "Es ist eine aktuellere Version von wingaeb xml verfügbar ({0})[nl]Um diese herunterzuladen besuchen Sie bitte die die folgende Seite:", availableVersion);
             ls.AddFatalError(msg, null);
             ls.AddFatalError("https://www.product-site.example/download", null);
             // Compares only the first character of each version string, so a jump from 9.x to 10.x
@@ -604,12 +596,12 @@ namespace MelreLin
             ls.AddFatalError("Unter \"Versionsneuerungen\" finden Sie dort auch Informationen über die Änderungen [nl]im Vergleich zu Ihrer derzeitigen Version.", null);
 
             SmallErrorWindow sew = new SmallErrorWindow(ls, "Update verfügbar", "Beim Programmstart nach Updates suchen");
-            sew.CheckBoxIsChecked = MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.CheckForUpdates;
+            sew.CheckBoxIsChecked = WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.CheckForUpdates;
             sew.Owner = this;
             sew.ShowDialog();
             // The checkbox state is written back whether or not it changed, so turning it off here
             // stops the check at startup.
-            MelreLinGlobals.Instance.SettingsManager.MelreLinApplicationSettings.CheckForUpdates = sew.CheckBoxIsChecked;
+            WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.CheckForUpdates = sew.CheckBoxIsChecked;
         }
 
         #region Layout
@@ -640,22 +632,22 @@ namespace MelreLin
             DockPanel.SetDock(ribbonBar, Dock.Top);
             MainDockPanel.Children.Add(ribbonBar);
 
-            qaToolBarHelp = new RibbonButton();
+            qaToolBarHelp = new RibbonButton { Command = ApplicationCommands.Help };
             qaToolBar = AddItems(new RibbonQuickAccessToolBar(), qaToolBarHelp);
             ribbonBar.QuickAccessToolBar = qaToolBar;
 
             // document tab
-            OpenLVBtn = new RibbonButton();
-            LoadAdditionalBtn = new RibbonButton();
-            SaveOfferRibbonBtn = new RibbonButton();
+            OpenLVBtn = new RibbonButton { Command = ApplicationCommands.Open };
+            LoadAdditionalBtn = new RibbonButton { Command = WinGAEBCustomCommands.LoadAdditionalOffer };
+            SaveOfferRibbonBtn = new RibbonButton { Command = ApplicationCommands.Save };
             DocumentRibbonGroup = AddItems(new RibbonGroup(), OpenLVBtn, LoadAdditionalBtn, SaveOfferRibbonBtn);
 
-            OpenMmcBtn = new RibbonButton();
+            OpenMmcBtn = new RibbonButton { Command = WinGAEBCustomCommands.OpenMmcFileCmd };
             MMCRibbonGroup = AddItems(new RibbonGroup(), OpenMmcBtn);
 
-            EditBillBtn = new RibbonButton();
-            ZeroBillBtn = new RibbonButton();
-            SaveBillAsX86Btn = new RibbonButton();
+            EditBillBtn = new RibbonButton { Command = WinGAEBCustomCommands.EditBill };
+            ZeroBillBtn = new RibbonButton { Command = WinGAEBCustomCommands.ZeroBill };
+            SaveBillAsX86Btn = new RibbonButton { Command = WinGAEBCustomCommands.SaveBill };
             BillRibbonGroup = AddItems(new RibbonGroup(), EditBillBtn, ZeroBillBtn, SaveBillAsX86Btn);
 
             ValidateAwardBtn = new RibbonButton();
@@ -699,7 +691,7 @@ namespace MelreLin
             KopfdatenBtn = new RibbonToggleButton();
             VortexteBtn = new RibbonToggleButton();
             NachtexteBtn = new RibbonToggleButton();
-            FindBtn = new RibbonButton();
+            FindBtn = new RibbonButton { Command = ApplicationCommands.Find };
             OpenEntriesBtn = new RibbonToggleButton();
             FilledEntriesBtn = new RibbonToggleButton();
             BidderDataIndexBtn = new RibbonToggleButton();
@@ -711,7 +703,7 @@ namespace MelreLin
                 AddItems(new RibbonGroup(), FindBtn, OpenEntriesBtn, FilledEntriesBtn, BidderDataIndexBtn)));
 
             // help tab
-            HelpBtn = new RibbonButton();
+            HelpBtn = new RibbonButton { Command = ApplicationCommands.Help };
             WinGEABInfoBtn = new RibbonButton();
             WinGEABNewsBtn = new RibbonButton();
             ActiveLicenseTB = new RibbonTextBox();
@@ -726,10 +718,10 @@ namespace MelreLin
                 AddItems(new RibbonGroup(), ActiveLicenseTB, RegisterBtn, new TextBlock(SupportLink), CheckForUpdateBtn)));
 
             // application menu
-            SaveOfferBtn = new RibbonApplicationMenuItem();
-            SaveOfferBtnAs = new RibbonApplicationMenuItem();
-            LoadAdditionalOfferBtn = new RibbonApplicationMenuItem();
-            CloseDocumentBtn = new RibbonApplicationMenuItem();
+            SaveOfferBtn = new RibbonApplicationMenuItem { Command = ApplicationCommands.Save };
+            SaveOfferBtnAs = new RibbonApplicationMenuItem { Command = ApplicationCommands.SaveAs };
+            LoadAdditionalOfferBtn = new RibbonApplicationMenuItem { Command = WinGAEBCustomCommands.LoadAdditionalOffer };
+            CloseDocumentBtn = new RibbonApplicationMenuItem { Command = WinGAEBCustomCommands.MyClose };
             ConvertToGAEB90Btn = new RibbonApplicationMenuItem();
             ConvertToExcelBtn = new RibbonApplicationMenuItem();
             ConvertToX83Btn = new RibbonApplicationMenuItem();

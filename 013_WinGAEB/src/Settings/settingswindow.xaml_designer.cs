@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WinGAEB.Settings;
 using FenveLin.Settings;
-using WinGAEB.SettingsUndUpdateCheck.Settings;
 using WinGAEB.Print;
 using FenveLin.CopyProtection;
 using FenveLin;

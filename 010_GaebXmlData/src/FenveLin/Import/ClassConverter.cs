@@ -1,5 +1,4 @@
 using GaebXmlData;
-using Siemens.Jallanex.GaebXmlData;
 using System;
 
 namespace FenveLin.Import

@@ -95,12 +95,12 @@ public class Gaeb90Lexer : QUT.Gppg.AbstractScanner<ValueType, QUT.Gppg.LexLocat
                  	switch((char)(_zeile[1]))
                 	{
                 		case '0':
-                			return (int)Tokens.T0;
+                			return (int)Gaeb90Token.ZAT0;
                 		case '1':
-                			return (int)Tokens.T1;
+                			return (int)Gaeb90Token.ZAT1;
                 		case '9':
                 			// Kurzversion "Quelle beendet"
-                			return (int)Tokens.T9;
+                			return (int)Gaeb90Token.ZAT9;
                 		default:
                 			break;
                 	}
@@ -121,25 +121,25 @@ public class Gaeb90Lexer : QUT.Gppg.AbstractScanner<ValueType, QUT.Gppg.LexLocat
                                 _zeile = _zeile.Replace("000000000", "112234PPI");
                                 yylval.ZA = _zeile;
                             }
-                			return (int)Tokens.D00;
+                			return (int)Gaeb90Token.ZA00;
                 		case '1':		// LV-Teil
-                			return (int)Tokens.D01;
+                			return (int)Gaeb90Token.ZA01;
                 		case '2':		// Bedingung
-                			return (int)Tokens.D02;
+                			return (int)Gaeb90Token.ZA02;
                 		case '3':		// Mengen Leistungsbezeichnung Satzart 21,22
-                			return (int)Tokens.D03;
+                			return (int)Gaeb90Token.ZA03;
 						case '4':	// Beschreibung Zusatzangebot 42
-							return (int)Tokens.D04;
+							return (int)Gaeb90Token.ZA04;
 						case '5':	// Positionsnummer 20x (Tabellenangaben)
-							return (int)Tokens.D05;
+							return (int)Gaeb90Token.ZA05;
 						case '6':	// Satzart Dateneinheitspreise (Tabellenangaben)
-							return (int)Tokens.D06;
+							return (int)Gaeb90Token.ZA06;
 						case '7':	// Satzart Eignungskriterien oder Positionsangabenergänzung
-							return (int)Tokens.D07;
+							return (int)Gaeb90Token.ZA07;
 						case '8':	// Satzart Leistungsgruppe / Referenzdaten
-							return (int)Tokens.D08;
+							return (int)Gaeb90Token.ZA08;
 						default:
-                            return (int)Tokens.ILL;
+                            return (int)Gaeb90Token.ILL;
                     }
                 }
                 else if (_zeile[0] == '1')	// Satzart '1'
@@ -147,17 +147,17 @@ public class Gaeb90Lexer : QUT.Gppg.AbstractScanner<ValueType, QUT.Gppg.LexLocat
                 	switch((char)(_zeile[1]))
                 	{
                 		case '0':		// Infos zum LB-Teil   
-                			return (int)Tokens.D10;
+                			return (int)Gaeb90Token.ZA10;
 						// Counts the 11 records that were lexed, so the tree can later check these
 						// counts against its own.
 						case '1':		// Langtext (folgt immer auf Kurztext oder 10)
                             // hier aufschlagen der dritten Selektionsmöglichkeit auf das Satzart Pärchen 11/21
                             _baum.NZA11file++;    
-                			return (int)Tokens.D11;
+                			return (int)Gaeb90Token.ZA11;
 						case '2':	// Summen pro Gruppe
-                			return (int)Tokens.D12;
+                			return (int)Gaeb90Token.ZA12;
 						default:
-                            return (int)Tokens.ILL;
+                            return (int)Gaeb90Token.ILL;
 
 					}
 				}
@@ -166,27 +166,27 @@ public class Gaeb90Lexer : QUT.Gppg.AbstractScanner<ValueType, QUT.Gppg.LexLocat
                 	switch((char)(_zeile[1]))
                 	{
 						case '0':		// Infos zur Position
-                			return (int)Tokens.D20;
+                			return (int)Gaeb90Token.ZA20;
 						case '1':		// Mengen und Leistungsbezeichnung
                             // Counts the 21 records in the same way as 11 above.
                             _baum.NZA21file++;    
-                			return (int)Tokens.D21;
+                			return (int)Gaeb90Token.ZA21;
 						case '2':		// Langtext
-                			return (int)Tokens.D22;
+                			return (int)Gaeb90Token.ZA22;
 						case '3':		// Langtext
-                			return (int)Tokens.D23;
+                			return (int)Gaeb90Token.ZA23;
 						case '4':		// Langtext
-                			return (int)Tokens.D24;
+                			return (int)Gaeb90Token.ZA24;
                         case '5':		// optionales Feld: Kurztext
-                            return (int)Tokens.D25;
+                            return (int)Gaeb90Token.ZA25;
                         case '6':		// optionales Feld: Langtext
-                            return (int)Tokens.D26;
+                            return (int)Gaeb90Token.ZA26;
                         case '7':
-                            return (int)Tokens.D27;
+                            return (int)Gaeb90Token.ZA27;
                         case '8':
-                            return (int)Tokens.D28;
+                            return (int)Gaeb90Token.ZA28;
 						default:
-                            return (int)Tokens.ILL;
+                            return (int)Gaeb90Token.ILL;
 					}
 				}
 				else if (_zeile[0] == '3')	// '3'-Zeilen
@@ -195,19 +195,19 @@ public class Gaeb90Lexer : QUT.Gppg.AbstractScanner<ValueType, QUT.Gppg.LexLocat
                 	switch((char)(_zeile[1]))
                 	{
 						case '0':
-                			return (int)Tokens.D30;
+                			return (int)Gaeb90Token.ZA30;
 						case '1':
-                			return (int)Tokens.D31;
+                			return (int)Gaeb90Token.ZA31;
 						case '2':
-                			return (int)Tokens.D32;
+                			return (int)Gaeb90Token.ZA32;
 						case '3':
-                			return (int)Tokens.D33;
+                			return (int)Gaeb90Token.ZA33;
                         case '4':
-                            return (int)Tokens.D34;
+                            return (int)Gaeb90Token.ZA34;
                         case '5':
-                            return (int)Tokens.D35;
+                            return (int)Gaeb90Token.ZA35;
 						default:
-							return (int)Tokens.ILL;
+							return (int)Gaeb90Token.ILL;
                     }
 				}
 				else if (_zeile[0] == '4')	// 4-Segment
@@ -216,17 +216,17 @@ public class Gaeb90Lexer : QUT.Gppg.AbstractScanner<ValueType, QUT.Gppg.LexLocat
                 	switch((char)(_zeile[1]))
                 	{
 						case '1':		// 0-Segment
-                			return (int)Tokens.D41;
+                			return (int)Gaeb90Token.ZA41;
 						case '2':		// 0-Segment Zusatzangebot
-                			return (int)Tokens.D42;
+                			return (int)Gaeb90Token.ZA42;
                         case '5':       // 0-Segment Einheitspreisangebot(DA98)
-                            return (int)Tokens.D45;
+                            return (int)Gaeb90Token.ZA45;
                         case '6':       // 0-Segment Einheitspreisangebot(DA98)
-                            return (int)Tokens.D46;
+                            return (int)Gaeb90Token.ZA46;
                         case '7':       // 0-Segment Einheitspreisangebot(DA98)
-                            return (int)Tokens.D47;
+                            return (int)Gaeb90Token.ZA47;
                 		default:
-							return (int)Tokens.ILL;
+							return (int)Gaeb90Token.ILL;
 						
 					}
 				}
@@ -235,7 +235,7 @@ public class Gaeb90Lexer : QUT.Gppg.AbstractScanner<ValueType, QUT.Gppg.LexLocat
 					// Only 79 is a token; any other 7x record is skipped by reading the next line
 					// and checking it in the loop.
 					if (_zeile[1] == '9')
-						return (int)Tokens.D79;
+						return (int)Gaeb90Token.ZA79;
                     else
                     {
                         line = ReadLine();
@@ -251,20 +251,20 @@ public class Gaeb90Lexer : QUT.Gppg.AbstractScanner<ValueType, QUT.Gppg.LexLocat
 				else if (_zeile[0] == '9')
 				{
 					if (_zeile[1] == '9')
-						return (int)Tokens.D99;
+						return (int)Gaeb90Token.ZA99;
 					else
-      					return (int)Tokens.ILL;
+      					return (int)Gaeb90Token.ILL;
 				}
 				else if (_zeile[0] == (char)26) // DOS-EOF-Mark
 				{
-                	return (int)Tokens.EOF;
+                	return (int)Gaeb90Token.EOF;
 				}
 				else
-					return (int)Tokens.ILL;
+					return (int)Gaeb90Token.ILL;
                 
             }
             else if (j > MINLENGTH)
-                return (int)Tokens.ILL;
+                return (int)Gaeb90Token.ILL;
             else
             {
                 line = ReadLine();
@@ -275,7 +275,7 @@ public class Gaeb90Lexer : QUT.Gppg.AbstractScanner<ValueType, QUT.Gppg.LexLocat
         }
     
         // Reached when the reader is exhausted, including after skipped 7x and 8x records.
-        return (int)Tokens.EOF;
+        return (int)Gaeb90Token.EOF;
     }
 
     // Einlesen einer Zeile

@@ -1,6 +1,3 @@
-using FenveLin.StatsMessages;
-using GaebData;
-using GaebInterfaces;
 using System;
 using System.Collections.Generic;
 using System.IO;

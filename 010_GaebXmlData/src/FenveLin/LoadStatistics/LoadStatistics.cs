@@ -5,8 +5,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
 using System.Reflection;
-using FenveLin.ValidationMessages;
-using FenveLin.GaebTree.NodeTypes;
 using FenveLin.Tools;
 using System.Xml.Xsl;
 

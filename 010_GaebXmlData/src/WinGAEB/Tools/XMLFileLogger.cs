@@ -1,5 +1,7 @@
 using System;
 using System.Windows;
+using FenveLin;
+using FenveLin.Tools;
 
 namespace WinGAEB.Tools
 {
