@@ -227,7 +227,7 @@ namespace Cyritor.Viewer.WinForms
         #region Helpers
 
         /// <summary>
-        /// Maps to the engine's button indices: 0 is left, 1 is right and 2 is middle. XButtons,
+        /// Maps to the engine's button indices: 0 is left, 1 is middle and 2 is right. XButtons,
         /// None and combined button flags give -1.
         /// </summary>
         private static int GetMouseButtonIndex(MouseButtons mouseButtons)
@@ -235,8 +235,8 @@ namespace Cyritor.Viewer.WinForms
             switch (mouseButtons)
             {
                 case MouseButtons.Left: return 0;
-                case MouseButtons.Right: return 1;
-                case MouseButtons.Middle: return 2;
+                case MouseButtons.Middle: return 1;
+                case MouseButtons.Right: return 2;
                 default: return -1;
             }
         }

@@ -74,7 +74,7 @@ public partial class ExcelExportWindow : System.Windows.Window {
 
         _exportFileName = sfDialog.FileName;
 
-        WinGAEBGlobals globals = WinGAEBGlobals.Instance;
+        WinGAEBGlobalsData globals = WinGAEBGlobals.Instance;
         // Saved before exporting, so the chosen options persist even if the export fails.
         globals.SettingsManager.SaveApplicationSettings();
 

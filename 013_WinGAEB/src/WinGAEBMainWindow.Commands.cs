@@ -18,7 +18,6 @@ using WinGAEB.Tools;
 using FenveLin.CopyProtection;
 using WinGAEB.Invoice;
 
-
 namespace WinGAEB
 {
     public partial class WinGAEBMainWindow : RibbonWindow, INotifyPropertyChanged

@@ -12,9 +12,6 @@ using System.Windows.Controls.Ribbon;
 using System.Windows.Input;
 using System.Windows.Threading;
 
-
-
-
 using Microsoft.Win32;
 using PrintDll;
 using System.Reflection.Emit;

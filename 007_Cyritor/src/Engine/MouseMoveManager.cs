@@ -2,6 +2,7 @@ using Cyritor.Engine.Helper;
 using Cyritor.Helper;
 using Cyritor.Interfaces;
 using Cyritor.Interfaces.Mediators;
+using Cyritor.Shared.NonDtoTypes;
 using Stride.Core.Mathematics;
 using Stride.Engine;
 using Stride.Physics;
@@ -225,7 +226,7 @@ public class MouseMoveManager : SyncScript, ISceneNavigationMediatorColleague
 
   private void Zoom()
   {
-    if (m_cameraMediator.CameraType == CAMERA_TYPE.PERSPECTIVE)
+    if (m_cameraMediator.CameraType == CameraType.Perspective)
     {
       // Zoom in perspective camera
       // Get mouse to component raycast
@@ -256,14 +257,14 @@ public class MouseMoveManager : SyncScript, ISceneNavigationMediatorColleague
   private void CalculatePanningFactor(HitResult? hitResult)
   {
     // Get point on plane
-    if (m_cameraMediator.CameraType == CAMERA_TYPE.PERSPECTIVE)
+    if (m_cameraMediator.CameraType == CameraType.Perspective)
     {
       Vector3 cameraForward = m_cameraMediator.GetCameraForward();
       Vector3 point = hitResult?.Point ?? new();
       Vector3 absolutCameraPosition = m_cameraMediator.GetAbsolutCameraPosition();
       Vector2 viewSize = new(GraphicsDevice.Presenter.BackBuffer.Width, GraphicsDevice.Presenter.BackBuffer.Height);
 
-      (_, float delxByofPlane) = GeometryHelper.CalculateCameraPlane(point, absolutCameraPosition, cameraForward, viewSize, m_cameraMediator.GetCameraProjectionMatrix(), m_cameraMediator.GetCameraViewMatrix());
+      (_, float delxByofPlane, _) = GeometryHelper.CalculateCameraPlane(point, absolutCameraPosition, cameraForward, viewSize, m_cameraMediator.GetCameraProjectionMatrix(), m_cameraMediator.GetCameraViewMatrix());
 
       // Get panning factor
       m_panningFactor = delxByofPlane / viewSize.X;
@@ -336,7 +337,7 @@ public class MouseMoveManager : SyncScript, ISceneNavigationMediatorColleague
   private Vector3 GetNormalizedCameraToMousePointFarPlaneVector(Vector3 cameraPosition)
   {
     Vector2 viewSize = new(GraphicsDevice.Presenter.BackBuffer.Width, GraphicsDevice.Presenter.BackBuffer.Height);
-    Vector3 viewVector = GeometryHelper.TransformScreenPointToWorldRay(new(m_inputMediator.MousePosition.x, m_inputMediator.MousePosition.y), viewSize, m_cameraMediator.GetCameraProjectionMatrix(), m_cameraMediator.GetCameraViewMatrix()).farPoint - cameraPosition;
+    Vector3 viewVector = GeometryHelper.TransformScreenPointToWorldRay(new(m_inputMediator.MousePosition.X, m_inputMediator.MousePosition.Y), viewSize, m_cameraMediator.GetCameraProjectionMatrix(), m_cameraMediator.GetCameraViewMatrix()).direction - cameraPosition;
     // Returns a unit direction from the camera through the mouse position on the far plane.
     viewVector.Normalize();
     return viewVector;

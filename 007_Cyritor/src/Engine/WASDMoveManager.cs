@@ -165,32 +165,32 @@ public class WASDMoveManager : SyncScript
   private Vector3 GetInputVector()
   {
     int xMove = 0;
-    if (m_inputMediator.GetKeyPressed(EvsazoKey.A))
+    if (m_inputMediator.GetKeyPressed(VisoKey.A))
     {
       xMove--;
     }
-    if (m_inputMediator.GetKeyPressed(EvsazoKey.D))
+    if (m_inputMediator.GetKeyPressed(VisoKey.D))
     {
       xMove++;
     }
 
     int zMove = 0;
-    if (m_inputMediator.GetKeyPressed(EvsazoKey.W))
+    if (m_inputMediator.GetKeyPressed(VisoKey.W))
     {
       // W decreases Z because the camera looks down negative Z.
       zMove--;
     }
-    if (m_inputMediator.GetKeyPressed(EvsazoKey.S))
+    if (m_inputMediator.GetKeyPressed(VisoKey.S))
     {
       zMove++;
     }
 
     int yMove = 0;
-    if (m_inputMediator.GetKeyPressed(EvsazoKey.Control))
+    if (m_inputMediator.GetKeyPressed(VisoKey.Control))
     {
       yMove--;
     }
-    if (m_inputMediator.GetKeyPressed(EvsazoKey.Shift))
+    if (m_inputMediator.GetKeyPressed(VisoKey.Shift))
     {
       yMove++;
     }
@@ -219,7 +219,7 @@ public class WASDMoveManager : SyncScript
 
   private void ApplyYawInput(float deltaTime)
   {
-    Quaternion yawRotation = Quaternion.RotationY(-m_inputMediator.MouseAxes.x * m_inputMediator.MouseAxesSensitivity * deltaTime);
+    Quaternion yawRotation = Quaternion.RotationY(-m_inputMediator.MouseAxes.X * m_inputMediator.MouseAxesSensitivity * deltaTime);
     m_cameraMediator.RotatePlayerBy(yawRotation);
   }
 
@@ -230,7 +230,7 @@ public class WASDMoveManager : SyncScript
     // Current pitch in radians; above 0.61 the player counts as looking up, which lets them fly.
     float currentPitchAngle = Quaternion.BetweenDirections(cameraForward, Vector3.UnitZ).YawPitchRoll.Y;
 
-    float nextPitch = -m_inputMediator.MouseAxes.y * m_inputMediator.MouseAxesSensitivity * deltaTime;
+    float nextPitch = -m_inputMediator.MouseAxes.Y * m_inputMediator.MouseAxesSensitivity * deltaTime;
     float resultingPitch = currentPitchAngle + nextPitch;
     isLookingUp = currentPitchAngle > LOOK_UP_TAKEOFF_THRESHOLD_ANGLE;
 

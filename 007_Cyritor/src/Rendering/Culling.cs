@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Cyritor.Services.CullingService;
+using static Cyritor.Services.CullingService;
 
 namespace Cyritor.Rendering;
 

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Numerics;
-using Cyritor.Services.CullingService;
+using static Cyritor.Services.CullingService;
 
 namespace Cyritor.Rendering;
 

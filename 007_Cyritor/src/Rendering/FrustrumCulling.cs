@@ -1,7 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 using Stride.Rendering;
-using Cyritor.Services.CullingService;
+using static Cyritor.Services.CullingService;
 
 namespace Cyritor.Rendering;
 

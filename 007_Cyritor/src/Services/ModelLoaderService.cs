@@ -9,6 +9,7 @@ using Cyritor.Classes;
 using Cyritor.Classes.Engine;
 using Cyritor.DataObjects;
 using Cyritor.DataObjects.Mapped;
+using Cyritor.Engine.Logging;
 using Cyritor.Events;
 using Cyritor.Helper;
 using Cyritor.Interfaces;

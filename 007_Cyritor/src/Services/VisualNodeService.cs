@@ -10,7 +10,7 @@ using Cyritor.Helper;
 using Cyritor.Interfaces;
 using Cyritor.Interfaces.Mediators;
 using Cyritor.Rendering;
-using Cyritor.Viewer.Core.Helpers;
+using Cyritor.Engine.Logging;
 
 namespace Cyritor.Services
 {
@@ -234,7 +234,7 @@ namespace Cyritor.Services
 
             // State is set synchronously here, while the material and enable refresh runs in the
             // background without being awaited.
-            _ = TaskHelper.Run(() =>
+            TaskHelper.Run(() =>
             {
                 foreach (var node in hiddenNodes)
                 {
@@ -264,7 +264,7 @@ namespace Cyritor.Services
 
             // All nodes are refreshed, both newly transparent and newly restored; untouched ones
             // return early as not dirty.
-            _ = TaskHelper.Run(() =>
+            TaskHelper.Run(() =>
             {
                 foreach (var node in allnodes)
                 {
@@ -748,7 +748,7 @@ namespace Cyritor.Services
                 return; // avoid UI flicker
             }
 
-            _ = TaskHelper.Run(() =>
+            TaskHelper.Run(() =>
             {
                 foreach (var node in nodes)
                 {

@@ -333,6 +333,14 @@ namespace FenveLin
         }
 
         /// <summary>
+        /// A sum changed (AccumulatedPrices.CallOnChangeResult): the field shows the new net sum.
+        /// </summary>
+        public void SetContent(DoubleDecimal oldVal, DoubleDecimal newVal)
+        {
+            SetContent(newVal != null ? newVal.NetSum : 0.0M);
+        }
+
+        /// <summary>
         /// Shows the value with the opposite sign and writes nothing back: for discounts, which the
         /// model keeps positive and the form shows negative.
         /// </summary>

@@ -1,7 +1,5 @@
 using System;
 
-using GaebXmlData.LocalizedText;
-
 namespace FenveLin
 {
     /// <summary>

@@ -34,10 +34,37 @@ namespace FenveLin {
 		KopfdatenAusschreibung = 1 << 18,
 		KopfdatenAngebot = 1 << 19,
 		/// <summary>
+		/// The names the applications store in their settings. Planned and bill quantity are the
+		/// Menge and Abrechnungsmenge columns; the other options have bits of their own.
+		/// </summary>
+		NOOPTIONS = None,
+		IncludePlanedQty = Menge,
+		IncludeBillQty = Abrechnungsmenge,
+		ErstMenge = Menge,
+		ZweitMenge = Abrechnungsmenge,
+		GesamtBetrag = Gesamtpreis,
+		LANGTEXT = Langtext,
+		X83_LB_Texte = Langtext,
+		IncludeCurrentQty = 1 << 20,
+		TEXTDATA = 1 << 21,
+		NIETEXTCELLS = 1 << 22,
+		X80CONTENT = 1 << 23,
+		KOPFTEXT = 1 << 24,
+		NONNUMBERSTOLEFT = 1 << 25,
+		SUBTOTALINKOPFTEXT = 1 << 26,
+		TABLEINFO = 1 << 27,
+		X84_LV = 1 << 28,
+		X93_Nebenangebot = 1 << 29,
+		/// <summary>
 		/// AllValid leaves out Zeitansatz, Nachlass and the bits from Nachspann upward.
 		/// </summary>
 		AllValid = OZ | Beschreibung | Text | Menge | Einheit | Einheitspreis | EinheitspreisAnteil | Gesamtpreis | Abrechnungsmenge | LVTeil | Position | Langtext | Vorbemerkungen,
-		MyDefault = OZ | Beschreibung | Text | Menge | Einheit | Einheitspreis | Gesamtpreis
+		MyDefault = OZ | Beschreibung | Text | Menge | Einheit | Einheitspreis | Gesamtpreis,
+		/// <summary>
+		/// Every column, text and header block.
+		/// </summary>
+		everything = AllValid | Zeitansatz | Nachlass | Nachspann | Bieterangabe | Bieterkommentar | KopfdatenAusschreibung | KopfdatenAngebot,
+		EXPORT_ALL = everything
 	}
 
 	/// <summary>

@@ -146,7 +146,7 @@ namespace FenveLin
         }
 
         public GAEB90ExportLVGruppeNode():
-            base(FenveLin.TNode.LVGruppe)
+            base(TNode.LVGruppe)
         {
             _line11 = new FenveLin.GAEB90ExportLine11();
             _line31 = new FenveLin.GAEB90ExportLine31();
@@ -195,7 +195,7 @@ namespace FenveLin
                 foreach(FenveLin.GAEB90ExportNode child in _children)
                 {
                     // Zeile children are skipped in this export.
-                    if(child.Type != FenveLin.TNode.Zeile)
+                    if(child.Type != TNode.Zeile)
                     {
                         child.SaveToGAEB90File(streamWriter, exportHelper, loadStatistics);
                     }
@@ -236,7 +236,7 @@ namespace FenveLin
             {
                 foreach(FenveLin.GAEB90ExportNode child in _children)
                 {
-                    if(child.Type != FenveLin.TNode.Zeile)
+                    if(child.Type != TNode.Zeile)
                     {
                         child.SaveToD84File(streamWriter, exportHelper);
                     }

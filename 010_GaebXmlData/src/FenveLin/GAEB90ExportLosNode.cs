@@ -190,7 +190,7 @@ namespace FenveLin
             // list.
             foreach(FenveLin.GAEB90ExportNode child in _children)
             {
-                if(child.Type != FenveLin.TNode.Zeile)
+                if(child.Type != TNode.Zeile)
                 {
                     child.SaveToGAEB90File(streamWriter, exportHelper, loadStatistics);
                 }
@@ -236,7 +236,7 @@ namespace FenveLin
 
             foreach(FenveLin.GAEB90ExportNode child in _children)
             {
-                if(child.Type != FenveLin.TNode.Zeile)
+                if(child.Type != TNode.Zeile)
                 {
                     child.SaveToD84File(streamWriter, exportHelper);
                 }

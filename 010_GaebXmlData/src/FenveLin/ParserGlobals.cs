@@ -5,6 +5,8 @@ namespace FenveLin
 {
     public class ParserGlobals
     {
+        public const string CRLF = "\r\n";
+
         [ThreadStatic]
         static ParserGlobalsData _instance;
         public static ParserGlobalsData Instance

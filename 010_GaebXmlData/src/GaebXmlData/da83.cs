@@ -694,7 +694,7 @@ namespace GaebXmlData
                     List<MarkupElement> lWItems = new List<MarkupElement>();
                     MarkupElement meHeaderBidder = TableElementBuilder.TwoColumnsTable();
                     lWItems.Add(meHeaderBidder);
-                    MarkupElement meName = TableElementBuilder.Row(TableElementBuilder.Cell(dcChild.Name + ":", "margin-top:5;", "font-size:large;font-weight:bold;"), TableElementBuilder.Cell(content: "", extraStyle: "margin-top:5;"));
+                    MarkupElement meName = TableElementBuilder.Row(TableElementBuilder.Cell(dcChild.Name + ":", "margin-top:5;", "font-size:large;font-weight:bold;"), TableElementBuilder.Cell(content: "", cellStyle: "margin-top:5;"));
                     meHeaderBidder.Children.Add(meName);
                     meHeaderBidder.Children.AddRange(Address.MarkupElements(parentInfo));
                     lWriteItems = lWItems;

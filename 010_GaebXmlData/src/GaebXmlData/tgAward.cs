@@ -238,7 +238,7 @@ namespace GaebXmlData
         /// <param name="buildInfo"></param>
         /// <param name="importData"></param>
         /// <param name="loadStatistics"></param>
-        public tgAward(GAEBBuildInfo buildInfo, FenveLin.Import.GAEB90RootNode importData, LoadStatistics loadStatistics) : this()
+        public tgAward(GAEBBuildInfo buildInfo, GAEB90RootNode importData, LoadStatistics loadStatistics) : this()
         {
             // Only the codes 31 and 81 to 86 are recognised. An empty or missing code keeps the
             // constructor default of Item83 with DPSpecified false. Any other non-empty code
@@ -298,7 +298,7 @@ namespace GaebXmlData
                 // next line then dereferences it. Every child is therefore expected to be a
                 // GAEB90Node.
                 var ji = je.Current as GAEB90Node;
-                if (ji.Type == FenveLin.Import.TNode.VertraglRegel)
+                if (ji.Type == TNode.VertraglRegel)
                 {
                     var children = ji.Children;
                     if (children != null && children.Count > 0)
@@ -1011,7 +1011,7 @@ namespace GaebXmlData
             }
         }
 
-        public FenveLin.LoadStatistics.ILineImporter GetObjectByOZ(string oz, string los)
+        public ILineImporter GetObjectByOZ(string oz, string los)
         {
             ILineImporter retVal = null;
             // A null or empty OZ yields null without asking the BoQ.
@@ -1024,7 +1024,7 @@ namespace GaebXmlData
 
         public List<ILineImporter> GetRemarks()
         {
-            List<FenveLin.LoadStatistics.ILineImporter> remarks = null;
+            List<ILineImporter> remarks = null;
             if (this.BoQ != null )
             {
                 remarks = this.BoQ.GetRemarks();
@@ -1035,7 +1035,7 @@ namespace GaebXmlData
         /// <summary>ONLY for X86. Called when GAEB XML is loaded from a X86 file and a corresponding X83 file should be merged.</summary>
         /// <param name="los">Nur für X86</param>
         /// <returns></returns>
-        public FenveLin.LoadStatistics.ILineImporter GetObjectByOZ(string los)
+        public ILineImporter GetObjectByOZ(string los)
         {
             ILineImporter retVal = null;
             if (los != null && los.Length > 0 )
@@ -1048,7 +1048,7 @@ namespace GaebXmlData
             return retVal;
         }
 
-        public FenveLin.LoadStatistics.ILineImporter GetObjectByBidderComplementID(FenveLin.Import.DA90ImportLine line)
+        public ILineImporter GetObjectByBidderComplementID(FenveLin.Import.DA90ImportLine line)
         {
             // A lookup runs only for a non-empty substitute ID and an existing BoQ; otherwise the
             // result is null.
@@ -1070,7 +1070,7 @@ namespace GaebXmlData
         /// EZ+GP vorhanden sind; bei fehlender Mengen-OZ ohne Preisangaben falls ein voller OZ den Eingabezeilen
         /// zugeordnet werden kann)</param>
         /// <returns></returns>
-        public FenveLin.LoadStatistics.ILineImporter GetObjectByPerfDescID(FenveLin.Import.DA90ImportLine line)
+        public ILineImporter GetObjectByPerfDescID(FenveLin.Import.DA90ImportLine line)
         {
             ILineImporter retVal = null;
             if (!string.IsNullOrEmpty(line.OzSubstituteID) && (this.BoQ != null))

@@ -1412,6 +1412,13 @@ namespace GaebXmlData
             }
         }
         /// <summary>
+        /// DA 90 lines are taken by the categories, items and remarks of the body, not by the body itself.
+        /// </summary>
+        public bool ImportDA90Line(FenveLin.Import.DA90ImportLine line, FenveLin.LoadStatistics.LoadStatistics loadStatistics)
+        {
+            return false;
+        }
+        /// <summary>
         /// Only the totals line "OZ" carries discounts, and only when editing is not open and
         /// totals are present. An empty value or "0", after trimming quotes and spaces, is ignored.
         /// </summary>

@@ -5,6 +5,7 @@ using System.Xml.Schema;
 using System;
 using System.Collections.Generic;
 using FenveLin;
+using LoadStatistics = FenveLin.LoadStatistics;
 public partial class tgItem : IXml2Tree, ILineImporter, IAddFormulaRow
 {
 
@@ -567,7 +568,6 @@ public partial class tgItem : IXml2Tree, ILineImporter, IAddFormulaRow
     }
     #endregion
 
-    public static bool serializePredQty = true;
 
     private static readonly int[] columnWidths = new int[] { 0, 40, 70 };
 

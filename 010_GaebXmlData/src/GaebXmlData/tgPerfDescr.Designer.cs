@@ -2,7 +2,7 @@
 
 namespace GaebXmlData {
     [System.Xml.Serialization.XmlTypeAttribute()]
-    public partial class tgPerfDescr : IXml2Tree, FenveLin.ILineImporter {
+    public partial class tgPerfDescr : IXml2Tree, ILineImporter {
         
         private string perfNoField;
         

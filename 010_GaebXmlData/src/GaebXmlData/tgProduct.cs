@@ -27,7 +27,7 @@ namespace GaebXmlData
 
             //produktinformationen
             var produktinfos = TableElementBuilder.Row(
-                TableElementBuilder.Cell("Produktinformationen:", style: "font-size:large;"),
+                TableElementBuilder.Cell("Produktinformationen:", null, spanStyle: "font-size:large;"),
                 TableElementBuilder.Cell("")
                 );
 

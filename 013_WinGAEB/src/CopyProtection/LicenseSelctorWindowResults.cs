@@ -12,6 +12,7 @@ namespace WinGAEB.CopyProtection
 
         NoResult,
         Viewer,
-        EnterLicense
+        EnterLicense,
+        Quit
     }
 }

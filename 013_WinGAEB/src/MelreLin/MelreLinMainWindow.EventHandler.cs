@@ -294,7 +294,7 @@ namespace WinGAEB
                                                 MessageBoxButton.OK, MessageBoxImage.Information);
 
                                             // Im Baum der erste Position auswählen (12.09.18)
-                                            var item = _markupSerializer.GetFirstPosition(includeStandardTextItems: false, includeNotNotedItems: false);
+                                            var item = _markupSerializer.GetFirstPosition(bOpen: false, bPositionOnly: true);
                                             LVView.SelectItem(item, null);
                                         }
                                 }

@@ -58,7 +58,7 @@ namespace WinGAEB
                     {
                         foreach (string key in keys)
                         {
-                            _ = WinGAEBGlobals.Instance.BimLinksFromLinkFile.Add(key);
+                            WinGAEBGlobals.Instance.BimLinksFromLinkFile.Add(key);
                         }
                     }
                 }
@@ -427,7 +427,7 @@ namespace WinGAEB
 
             if (this._myDataHandler.DataContext != null && this._myDataHandler.DataContext.Children.Count > 0)
             {
-                _ = this.LVView.HighlightFirstBlock();
+                this.LVView.HighlightFirstBlock();
             }
 
             // For DA86 documents the save and load commands are relabeled for billing (X31). All

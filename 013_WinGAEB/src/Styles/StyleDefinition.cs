@@ -5,7 +5,6 @@ using System.Windows.Documents;
 using mshtml;
 using WinGAEB.Tools;
 
-
 namespace WinGAEB.Styles
 {
     /// <summary>

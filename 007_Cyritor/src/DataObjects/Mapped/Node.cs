@@ -76,6 +76,6 @@ class Node : MappedDataObject, IHydrateable<NodeDto>, ISelectableNode
         FillsVoids = ms.Get<Node>(dto.FillsVoidsIds ?? Array.Empty<string>());
 
         // Added for easier access to the type during the import process
-        IfcType = Type.GetType("IFC." + ElementType);
+        IfcType = Type.GetType("Cyritor.IFC." + ElementType);
     }
 }

@@ -334,9 +334,45 @@ internal enum InputDeviceFlags : int
     ExInputSink = 0x00001000,
     DevNotify = 0x00002000
 }
+
+/// <summary>
+/// HID usage page of a raw input device (usUsagePage of RAWINPUTDEVICE).
+/// </summary>
+internal enum HidUsagePage : ushort
+{
+    Generic = 0x01,
+}
+
+/// <summary>
+/// HID usage on the generic desktop page (usUsage of RAWINPUTDEVICE).
+/// </summary>
+internal enum HidUsage : ushort
+{
+    Mouse = 0x02,
+}
 #endregion
 
 #region Structs
+
+/// <summary>
+/// Win32 RECT: the right and bottom edges, not width and height.
+/// </summary>
+[StructLayout(LayoutKind.Sequential)]
+internal struct Rect
+{
+    public int Left;
+    public int Top;
+    public int Right;
+    public int Bottom;
+
+    public Rect(int left, int top, int right, int bottom)
+    {
+        Left = left;
+        Top = top;
+        Right = right;
+        Bottom = bottom;
+    }
+}
 
 /// <summary>
 /// Header.Size is the byte count of the whole input record. Device and WParam are pointer-sized, so

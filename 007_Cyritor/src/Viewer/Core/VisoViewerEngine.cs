@@ -2,7 +2,6 @@ using Cyritor.Classes;
 using Cyritor.DataObjects.Mapped;
 using Cyritor.Interfaces;
 using Cyritor.Interfaces.Mediators;
-using Cyritor.Viewer.Bim;
 using Cyritor.Viewer.Classes;
 using Cyritor.Viewer.Core.Scripts;
 using Cyritor.Viewer.Services;
@@ -26,9 +25,6 @@ using Microsoft.Extensions.DependencyInjection;
 
 using System.Linq;
 using System.Threading;
-
-using Vertical = Stride.UI.VerticalAlignment;
-using Horizontal = Stride.UI.HorizontalAlignment;
 
 namespace Cyritor.Viewer.Core;
 /// <summary>
@@ -278,8 +274,8 @@ public class VisoViewerEngine : ISceneNavigationMediatorColleague
                     Texture = imageBytes,
                 },
 
-                VerticalAlignment = vertical,
-                HorizontalAlignment = horizontal,
+                VerticalAlignment = (VerticalAlignment)vertical,
+                HorizontalAlignment = (HorizontalAlignment)horizontal,
                 Width = width,
                 Height = height,
 
@@ -390,7 +386,7 @@ public class VisoViewerEngine : ISceneNavigationMediatorColleague
 
             // The zoom is started before the nodes are shown, so the camera move and the mesh
             // loading overlap; both are awaited before returning.
-            var zoomTask = m_zoomService.ZoomToModels(m_displayedModelFile);
+            var zoomTask = m_zoomService.ZoomToModels([m_displayedModelFile]);
 
             if (m_displayedModelFile.Nodes != null)
             {
@@ -456,7 +452,7 @@ public class VisoViewerEngine : ISceneNavigationMediatorColleague
                 StopSpinning();
             }
             
-            await m_zoomService.ZoomToModels(m_displayedModelFile);
+            await m_zoomService.ZoomToModels([m_displayedModelFile]);
         }
 
         /// <summary>

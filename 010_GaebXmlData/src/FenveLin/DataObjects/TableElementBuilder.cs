@@ -53,7 +53,7 @@ namespace FenveLin.DataObjects
         /// The cell style is set only when it is non-empty. The span style is passed through
         /// unchanged, even when it is null.
         /// </summary>
-        public static MarkupElement Cell(string content, string cellStyle, string spanStyle)
+        public static MarkupElement Cell(string content, string cellStyle, string spanStyle = null)
         {
             MarkupElement newCell = new MarkupElement(ElementType.td);
 
@@ -71,7 +71,7 @@ namespace FenveLin.DataObjects
         /// <summary>
         /// The column count equals the number of cells given. Spans are not taken into account.
         /// </summary>
-        public static MarkupElement Row(MarkupElement[] cells)
+        public static MarkupElement Row(params MarkupElement[] cells)
         {
             MarkupElement row = new MarkupElement(ElementType.tr);
             row._columnCount = cells.Length;
@@ -88,7 +88,7 @@ namespace FenveLin.DataObjects
         /// The column count comes from the first row only, and later rows are not checked against
         /// it. An empty array gives a table with no children and the default column count.
         /// </summary>
-        public static MarkupElement Table(MarkupElement[] rows)
+        public static MarkupElement Table(params MarkupElement[] rows)
         {
             MarkupElement tab = new MarkupElement(ElementType.table);
 
@@ -164,7 +164,7 @@ namespace FenveLin.DataObjects
         /// "width:120;". A negative value gives a relative width, for example -3 gives "width:3*;".
         /// Zero leaves Style null.
         /// </summary>
-        public static MarkupElement TableWidthRow(int[] columnWidths)
+        public static MarkupElement TableWidthRow(params int[] columnWidths)
         {
             MarkupElement row = new MarkupElement(ElementType.twr);
             row._columnCount = columnWidths.Length;
@@ -197,7 +197,7 @@ namespace FenveLin.DataObjects
         /// Takes width style strings and caps any width at 500. Entries that are null or empty get
         /// a null style. Entries without a width key are copied as they are.
         /// </summary>
-        public static MarkupElement TableWidthRow(String[] columnWidths)
+        public static MarkupElement TableWidthRow(params String[] columnWidths)
         {
             MarkupElement row = new MarkupElement(ElementType.twr);
             row._columnCount = columnWidths.Length;

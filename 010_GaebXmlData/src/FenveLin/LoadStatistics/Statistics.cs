@@ -403,7 +403,7 @@ namespace FenveLin.LoadStatistics
             ID = null;
         }
 
-        public tMessageSource(string oz, string id) : this()
+        public tMessageSource(string oz, string id = null) : this()
         {
             OZ = oz;
             ID = id;
@@ -464,9 +464,20 @@ namespace FenveLin.LoadStatistics
     //
     // Datenklasse für XML-Meldungen
     //   
+    /// <summary>
+    /// Categories of a message; their names are the category strings of tMessage.
+    /// </summary>
+    public enum tMessageType { Error, Warning, Info }
+
     [XmlType("Message")]
     public class tMessage
     {
+        public static class Severity
+        {
+            public const string Error = nameof(tMessageType.Error);
+            public const string Warning = nameof(tMessageType.Warning);
+        }
+
         public string ErrorNumber { get; set; }
         public string Module { get; set; }
         public string Class { get; set; }
@@ -488,24 +499,24 @@ namespace FenveLin.LoadStatistics
             MessageOrigin = null;
         }
 
-        public tMessage(string errorNumber, string module, string messageClass, string messageFunction, string category, string shortDescription, string longDescription, tMessageSource messageOrigin)
+        public tMessage(string _sMessageCode, string _sFileName, string _sClassName, string _sFunctionName, string _sType, string _sShortText, string _sText, tMessageSource _sSource = null)
         {
-            ErrorNumber = errorNumber;
-            Module = module;
-            Class = messageClass;
-            Function = messageFunction;
-            Category = category;
-            ShortDescription = shortDescription;
-            if (!string.IsNullOrEmpty(longDescription))
+            ErrorNumber = _sMessageCode;
+            Module = _sFileName;
+            Class = _sClassName;
+            Function = _sFunctionName;
+            Category = _sType;
+            ShortDescription = _sShortText;
+            if (!string.IsNullOrEmpty(_sText))
             {
                 // Each "[nl]" marker becomes a space. An empty long description is stored as null.
-                LongDescription = longDescription.Replace("[nl]", " ");
+                LongDescription = _sText.Replace("[nl]", " ");
             }
             else
             {
                 LongDescription = null;
             }
-            MessageOrigin = messageOrigin;
+            MessageOrigin = _sSource;
         }
     }
 

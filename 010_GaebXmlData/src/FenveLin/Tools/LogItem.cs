@@ -20,6 +20,5 @@ namespace FenveLin.Tools {
 		Custom,
 	}
 
-	public delegate void TraceMessage(object Sender, TraceMessageEventArgs e);
 
 } // FenveLin.Tools namespace

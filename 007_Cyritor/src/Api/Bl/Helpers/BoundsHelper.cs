@@ -1,5 +1,7 @@
 using System.Numerics;
+using Cyritor.Bim.Ifc;
 using Cyritor.Bim.Ifc.Engine;
+using Cyritor.Engine.Logging;
 using Cyritor.Shared;
 
 namespace Cyritor.Api.Bl.Helpers;
@@ -18,7 +20,7 @@ internal static class BoundsHelper
     public static void GetBoundsAndOffset(IEnumerable<Item> products, out Bounds bounds, out VectorD3 offset)
     {
         // Sites and spaces are left out, so terrain and room volumes do not stretch the bounds.
-        var boundingBoxes = products.Where(p => p.Type != IfcTypeEnum.IFCSITE && p.Type != IfcTypeEnum.IFCSPACE).Select(p => p.GetBoundingBox()).ToArray();
+        var boundingBoxes = products.Where(p => p.Type != IfcType.IfcSite && p.Type != IfcType.IfcSpace).Select(p => p.GetBoundingBox()).ToArray();
 
         GetBoundsAndOffset(boundingBoxes, out bounds, out offset);
     }

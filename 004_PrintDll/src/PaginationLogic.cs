@@ -6,7 +6,6 @@ using System.IO.Packaging;
 using System.Windows.Xps.Packaging;
 using System.Printing;
 using System.Windows.Xps;
-using WinGAEB.LVView;
 
 namespace WinGAEB.Print
 {
