@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using FenveLin.ImExport;
 
@@ -115,6 +116,33 @@ namespace FenveLin
         public ExcelExportData()
         {
             HeaderData = new ExcelExportHeaderData();
+        }
+
+        /// <summary>
+        /// Sets the position totals of both header blocks to the number of item and markup item
+        /// rows, the rows that carry OldDescr.
+        /// </summary>
+        public void FillCounters()
+        {
+            int positions = this.Count(line => line.OldDescr != null);
+            HeaderData.HeaderDataDetailsAward.PositionsTotal = positions;
+            HeaderData.HeaderDataDetailsOffer.PositionsTotal = positions;
+        }
+
+        /// <summary>
+        /// Gives every row of type oldDescr the type newDescr, e.g. the long text rows of a
+        /// sub-description. Returns this list, so the call can be chained.
+        /// </summary>
+        public ExcelExportData ReplaceDescription(string oldDescr, string newDescr)
+        {
+            foreach (ExcelExportLine line in this)
+            {
+                if (line.Descr == oldDescr)
+                {
+                    line.Descr = newDescr;
+                }
+            }
+            return this;
         }
 
         /// <summary>

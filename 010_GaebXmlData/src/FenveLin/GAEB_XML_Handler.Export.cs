@@ -97,10 +97,9 @@ namespace FenveLin
         }
 
         /// <summary>
-        /// Writes the Excel export to filePath: an .xlsx workbook when isXlsm is set, else a
-        /// tab-separated text file that the Excel import reads back. A workbook name that does
-        /// not end in ".xlsx" gets that extension, a text file name other than ".txt" or ".csv"
-        /// gets ".txt". openFile starts Excel with the workbook.
+        /// Writes the Excel export to filePath: an .xlsx workbook when isXlsm is set, else the
+        /// tab-separated text file of ExcelExport. A workbook name that does not end in ".xlsx"
+        /// gets that extension. openFile starts Excel with the workbook.
         /// </summary>
         public bool ExcelCsvExport(string filePath, ExportType toExport, bool isXlsm, bool openFile, out LoadStatistics.LoadStatistics statistics)
         {
@@ -116,10 +115,9 @@ namespace FenveLin
 
             try
             {
-                string extension = Path.GetExtension(filePath);
                 if (isXlsm)
                 {
-                    if (!string.Equals(extension, ".xlsx", StringComparison.OrdinalIgnoreCase))
+                    if (!string.Equals(Path.GetExtension(filePath), ".xlsx", StringComparison.OrdinalIgnoreCase))
                     {
                         filePath = Path.ChangeExtension(filePath, ".xlsx");
                     }
@@ -142,24 +140,7 @@ namespace FenveLin
                 }
                 else
                 {
-                    if (extension != ".txt" && extension != ".TXT" && extension != ".csv")
-                    {
-                        filePath = Path.ChangeExtension(filePath, ".txt");
-                    }
-                    ExportOrder order = new ExportOrder(toExport);
-                    if (!String.IsNullOrEmpty(_currentAdditionalFile))
-                    {
-                        order.OfferRelevantData = true;
-                    }
-                    ExcelExportData exportData = _myGAEB.GetExcelExport(order, out statistics);
-                    Exception ex;
-                    bRet = exportData.SaveToFile(filePath, toExport, out ex);
-                    if (ex != null)
-                    {
-                        bRet = false;
-                        statistics.AddFatalError("ExcelExport");
-                        statistics.AddFatalError(ex.Message);
-                    }
+                    bRet = ExcelExport(filePath, toExport, false, false, out statistics);
                 }
             }
             catch (Exception e)
