@@ -91,7 +91,7 @@ namespace PrintDll
             {
                 // Errors are logged and not rethrown, so a failed view change leaves the text as
                 // it was.
-                ParserGlobals.Instance.FileLog.LogException(Tools.LogLevel.Error, "BindableRun::ChangePrintView", e);
+                ParserGlobals.Instance.FileLog.LogException(FenveLin.Tools.LogLevel.Error, "BindableRun::ChangePrintView", e);
             }
         }
 

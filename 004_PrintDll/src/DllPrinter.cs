@@ -369,13 +369,13 @@ namespace PrintDll
             // UI element Visibility. they will be set 
             // on entering the 'CreateLVDocument'
             SingleVisibilityCache curUIVisib =
-            _visibilityCaches[SingleVisibilityCache.CacheTypeEnum.UIVisibilities];
+            _visibilityCaches[SingleVisibilityCache.CacheTypeEnum.All];
 
             // ... and the printer visibility,
             // these will be kept for the end and 
             // set at the end of the 'CreateLVDocument' method 
             SingleVisibilityCache curPrintVisib =
-                _visibilityCaches[SingleVisibilityCache.CacheTypeEnum.PrintVisibilities];
+                _visibilityCaches[SingleVisibilityCache.CacheTypeEnum.Temporary];
 
             DataElementType dataElementType = curUIVisib.InitialDataElementType;
             MarkupElementType markupElementType = curUIVisib.InitialMarkupElementType;
@@ -395,23 +395,23 @@ namespace PrintDll
                 // Prelim remarks
                 if (printerSettings.PreliminaryRemarksBegin)
                 {
-                    MarkupElement.AddFlag(DataElementType.PreliminaryRemarksBegin,
+                    MarkupElement.AddFlag(DataElementType.Preface,
                         ref dataElementType);
                 }
                 else
                 {
-                    MarkupElement.RemoveFlag(DataElementType.PreliminaryRemarksBegin,
+                    MarkupElement.RemoveFlag(DataElementType.Preface,
                         ref dataElementType);
                 }
 
                 if (printerSettings.PreliminaryRemarksEnd)
                 {
-                    MarkupElement.AddFlag(DataElementType.PreliminaryRemarksEnd,
+                    MarkupElement.AddFlag(DataElementType.Trailer,
                     ref dataElementType);
                 }
                 else
                 {
-                    MarkupElement.RemoveFlag(DataElementType.PreliminaryRemarksEnd,
+                    MarkupElement.RemoveFlag(DataElementType.Trailer,
                         ref dataElementType);
                 }
             }
@@ -419,20 +419,14 @@ namespace PrintDll
             // always modify resulting visibility
             if (printerSettings.SignatureLineEnd)
             {
-                MarkupElement.AddFlag(DataElementType.SignatureLineEnd,
+                MarkupElement.AddFlag(DataElementType.SignatureLine,
                     ref dataElementType);
             }
             else
             {
-                MarkupElement.RemoveFlag(DataElementType.SignatureLineEnd,
+                MarkupElement.RemoveFlag(DataElementType.SignatureLine,
                     ref dataElementType);
             }
-
-            // always remove the Escape
-            MarkupElement.RemoveFlag(
-                EditableMarkupElementType.EditableMarkupEscape,
-                ref editableMarkupElementType);
-
 
             // set the print visibility
             _myDataHandler.DataContext.SetVisibility(dataElementType, markupElementType, editableMarkupElementType, containsEditableMarkupElementType);
@@ -623,8 +617,8 @@ namespace PrintDll
 
 			// set the print uiViewState text
 			lvConfig.SetUIViewState(
-				_visibilityCaches[SingleVisibilityCache.CacheTypeEnum.PrintVisibilities].DataElementType,
-				_visibilityCaches[SingleVisibilityCache.CacheTypeEnum.PrintVisibilities].
+				_visibilityCaches[SingleVisibilityCache.CacheTypeEnum.Temporary].DataElementType,
+				_visibilityCaches[SingleVisibilityCache.CacheTypeEnum.Temporary].
 					ContainsEditableMarkupElementType);
 			LvPrinter.LVInformation = lvConfig;
 			#endregion

@@ -9,6 +9,7 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Xps.Packaging;
 using FenveLin;
+using WinGAEB.Print;
 
 namespace PrintDll
 {

@@ -18,6 +18,8 @@ using Stride.Games;
 using Stride.Graphics;
 using Stride.Physics;
 using Stride.Rendering;
+using Stride.Rendering.Compositing;
+using Stride.Rendering.Lights;
 
 namespace Stride.Engine
 {
@@ -49,8 +51,6 @@ namespace Stride.Engine
             Add(Transform);
         }
 
-        public Guid Id { get; set; } = Guid.NewGuid();
-
         public TransformComponent Transform { get; }
 
         /// <summary>
@@ -80,6 +80,8 @@ namespace Stride.Engine
         }
 
         public void SetParent(Entity parent) => Transform.Parent = parent?.Transform;
+
+        public void AddChild(Entity child) => child.Transform.Parent = Transform;
 
         public T Get<T>() where T : EntityComponent
         {
@@ -268,33 +270,19 @@ namespace Stride.Engine
 
         public float FarClipPlane { get; set; } = 1000.0f;
 
-        public bool UseCustomAspectRatio { get; set; }
-
-        public float AspectRatio { get; set; } = 16.0f / 9.0f;
-
-        public Matrix ViewMatrix;
-
-        public Matrix ProjectionMatrix;
-
-        public Matrix ViewProjectionMatrix;
-
-        public BoundingFrustum Frustum;
-
-        public void Update() => Update(null);
-
         /// <summary>
-        /// The view from the entity's world matrix, the projection from the settings and the screen's aspect ratio.
+        /// Width over height of the screen, taken at each frame's draw.
         /// </summary>
-        public void Update(float? screenAspectRatio)
-        {
-            var aspectRatio = UseCustomAspectRatio || screenAspectRatio == null ? AspectRatio : screenAspectRatio.Value;
-            ViewMatrix = Entity != null ? Matrix.Invert(Entity.Transform.WorldMatrix) : Matrix.Identity;
-            ProjectionMatrix = Projection == CameraProjectionMode.Perspective
-                ? Matrix.PerspectiveFovRH(MathUtil.DegreesToRadians(VerticalFieldOfView), aspectRatio, NearClipPlane, FarClipPlane)
-                : Matrix.OrthoRH(aspectRatio * OrthographicSize, OrthographicSize, NearClipPlane, FarClipPlane);
-            ViewProjectionMatrix = ViewMatrix * ProjectionMatrix;
-            Frustum = new BoundingFrustum(ref ViewProjectionMatrix);
-        }
+        public float ActuallyUsedAspectRatio { get; private set; } = 16.0f / 9.0f;
+
+        internal void Update(float screenAspectRatio) => ActuallyUsedAspectRatio = screenAspectRatio;
+    }
+
+    public sealed class LightComponent : ActivableEntityComponent
+    {
+        public ILight Type { get; set; }
+
+        public float Intensity { get; set; } = 1.0f;
     }
 
     public sealed class ModelComponent : ActivableEntityComponent
@@ -363,7 +351,7 @@ namespace Stride.Engine
 
     /// <summary>
     /// Stands in for the scene's processors: each frame the world matrices are brought up to date, the scene's scripts are
-    /// handed to the script system, and at draw time the cameras compute their matrices.
+    /// handed to the script system, and at draw time the cameras take the screen's aspect ratio.
     /// </summary>
     public class SceneSystem : GameSystemBase
     {
@@ -374,6 +362,8 @@ namespace Stride.Engine
         }
 
         public SceneInstance SceneInstance { get; set; }
+
+        public GraphicsCompositor GraphicsCompositor { get; set; }
 
         public override void Update(GameTime gameTime)
         {
@@ -394,10 +384,13 @@ namespace Stride.Engine
         public override void Draw(GameTime gameTime)
         {
             var backBuffer = Game?.GraphicsDevice?.Presenter?.BackBuffer;
-            float? aspectRatio = backBuffer is { Width: > 0, Height: > 0 } ? (float)backBuffer.Width / backBuffer.Height : null;
+            if (backBuffer is not { Width: > 0, Height: > 0 })
+            {
+                return;
+            }
             foreach (var camera in m_cameras)
             {
-                camera.Update(aspectRatio);
+                camera.Update((float)backBuffer.Width / backBuffer.Height);
             }
         }
 

@@ -6,22 +6,15 @@ using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using Stride.Core;
-using Stride.Core.Mathematics;
 using Stride.Graphics;
 
 namespace Stride.Games
 {
     public interface IGame
     {
-        IServiceRegistry Services { get; }
-
         GameTime UpdateTime { get; }
 
         GraphicsDevice GraphicsDevice { get; }
-
-        GraphicsContext GraphicsContext { get; }
-
-        GameWindow Window { get; }
     }
 
     public class GameTime
@@ -65,6 +58,17 @@ namespace Stride.Games
         public TK Control { get; }
     }
 
+    /// <summary>
+    /// The control is typed object: the stand-in builds for net10.0, without Windows Forms.
+    /// </summary>
+    public class GameContextWinforms : GameContext<object>
+    {
+        public GameContextWinforms(object control, int requestedWidth = 0, int requestedHeight = 0, bool isUserManagingRun = false)
+            : base(control, requestedWidth, requestedHeight, isUserManagingRun)
+        {
+        }
+    }
+
     public interface IMessageLoop : IDisposable
     {
         bool NextFrame();
@@ -78,12 +82,9 @@ namespace Stride.Games
         private static readonly TimeSpan s_frame = TimeSpan.FromSeconds(1d / 60);
         private readonly ManualResetEventSlim m_closed = new(false);
 
-        internal GameWindow(int width, int height)
+        internal GameWindow()
         {
-            ClientBounds = new Rectangle(0, 0, width, height);
         }
-
-        public Rectangle ClientBounds { get; set; }
 
         public bool Visible { get; set; } = true;
 
@@ -171,11 +172,7 @@ namespace Stride.Games
 
         public GameWindow Window { get; private set; }
 
-        public GameContext Context { get; private set; }
-
         public bool IsRunning { get; private set; }
-
-        public bool IsExiting => m_exiting;
 
         public bool TreatNotFocusedLikeMinimized { get; set; } = true;
 
@@ -187,10 +184,9 @@ namespace Stride.Games
 
         public void Run(GameContext gameContext = null)
         {
-            Context = gameContext;
             var width = gameContext?.RequestedWidth > 0 ? gameContext.RequestedWidth : DEFAULT_WIDTH;
             var height = gameContext?.RequestedHeight > 0 ? gameContext.RequestedHeight : DEFAULT_HEIGHT;
-            Window = new GameWindow(width, height);
+            Window = new GameWindow();
             GraphicsDevice = GraphicsDevice.New();
             GraphicsDevice.Presenter = new GraphicsPresenter(GraphicsDevice, width, height);
             GraphicsContext = new GraphicsContext(GraphicsDevice);

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Stride.Core;
 using Stride.Core.Mathematics;
+using Stride.Graphics;
 using Stride.Graphics.GeometricPrimitives;
 using Stride.Rendering;
 
@@ -72,6 +73,13 @@ namespace Stride.Graphics
         Staging = 3,
     }
 
+    public enum CullMode
+    {
+        None,
+        Front,
+        Back,
+    }
+
     public enum PrimitiveType
     {
         Undefined = 0,
@@ -86,11 +94,10 @@ namespace Stride.Graphics
     {
         private byte[] m_data;
 
-        private Buffer(GraphicsDevice device, int sizeInBytes, int structureByteStride, GraphicsResourceUsage usage) : base(device)
+        private Buffer(GraphicsDevice device, int sizeInBytes, int structureByteStride) : base(device)
         {
             m_data = new byte[sizeInBytes];
             StructureByteStride = structureByteStride;
-            Usage = usage;
         }
 
         public int SizeInBytes => m_data.Length;
@@ -98,8 +105,6 @@ namespace Stride.Graphics
         public int StructureByteStride { get; }
 
         public int ElementCount => StructureByteStride > 0 ? SizeInBytes / StructureByteStride : SizeInBytes;
-
-        public GraphicsResourceUsage Usage { get; }
 
         public void SetData<TData>(CommandList commandList, TData[] fromData, int offsetInBytes = 0) where TData : unmanaged
         {
@@ -117,7 +122,7 @@ namespace Stride.Graphics
         {
             public static Buffer New<T>(GraphicsDevice device, T[] value, GraphicsResourceUsage usage = GraphicsResourceUsage.Immutable) where T : unmanaged
             {
-                var buffer = new Buffer(device, 0, Unsafe.SizeOf<T>(), usage);
+                var buffer = new Buffer(device, 0, Unsafe.SizeOf<T>());
                 buffer.Recreate(value);
                 return buffer;
             }
@@ -126,7 +131,7 @@ namespace Stride.Graphics
         public static class Index
         {
             public static Buffer New(GraphicsDevice device, int bufferSize, GraphicsResourceUsage usage = GraphicsResourceUsage.Default)
-                => new(device, bufferSize, sizeof(int), usage);
+                => new(device, bufferSize, sizeof(int));
         }
     }
 

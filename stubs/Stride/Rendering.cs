@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using Stride.Core;
 using Stride.Core.Mathematics;
+using Stride.Engine;
 using Stride.Graphics;
 using Stride.Rendering.Materials;
 using Stride.Rendering.Materials.ComputeColors;
@@ -229,13 +230,98 @@ namespace Stride.Rendering.Materials
         }
     }
 
+    public interface IMaterialDiffuseModelFeature : IMaterialFeature
+    {
+    }
+
+    public interface IMaterialSpecularFeature : IMaterialFeature
+    {
+    }
+
+    public interface IMaterialSpecularModelFeature : IMaterialFeature
+    {
+    }
+
+    public interface IMaterialMicroSurfaceFeature : IMaterialFeature
+    {
+    }
+
+    public interface IMaterialTransparencyFeature : IMaterialFeature
+    {
+    }
+
+    public class MaterialDiffuseLambertModelFeature : MaterialFeature, IMaterialDiffuseModelFeature
+    {
+        public override void GenerateShader(MaterialGeneratorContext context)
+        {
+        }
+    }
+
+    public class MaterialMetalnessMapFeature : MaterialFeature, IMaterialSpecularFeature
+    {
+        public MaterialMetalnessMapFeature(IComputeScalar metalnessMap)
+        {
+            MetalnessMap = metalnessMap;
+        }
+
+        public IComputeScalar MetalnessMap { get; set; }
+
+        public override void GenerateShader(MaterialGeneratorContext context)
+        {
+        }
+    }
+
+    public class MaterialSpecularMicrofacetModelFeature : MaterialFeature, IMaterialSpecularModelFeature
+    {
+        public override void GenerateShader(MaterialGeneratorContext context)
+        {
+        }
+    }
+
+    public class MaterialGlossinessMapFeature : MaterialFeature, IMaterialMicroSurfaceFeature
+    {
+        public MaterialGlossinessMapFeature(IComputeScalar glossinessMap)
+        {
+            GlossinessMap = glossinessMap;
+        }
+
+        public IComputeScalar GlossinessMap { get; set; }
+
+        public override void GenerateShader(MaterialGeneratorContext context)
+        {
+        }
+    }
+
+    public class MaterialTransparencyBlendFeature : MaterialFeature, IMaterialTransparencyFeature
+    {
+        public override void GenerateShader(MaterialGeneratorContext context)
+        {
+        }
+    }
+
     public class MaterialAttributes
     {
         public IMaterialDiffuseFeature Diffuse { get; set; }
 
+        public IMaterialDiffuseModelFeature DiffuseModel { get; set; }
+
+        public IMaterialSpecularFeature Specular { get; set; }
+
+        public IMaterialSpecularModelFeature SpecularModel { get; set; }
+
+        public IMaterialMicroSurfaceFeature MicroSurface { get; set; }
+
+        public IMaterialTransparencyFeature Transparency { get; set; }
+
+        public CullMode CullMode { get; set; } = CullMode.Back;
+
         internal void Visit(MaterialGeneratorContext context)
         {
-            Diffuse?.Visit(context);
+            IMaterialFeature[] features = [MicroSurface, Diffuse, DiffuseModel, Specular, SpecularModel, Transparency];
+            foreach (var feature in features)
+            {
+                feature?.Visit(context);
+            }
         }
     }
 
@@ -249,6 +335,20 @@ namespace Stride.Rendering.Materials.ComputeColors
 {
     public interface IComputeColor
     {
+    }
+
+    public interface IComputeScalar
+    {
+    }
+
+    public class ComputeFloat : IComputeScalar
+    {
+        public ComputeFloat(float value)
+        {
+            Value = value;
+        }
+
+        public float Value { get; set; }
     }
 
     public class ComputeColor : IComputeColor
@@ -266,6 +366,37 @@ namespace Stride.Rendering.Materials.ComputeColors
         public string MixinReference { get; set; }
 
         public Dictionary<string, IComputeColor> CompositionNodes { get; } = [];
+    }
+}
+
+namespace Stride.Rendering.Compositing
+{
+    /// <summary>
+    /// How a frame would be rendered; the stand-in renders nothing, so it holds no settings.
+    /// </summary>
+    public class GraphicsCompositor
+    {
+    }
+
+    public static class GraphicsCompositorHelper
+    {
+        public static GraphicsCompositor CreateDefault(bool enablePostEffects, string modelEffectName = "StrideForwardShadingEffect", CameraComponent camera = null, Color4? clearColor = null)
+            => new();
+    }
+}
+
+namespace Stride.Rendering.Lights
+{
+    public interface ILight
+    {
+    }
+
+    public class LightDirectional : ILight
+    {
+    }
+
+    public class LightAmbient : ILight
+    {
     }
 }
 

@@ -24,7 +24,7 @@ namespace FenveLin
                         newVal |= gt.Invoke();
                     }
 
-                    if ((newVal & ContainsEditableMarkupElementType.ContainsNoEditableMarkup) != ContainsEditableMarkupElementType.Empty
+                    if ((newVal & ContainsEditableMarkupElementType.ContainsNoEditableMarkup) != ContainsEditableMarkupElementType.Unknown
                         && (newVal & ContainsEditableMarkupElementType.ContainsNoEditableMarkup) != newVal)
                     {
                         newVal &= ~ContainsEditableMarkupElementType.ContainsNoEditableMarkup;

@@ -13,58 +13,6 @@ namespace FenveLin
     public class DataPos
     {
         /// <summary>
-        /// Sets the type of element that the associated data structure is 
-        /// used in the ProcessData tree. The types revert to a flag thing.
-        /// Then you may ask for sth like data.dataElementType.HasFlag(DataElementType.Position)
-        /// <para>None:       Should never ever happen.</para>
-        /// <para>Position:   A regular position which has Name, Text, e.g. ElementType</para>
-        /// <para>Structure:  Sums up all underlying positions.</para>
-        /// <para>TopStructure: Used only to decorate the Trailer of the tree.</para>
-        /// <para>HeaderInfo: Used only to decoreate the Header of the tree.</para>
-        /// <para>Preface:    Used to store properties related to tgPreface</para>
-        /// <para>Trailer:    Used to store properties related to tgTrailer</para>
-        /// <para>SignatureLine: Used to store properties related to tgSignatureLine</para>
-        /// <para>StructureRemark: Used in the AGB structurs to mark the end of the current subtree, e.g. tgAOsb</para>
-        /// <para>LotGrp: A place oder position group.</para>
-        /// </summary>
-        [Flags()]
-        public enum DataElementType
-        {
-            /// <summary>
-            /// Flag values are powers of two so one DataPos can be tested with HasFlag; None is
-            /// zero and so matches every HasFlag test.
-            /// </summary>
-            None = 0,
-            Position = 1,
-            Structure = 2,
-            TopStructure = 4,
-            HeaderInfo = 8,
-            Preface = 0x10,
-            Trailer = 0x20,
-            SignatureLine = 0x40,
-            StructureRemark = 0x80,
-            LotGrp = 0x100,
-        };
-
-        /// <summary>
-        /// Used in "calculations" to decide what do to in a certain situation.
-        /// It is about what kind of current node is evaluated.
-        /// <para>Default: Used for creating default settings.</para>
-        /// <para>Item: DataPosition is an item of the bill of quantities.</para>
-        /// <para>Text: DataPosition is a gentle update or part of info.</para>
-        /// <para>Node: The struct has several underlying layers.</para>
-        /// <para>OtherEditable: Is something that shouldn't be touched at all.</para>
-        /// </summary>
-        public enum NodeType
-        {
-            Default,
-            Item,
-            Text,
-            Node,
-            OtherEditable
-        };
-
-        /// <summary>
         /// Defines the status of a position, whether it is a standard position on which 
         /// calculations routines are to be applied on and which is to be displayed as 
         /// a standard position. 
@@ -84,25 +32,6 @@ namespace FenveLin
             GrundPosition,
             AlternativPosition,
             OptionalePosition
-        };
-
-        /// <summary>
-        /// Defines status of a position regarding tax level.
-        /// <para>none: Not specified.</para>
-        /// <para>Zero: Caused by MwSt% = 0.000 or tgMoney minValue="0.00" or unspecified.</para>
-        /// <para>Low: Caused by MwSt% = 1.600</para>
-        /// <para>Standard: Caused by MwSt% = 19.00</para>
-        /// </summary>
-        public enum VatLevel
-        {
-            /// <summary>
-            /// None makes the DoubleDecimal(decimal, VatLevel) constructor throw, so a vatLevel
-            /// must be set before a position is added to a net sum.
-            /// </summary>
-            None,
-            Zero,
-            Low,
-            Standard
         };
 
         /// <summary>

@@ -56,25 +56,25 @@ namespace FenveLin
         /// </summary>
         /// <param name="net">Monetary value to be initialized.</param>
         /// <param name="vat">Vat level, e.g. Zero, Low or Standard (for high).</param>
-        public DoubleDecimal(decimal net, DataPos.VatLevel vat)
+        public DoubleDecimal(decimal net, VatLevel vat)
         {
             // Switch on vat level passed with second argument.
             switch (vat)
             {
                 // Error case, let the program run mad.
-                case DataPos.VatLevel.None:
+                case VatLevel.None:
                     // None is rejected so every initialized amount lands in a known pool.
                     throw (new ArgumentOutOfRangeException("vat", "Mehrwertsteuer nicht definiert"));
 
                 // Zero and standard vat are considered high vat in this context.
-                case DataPos.VatLevel.Zero:
+                case VatLevel.Zero:
                 // Zero rate amounts share HighVatNet with the standard rate, so only Low has a
                 // pool of its own.
-                case DataPos.VatLevel.Standard:
+                case VatLevel.Standard:
                     HighVatNet = net;
                     break;
                 // Only low vat valid.
-                case DataPos.VatLevel.Low:
+                case VatLevel.Low:
                     LowVatNet = net;
                     break;
                 // Should never happen.

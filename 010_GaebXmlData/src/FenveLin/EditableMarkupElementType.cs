@@ -17,6 +17,7 @@ namespace FenveLin {
         EmptyDiscount = 1 << 1,
         EmptyPrice = 1 << 2,
         EmptyBidderComplement = 1 << 3,
+        EmptyStrikeDisc = 1 << 4,
         FilledBidderComment = 1 << 8,
         FilledDiscount = 1 << 9,
         FilledPrice = 1 << 10,

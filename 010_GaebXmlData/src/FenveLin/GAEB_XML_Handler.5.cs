@@ -69,7 +69,7 @@ namespace FenveLin
                 else if (filetype == GAEB_XML_Handler.FILETYPE_GAEB90)
                 {
 
-                    FenveLin.Gaeb90Parser theParser = null;
+                    FenveLin.Import.Gaeb90Parser theParser = null;
 
                     this.LoadGAEB90LV(this.CurrentMainFile, out theParser, out theException, theLoadStatistics);
 
@@ -906,6 +906,52 @@ namespace FenveLin
             {
                 ParserGlobals.Instance.FileLog.Log(LogLevel.Error, "Saving file", "Unable to access.");
                 return doResult;
+            }
+            catch (Exception ex)
+            {
+                ParserGlobals.Instance.FileLog.LogException(LogLevel.Error, "Saving file", ex);
+            }
+            return doResult;
+        }
+
+        /// <summary>
+        /// Writes the bid as a GAEB 90 D84 file; as SaveX84ToFile, only a successful save records
+        /// the file and clears the edited flag.
+        /// </summary>
+        public bool SaveD84ToFile(string filePath)
+        {
+            bool doResult = false;
+
+            try
+            {
+                ParserGlobals.Instance.FileLog.LogInfo("SaveD84ToFile", filePath);
+
+                LoadStatistics.LoadStatistics theLoadStatistics;
+                GAEB90ExportRootNode root = this._myGAEB.GetD84Export(_vatRateCenter, InfoClassObject.TopLevelAreLots, out theLoadStatistics);
+
+                if (theLoadStatistics.HasFatalErrors())
+                {
+                    ParserGlobals.Instance.FileLog.Log(LogLevel.Error, "SaveD84ToFile", "Schwerer Fehler beim Konvertieren des Angebotes.");
+                }
+                else if (root.SaveToD84File(filePath, out this._saveException))
+                {
+                    this.CurrentAdditionalFile = filePath;
+                    this.CurrentAdditionalFileInfo = new FileInfo(filePath);
+                    this.DataContext.Edited = false;
+                    this.SaveAsNeeded = false;
+
+                    doResult = true;
+
+                    ParserGlobals.Instance.FileLog.LogInfo("File save success!", filePath);
+                }
+                else
+                {
+                    ParserGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveD84ToFile", this._saveException);
+                }
+            }
+            catch (UnauthorizedAccessException)
+            {
+                ParserGlobals.Instance.FileLog.Log(LogLevel.Error, "Saving file", "Unable to access.");
             }
             catch (Exception ex)
             {

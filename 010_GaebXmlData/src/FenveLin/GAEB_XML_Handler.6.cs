@@ -12,6 +12,7 @@ using GaebXmlX31Data;
 
 using FenveLin.LoadStatistics;
 using FenveLin.Tools;
+using FenveLin.Import;
 
 namespace FenveLin
 {

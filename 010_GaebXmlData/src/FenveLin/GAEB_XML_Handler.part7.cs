@@ -63,7 +63,7 @@ if ((gaeb.IsDA83() ?? false) == false)
 CurrentAdditionalFile = filePath;
 LastLoadedAdditionalFile = filePath;
 CurrentAdditionalFileInfo = new System.IO.FileInfo(filePath);
-AdditionalFileContainsMelreLinTag = gaeb.ContainsMelreLinTag();
+AdditionalFileContainsMelreLinTag = gaeb.ContainsWinGaebTag();
 
 // vorbelegen mit eingeschlossen
 SaveDA84FileAsCompound = true;
@@ -113,7 +113,7 @@ var m0 = new FenveLin.LoadStatistics.tMessage("E1214", "GAEB_XML_Handler", nameo
 "Error", "Anzahl Positionen des Angebots entspricht nicht der Anzahl der Anfrage.", txt0);
 result.MessagesQuote.AddError(m0);
 }
-FenveLin.GaebXmlData.tgGAEB.SameStructureReturn ok = this._myGAEB.SameStructure(gaeb);
+GaebXmlData.tgGAEB.SameStructureReturn ok = this._myGAEB.SameStructure(gaeb);
 string ozType0 = FILETYPE_UNKNOWN;
 string ozType1 = FILETYPE_UNKNOWN;
 // The two numbering types are only filled in when the structures are comparable and the open bill

@@ -48,7 +48,9 @@ namespace FenveLin {
 		OutlineTextMulti = 1 << 6,
 		VatControl = 1 << 7,
 		TotalsSum = 1 << 8,
-		CompleteTextUnswitched = 1 << 9
+		CompleteTextUnswitched = 1 << 9,
+		CompletionTextIdentifier = 1 << 10,
+		LangtextAbsatz = 1 << 11
 	}
 
 	/// <summary>

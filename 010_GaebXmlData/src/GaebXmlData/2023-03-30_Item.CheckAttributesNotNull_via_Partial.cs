@@ -182,7 +182,7 @@ namespace GaebXmlData
 
                 // Only an explicitly specified "yes" marks the item as omitted. The flag is reset
                 // otherwise, because it is a field of the item and could keep a value from before.
-                if (NotApplSpecified && (NotAppl == YesNoType.Item1)) // Position entfällt
+                if (NotApplSpecified && (NotAppl == tgYesNo.Yes)) // Position entfällt
                 {
                     _notApplSpecifiedAndYes = true;
                     var gStr = string.Format("Position {0} ist als entfällt gekennzeichnet", _oz);
@@ -230,7 +230,7 @@ namespace GaebXmlData
                 _sQtyUnit = QU;
                 // A quantity unit longer than 4 characters is only warned about when no offer has
                 // been loaded.
-                if (!string.IsNullOrEmpty(_sQtyUnit) && (_sQtyUnit.Length > 4) && (parentInfo.OfferLoaded == InfoClass.OfferLoadedEnum.Not))
+                if (!string.IsNullOrEmpty(_sQtyUnit) && (_sQtyUnit.Length > 4) && (parentInfo.OfferLoaded == InfoClass.FileLoadedType.none))
                 {
                     var qerr = string.Format("Die Mengeneinheit \"{0}\" hat mehr als die in GAEB XML vorgesehenen 4 Zeichen.", _sQtyUnit);
                     parentInfo.LoadStats.AddWarning(qerr);
@@ -410,7 +410,7 @@ namespace GaebXmlData
                         priceFormatForPosPriceDisaplyForAlternativePositions = "({0:#,##0.00})";
                         bIsAlternativePriceStyle = true;
                     }
-                    if ((NotApplSpecified && NotAppl == YesNoType.Item1) || parentInfo.PartOfAlternativeBoqCtgy)
+                    if ((NotApplSpecified && NotAppl == tgYesNo.Yes) || parentInfo.PartOfAlternativeBoqCtgy)
                     {
                         priceFormatForPosPriceDisaplyForAlternativePositions = "({0:#,##0.00})";
                         bIsAlternativePriceStyle = true;
@@ -572,7 +572,7 @@ namespace GaebXmlData
                 // special table are therefore not bold.
                 var boldCssPlusCSSHash = cssHashForFixedDefaultFont;
 
-                if (KeyItSpecified && (KeyIt == YesNoType.Item1))
+                if (KeyItSpecified && (KeyIt == tgYesNo.Yes))
                 {
                     MarkupElement pType = TableElementBuilder.Cell("Schwerpunktposition", "margin-top:2;", boldCssPlusCSSHash);
                     MarkupElement kRow = TableElementBuilder.Row(
@@ -633,7 +633,7 @@ namespace GaebXmlData
 
                 // An omitted item never shows the hourly-work row, even when it is flagged for
                 // hourly work.
-                if (HourItSpecified && (HourIt == YesNoType.Item1) && !_notApplSpecifiedAndYes)
+                if (HourItSpecified && (HourIt == tgYesNo.Yes) && !_notApplSpecifiedAndYes)
                 {
                     _positionSubType = "Stundenlohnarbeiten";
                     MarkupElement stundenlohnCell = TableElementBuilder.Cell("Stundenlohnarbeiten", "margin-top:2;", boldCssPlusCSSHash);
@@ -703,7 +703,7 @@ namespace GaebXmlData
 
                 // A reference description sets the position type only when nothing above has set
                 // it. Its row is shown either way.
-                if (refDescrFieldSpecified && (refDescrField == YesNoType.Item1))
+                if (refDescrFieldSpecified && (refDescrField == tgItemRefDescr.Ref))
                 {
                     if (_positionType == "Normalbeschreibung")
                     {
@@ -751,7 +751,7 @@ namespace GaebXmlData
                 parentInfo.AllBoQCtgyPositionOZs.Add(_oz);
 
                 // Only items explicitly flagged for markup go into the marked price lists.
-                if (MarkupItSpecified && (MarkupIt == YesNoType.Item1))
+                if (MarkupItSpecified && (MarkupIt == tgYesNo.Yes))
                 {
                     parentInfo.MarkedPositionPrices.Add(myTreeNode.OwnPrice);
                     parentInfo.MarkedPositionOZs.Add(_oz);
@@ -861,7 +861,7 @@ namespace GaebXmlData
                                     execOz = "<Ausführungsbeschreibung nicht angegeben>";
                                     // These warnings are only raised when no offer has been
                                     // loaded.
-                                    if (parentInfo.OfferLoaded == InfoClass.OfferLoadedEnum.Not)
+                                    if (parentInfo.OfferLoaded == InfoClass.FileLoadedType.none)
                                     {
                                         var gErr = string.Format("Position {0}: Ausführungsbeschreibung wurde im Verweis nicht angegeben.", _oz);
                                         parentInfo.LoadStats.AddWarning(gErr);
@@ -876,7 +876,7 @@ namespace GaebXmlData
                                 {
                                     Item.IDRef = execId2;
                                 }
-                                else if (parentInfo.OfferLoaded == InfoClass.OfferLoadedEnum.Not)
+                                else if (parentInfo.OfferLoaded == InfoClass.FileLoadedType.none)
                                 {
                                     var gErr = string.Format("Position {0}:  Verweis auf Ausführungsbeschreibung {1} konnte nicht aufgelöst werden.", _oz, execOz);
                                     parentInfo.LoadStats.AddWarning(gErr);
@@ -900,7 +900,7 @@ namespace GaebXmlData
                             else if (string.IsNullOrEmpty(execID))
                             {
                                 execOz = "<Ausführungsbeschreibung nicht angegeben>";
-                                if (parentInfo.OfferLoaded == InfoClass.OfferLoadedEnum.Not)
+                                if (parentInfo.OfferLoaded == InfoClass.FileLoadedType.none)
                                 {
                                     var gErr = string.Format("Position {0}: Ausführungsbeschreibung wurde im Verweis nicht angegeben.", _oz);
                                     parentInfo.LoadStats.AddWarning(gErr);
@@ -913,7 +913,7 @@ namespace GaebXmlData
                             else if (!parentInfo.RefIDs.TryGetValue(execID, out execOz))
                             {
                                 execOz = "<Ausführungsbeschreibung nicht gefunden>";
-                                if (parentInfo.OfferLoaded == InfoClass.OfferLoadedEnum.Not)
+                                if (parentInfo.OfferLoaded == InfoClass.FileLoadedType.none)
                                 {
                                     var gErr = string.Format("Die Ausführungsbeschreibung zu Position {0} wurde nicht gefunden.", _oz);
                                     parentInfo.LoadStats.AddWarning(gErr);
@@ -988,8 +988,8 @@ namespace GaebXmlData
                                 int nMarkupInNesting = 0;
                                 // The run starts with the types of the first element, so the first
                                 // element never ends a row.
-                                EditableMarkupElementType nestedEditableMarkupElements = ((markuplist.Count > 0) ? markuplist[0].EditableMarkupTypeRaw : EditableMarkupElementType.None);
-                                MarkupElementType nestedMarkupType = ((markuplist.Count > 0) ? markuplist[0].MarkupType : MarkupElementType.NoMarkup);
+                                EditableMarkupElementType nestedEditableMarkupElements = ((markuplist.Count > 0) ? markuplist[0].EditableMarkupTypeRaw : EditableMarkupElementType.NotEditable);
+                                MarkupElementType nestedMarkupType = ((markuplist.Count > 0) ? markuplist[0].MarkupType : MarkupElementType.None);
                                 longTextCell.EditableMarkupType = nestedEditableMarkupElements;
                                 longTextCell.MarkupType = nestedMarkupType;
                                 foreach (MarkupElement markup in markuplist)

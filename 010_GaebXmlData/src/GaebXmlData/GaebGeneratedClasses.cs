@@ -370,7 +370,7 @@ namespace GaebXmlData {
                 FenveLin.MarkupElement secondInfoRowValueCell = new FenveLin.MarkupElement(FenveLin.ElementType.td);
                 secondInfoRowValueCell.Style = "margin-top:2;";
                 secondInfoRow.Children.Add(secondInfoRowValueCell);
-                string CreatedString = this.CreatedString(parentInfo.OfferLoaded != FenveLin.InfoClass.FileLoadedType.None ? parentInfo.OfferLoaded : parentInfo.RequestLoaded);
+                string CreatedString = this.CreatedString(parentInfo.OfferLoaded != FenveLin.InfoClass.FileLoadedType.none ? parentInfo.OfferLoaded : parentInfo.RequestLoaded);
 
                 _createdTextSpan = FenveLin.MarkupElement.Span(CreatedString);
 

@@ -230,11 +230,11 @@ namespace GaebXmlData
         /// Starts as an empty list, so an object built in code always has a list; the serializer
         /// can still replace it through the setter.
         /// </summary>
-        private System.Collections.Generic.List<tgQDetermItem> qDetermItemField;
+        private System.Collections.Generic.List<GaebXmlX31Data.tgQDetermItem> qDetermItemField;
 
         public tgQtyDeterm()
         {
-            this.qDetermItemField = new System.Collections.Generic.List<tgQDetermItem>();
+            this.qDetermItemField = new System.Collections.Generic.List<GaebXmlX31Data.tgQDetermItem>();
         }
 
         public decimal Qty { get { return this.qtyField; } set { this.qtyField = value; } }
@@ -243,7 +243,7 @@ namespace GaebXmlData
         public bool QtySpecified { get { return this.qtyFieldSpecified; } set { this.qtyFieldSpecified = value; } }
 
         [System.Xml.Serialization.XmlElementAttribute("QDetermItem")]
-        public System.Collections.Generic.List<tgQDetermItem> QDetermItem
+        public System.Collections.Generic.List<GaebXmlX31Data.tgQDetermItem> QDetermItem
         {
             get { return this.qDetermItemField; }
             set { this.qDetermItemField = value; }
@@ -257,7 +257,7 @@ namespace GaebXmlData
             if (this.QDetermItem?.Count > 0)
             {
                 bool heSet = true;
-                foreach (tgQDetermItem det in this.QDetermItem)
+                foreach (GaebXmlX31Data.tgQDetermItem det in this.QDetermItem)
                 {
                     string tempStr = det?.GetAllBimLinks(parentInfo);
                     // Items that yield no codes are skipped, so no empty fields appear between
@@ -280,26 +280,12 @@ namespace GaebXmlData
         }
     }
 
-    public class tgQDetermItem
+}
+
+namespace GaebXmlX31Data
+{
+    public partial class tgQDetermItem
     {
-        private tgQDetermItemQTakeoff qTakeoffField;
-        private System.Collections.Generic.List<tgCtlgAssign> ctlgAssignField;
-
-        public tgQDetermItem()
-        {
-            this.ctlgAssignField = new System.Collections.Generic.List<tgCtlgAssign>();
-            this.qTakeoffField = new tgQDetermItemQTakeoff();
-        }
-
-        public tgQDetermItemQTakeoff QTakeoff { get { return this.qTakeoffField; } set { this.qTakeoffField = value; } }
-
-        [System.Xml.Serialization.XmlElementAttribute("CtlgAssign")]
-        public System.Collections.Generic.List<tgCtlgAssign> CtlgAssign
-        {
-            get { return this.ctlgAssignField; }
-            set { this.ctlgAssignField = value; }
-        }
-
         public string GetAllBimLinks(FenveLin.InfoClass parentInfo)
         {
             return this.BimLinksAsString(parentInfo);
@@ -313,7 +299,7 @@ namespace GaebXmlData
             bool heSet = true;
             if (this.CtlgAssign != null)
             {
-                foreach (tgCtlgAssign actAssign in this.CtlgAssign)
+                foreach (tgCtlgAssign1 actAssign in this.CtlgAssign)
                 {
                     // Only assignments whose catalogue ID is among the parent's BIM catalogue IDs
                     // count; parentInfo must not be null here once CtlgAssign holds an entry.
@@ -344,11 +330,5 @@ namespace GaebXmlData
             }
             return ret;
         }
-    }
-
-    public class tgQDetermItemQTakeoff
-    {
-        private string rowField;
-        public string Row { get { return this.rowField; } set { this.rowField = value; } }
     }
 }

@@ -529,7 +529,7 @@ namespace GaebXmlData
             {
                 // Only elements still marked DoNotEdit are reclassified as outline text. Elements
                 // a complement has already marked as editable keep their type.
-                if (element.EditableMarkupTypeRaw == MarkupElementType.DoNotEdit)
+                if (element.EditableMarkupTypeRaw == EditableMarkupElementType.NotEditable)
                 {
                     element.MarkupType = MarkupElementType.OutlineText;
                 }
@@ -644,10 +644,10 @@ namespace GaebXmlData
                     }
                     else if (item is tgTextComplement)
                     {
-                        // Label complements stay structured key-value pairs. Every other kind is
+                        // Bidder complements stay structured key-value pairs. Every other kind is
                         // flattened into a plain paragraph of its lines, so the reduced copy holds
                         // only what the older format can express.
-                        if ((item as tgTextComplement).Kind == tgHierarchicalComplKind.Label)
+                        if ((item as tgTextComplement).Kind == tgTextComplementKind.Bidder)
                         {
                             // Das ist eine key-value-pair
                             items.Add((item as tgTextComplement).GetReducedXML(loadStatistics, messageSource));

@@ -307,7 +307,7 @@ namespace GaebXmlData
 			return xmlString;
 		}
 
-		public static string Message(Exception e, int maxDepth)
+		public static string Message(Exception e, int maxDepth = 3)
 		{
 			string result = "";
 			if (e != null) {
@@ -326,7 +326,7 @@ namespace GaebXmlData
 			ShowError(e.Message, level, audience);
 		}
 
-		public static void ShowError(string s, ErrorLevel level, ErrorAudience audience)
+		public static void ShowError(string s, ErrorLevel level = ErrorLevel.Error, ErrorAudience audience = ErrorAudience.Internal)
 		{
 			// External messages are logged at every level with a German label.
 			if (audience == ErrorAudience.External) {

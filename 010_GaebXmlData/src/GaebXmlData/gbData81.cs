@@ -126,7 +126,7 @@ namespace GaebXmlData
             aClass.ElementType = FenveLin.DataElementType.HeaderInfo;
             // An explicit element type from the parent overrides the HeaderInfo default. Only a
             // node that stays HeaderInfo is marked as holding no editable markup.
-            if (parentInfo.ElementType != FenveLin.DataElementType.Invalid)
+            if (parentInfo.ElementType != FenveLin.DataElementType.None)
             {
                 aClass.ElementType = parentInfo.ElementType;
             }
@@ -217,7 +217,7 @@ namespace GaebXmlData
                     FenveLin.EditableMarkupElementType eTypeMe = me.EditableMarkupTypeRaw;
                     // Unknown is treated as CompleteTextUnswitched, so an element without a markup
                     // type does not split a run of unswitched text into a new row.
-                    FenveLin.MarkupElementType mTypeMe = (me.MarkupType == FenveLin.MarkupElementType.Unknown ? FenveLin.MarkupElementType.CompleteTextUnswitched : me.MarkupType);
+                    FenveLin.MarkupElementType mTypeMe = (me.MarkupType == FenveLin.MarkupElementType.None ? FenveLin.MarkupElementType.CompleteTextUnswitched : me.MarkupType);
                     // A row always carries one editable type and one markup type. When an
                     // element's types differ from the running ones, the open cell is closed first
                     // and stamped with the old types, then the new types become current for the

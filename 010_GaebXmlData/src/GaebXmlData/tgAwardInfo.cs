@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
 using FenveLin;
+using EnumConverter = FenveLin.EnumConverter;
 using FenveLin.DataObjects;
 using FenveLin.ImExport;
 using FenveLin.LoadStatistics;

@@ -68,7 +68,7 @@ namespace GaebXmlData
                 foreach (tgLotGrp lotGrp in LotGrp)
                 {
                     InfoClass lotGrpInfo = new InfoClass(parentInfo, null);
-                    Debug.Assert(!string.IsNullOrEmpty(lotGrp.LotNo));
+                    Debug.Assert(!string.IsNullOrEmpty(lotGrp.LotGrNo));
 
                     lotGrp.UpdateTree(treeItem, lotGrpInfo);
 

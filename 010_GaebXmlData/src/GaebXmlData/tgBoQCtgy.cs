@@ -72,7 +72,7 @@ namespace GaebXmlData
 
       // Nodes at levels below 4 are typed as lots and deeper ones as groups. The lot total type is
       // still decided separately, below.
-      newNode.ElementType = newNode.Level < 4 ? DataElementType.Los : DataElementType.LVGruppe; // top level children are Lots or LV Group
+      newNode.ElementType = DataElementType.Structure; // top level children are Lots or LV Group
 
       string strPrefix = "";
       string strPostfix = "";

@@ -351,7 +351,7 @@ namespace GaebXmlData
             }
 
             // The top flag chooses between the top-level and the nested total type for the rows.
-            return Totals.MarkupElements(treeItem, parentInfo, gaeb, top ? tgTotals.TotalType.AnyTotalTop : tgTotals.TotalType.AnyTotal);
+            return Totals.MarkupElements(treeItem, parentInfo, gaeb, top ? tgTotals.TotalType.totalTop : tgTotals.TotalType.total);
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace GaebXmlData {
                             // Only elements that no nested call has already marked editable get
                             // the paragraph type, so editable markers from the text block are
                             // kept.
-                            if (m.EditableMarkupTypeRaw == EditableMarkupElementType.Unknown) {
+                            if (m.EditableMarkupTypeRaw == EditableMarkupElementType.NotEditable) {
                                 m.MarkupType = PrefaceOrTrailer ? MarkupElementType.CompletionTextIdentifier : MarkupElementType.LangtextAbsatz;
                             }
                         }

@@ -127,7 +127,7 @@ namespace GaebXmlData
             // Closing-rule nodes become the file's add texts. Each node is marked consumed so it
             // is not taken over twice.
             List<tgAddText> atlist = new List<tgAddText>();
-            foreach (GaebXmlData.GAEB90Node gn in importData.Children)
+            foreach (GAEB90Node gn in importData.Children)
             {
                 switch (gn.Type)
                 {

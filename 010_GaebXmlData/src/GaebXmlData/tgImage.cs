@@ -6,6 +6,7 @@ namespace GaebXmlData
     using System.Xml;
     using System.Xml.Serialization;
     using FenveLin;
+    using EnumConverter = FenveLin.EnumConverter;
     using FenveLin.LoadStatistics;
     using FenveLin.Tools;
 

@@ -464,7 +464,7 @@ namespace GaebXmlData
 
             // The offered quantity is taken only when the tender marks the quantity as to be
             // determined. Quantities offered for fixed positions are ignored.
-            if (this.QtyTBDSpecified && this.QtyTBD == tgYes.Item1 && x84.QtySpecified)
+            if (this.QtyTBDSpecified && this.QtyTBD == tgYes.Yes && x84.QtySpecified)
             {
                 this.QtySpecified = true;
                 this.Qty = x84.Qty;
@@ -697,7 +697,7 @@ namespace GaebXmlData
 
             // The quantity is copied only for positions with a quantity to be determined.
             // Otherwise it is left unset.
-            if (this.QtyTBDSpecified && this.QtyTBD == tgYes.Item1 && this.QtySpecified)
+            if (this.QtyTBDSpecified && this.QtyTBD == tgYes.Yes && this.QtySpecified)
             {
                 separated.Qty = this.Qty;
                 separated.QtySpecified = true;
@@ -803,7 +803,7 @@ namespace GaebXmlData
 
             if (Description != null)
             {
-                string text = Description.ShortTextFirstLinePart1(loadStatistics, new tMessageSource(_oz));
+                string text = Description.ShortTextFirstLinePart1(loadStatistics, new tMessageSource(_oz), true);
                 line.Text = text;
             }
 
@@ -816,7 +816,7 @@ namespace GaebXmlData
                 line.Quantity = String.Format(CultureInfo.CurrentCulture, "{0:###0.0##}", qtyBackupField);
                 line.BillQty = String.Format(CultureInfo.CurrentCulture, "{0:###0.0##}", Qty);
             }
-            else if (QtyTBDSpecified && QtyTBD == tgYes.Item1 && !toExport.OfferRelevantData)
+            else if (QtyTBDSpecified && QtyTBD == tgYes.Yes && !toExport.OfferRelevantData)
                 line.Quantity = "freie Menge";
             else
                 line.Quantity = String.Format(CultureInfo.CurrentCulture, "{0:###0.0##}", (QtySpecified ? Qty : 0));

@@ -493,7 +493,7 @@ namespace GaebXmlData
                 // This position is a reference description. Its ID and number are registered so
                 // that later repeat items can resolve them. RefIDs.Add throws on a duplicate ID,
                 // and the catch below would then end the reduction.
-                if (refDescrFieldSpecified && refDescrField == tgItemRefDescr.Copy && reduced_tgItem.descriptionField != null)
+                if (refDescrFieldSpecified && refDescrField == tgItemRefDescr.Ref && reduced_tgItem.descriptionField != null)
                 {
                     reduced_tgItem.descriptionField.AddAsFirstLongTextLine("Bezugsbeschreibung");
                     parentInfo.RefIDs.Add(this.ID, this._oz);

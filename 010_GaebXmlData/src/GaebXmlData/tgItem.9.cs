@@ -101,7 +101,7 @@ public partial class tgItem : IXml2Tree, ILineImporter, IAddFormulaRow
 
             // An explicit reference-description flag takes precedence. Item is only examined when
             // that flag is not set.
-            if (this.refDescrFieldSpecified == true && this.refDescrField == tgItemRefDescr.Yes)
+            if (this.refDescrFieldSpecified == true && this.refDescrField == tgItemRefDescr.Ref)
             {
                 d83.Bezugsbeschreibung = true;
             }

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Xml.Serialization;
 using FenveLin;
+using EnumConverter = FenveLin.EnumConverter;
 using FenveLin.Import;
 using FenveLin.LoadStatistics;
 using FenveLin.Tools;

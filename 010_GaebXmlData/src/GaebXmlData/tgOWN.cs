@@ -8,6 +8,7 @@ namespace GaebXmlData {
     using FenveLin;
     using FenveLin.LoadStatistics;
     using FenveLin.ImExport;
+    using DataObjects = FenveLin.DataObjects;
     
     
     /// <remarks/>

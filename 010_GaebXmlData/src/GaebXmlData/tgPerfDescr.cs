@@ -251,8 +251,8 @@ namespace GaebXmlData {
                     int mecount = 0;
                     // The first element sets the starting type of the current cell, so a list that
                     // begins with editable content does not start by splitting off an empty row.
-                    EditableMarkupElementType editableMarkupType = elems.Count>0?elems[0].EditableMarkupTypeRaw: EditableMarkupElementType.Unset;
-                    MarkupElementType markupType = elems.Count>0?elems[0].MarkupType: MarkupElementType.Other;
+                    EditableMarkupElementType editableMarkupType = elems.Count>0?elems[0].EditableMarkupTypeRaw: EditableMarkupElementType.NotEditable;
+                    MarkupElementType markupType = elems.Count>0?elems[0].MarkupType: MarkupElementType.None;
                     descrRowCols.EditableMarkupType = editableMarkupType;
                     descrRowCols.MarkupType = markupType;
                     foreach (MarkupElement me in elems)
@@ -405,9 +405,9 @@ namespace GaebXmlData {
                                     tgTextComplement type = def as tgTextComplement;
                                     if (type != null)
                                     {
-                                        // Only complements of kind Inserted are merged; other
+                                        // Only complements of kind Bidder are merged; other
                                         // kinds are passed over without a warning.
-                                        if (type.Kind == tgTextComplementKind.Inserted)
+                                        if (type.Kind == tgTextComplementKind.Bidder)
                                         {
                                             string markLbl = type.MarkLbl;
                                             bool mergedOk = false;
@@ -429,7 +429,7 @@ namespace GaebXmlData {
                                                                 // their own, and also against complements placed
                                                                 // inside formatted text. The search stops at the
                                                                 // first target that accepts it.
-                                                                if (x85e.Kind == tgTextComplementKind.Inserted && x85e.MarkLbl == markLbl)
+                                                                if (x85e.Kind == tgTextComplementKind.Bidder && x85e.MarkLbl == markLbl)
                                                                 {
                                                                     /* Gefunden. Nun mergen: */
                                                                     x85e.Merge(type, loadStatistics);
@@ -498,7 +498,7 @@ namespace GaebXmlData {
                                                                 // Here a complement on its own in the target is
                                                                 // filled from a complement inside the bidder's
                                                                 // formatted text.
-                                                                if (x85e.Kind == tgTextComplementKind.Inserted && compIds.Contains(x85e.MarkLbl))
+                                                                if (x85e.Kind == tgTextComplementKind.Bidder && compIds.Contains(x85e.MarkLbl))
                                                                 {
                                                                     /* Gefunden. Nun mergen: */
                                                                     x85ee = z91Formatted.GetBidderComplement(x85e.MarkLbl);
@@ -596,7 +596,7 @@ namespace GaebXmlData {
         {
             bool modified = false;
             // A line is only applied when its number matches this description's number. Each
-            // bidder complement is then matched by its ID against Inserted complements on their
+            // bidder complement is then matched by its ID against Bidder complements on their
             // own; complements inside formatted text are not searched here.
             if (HasPerfNo(line.Ausnr))
             {
@@ -618,7 +618,7 @@ namespace GaebXmlData {
                                         if (kgh is tgTextComplement)
                                         {
                                             tgTextComplement x85e = kgh as tgTextComplement;
-                                            if (x85e.Kind == tgTextComplementKind.Inserted && x85e.MarkLbl == txtNo)
+                                            if (x85e.Kind == tgTextComplementKind.Bidder && x85e.MarkLbl == txtNo)
                                             {
                                                 /* Gefunden. Nun mergen: */
                                                 modified |= x85e.ImportDA90Line(bc);

@@ -40,7 +40,7 @@ namespace GaebXmlData
 			if (this.Description != null)
 			{
 				string fliString;
-				fliString = this.Description.ShortTextFirstLinePart1(parentInfo.LoadStats, dotNode);
+				fliString = this.Description.ShortTextFirstLinePart1(parentInfo.LoadStats, dotNode, false);
 				if (fliString != null &&
 					fliString.Trim().Length > 0)
 				{
@@ -62,7 +62,7 @@ namespace GaebXmlData
 			{
 				// The two parts are joined without a separator. When both are null the result is
 				// empty and the title row gets an empty text cell.
-				InfoText = this.Description.ShortTextFirstLinePart1(parentInfo.LoadStats, dotNode) + this.Description.ShortTextFirstLinePart2(parentInfo.LoadStats, dotNode);
+				InfoText = this.Description.ShortTextFirstLinePart1(parentInfo.LoadStats, dotNode, false) + this.Description.ShortTextFirstLinePart2(parentInfo.LoadStats, dotNode, false);
 			}
 			
 			FenveLin.MarkupElement tr = new MarkupElement(ElementType.Root);
@@ -91,7 +91,7 @@ namespace GaebXmlData
 
 			if (this.Description != null)
 			{
-				foreach (string txt in Description.ShortTextOtherLines(parentInfo.LoadStats, dotNode))
+				foreach (string txt in Description.ShortTextOtherLines(parentInfo.LoadStats, dotNode, false))
 				{
 					FenveLin.MarkupElement otherLine = TableElementBuilder.Row(
 						TableElementBuilder.Cell(""),
@@ -138,7 +138,7 @@ namespace GaebXmlData
 					divE.Children.Add(spn);
 					myDataClass.ShortTextMarkup = divE;
 					myDataClass.ShortTextString = myDataClass.Name;
-					myDataClass.LongTextString = StringHelper.StringListFusion(this.Description.LongTextStrings(parentInfo.LoadStats, dotNode));
+					myDataClass.LongTextString = StringHelper.StringListFusion(this.Description.LongTextStrings(parentInfo.LoadStats, dotNode, tgspan.SuppressStrikeThrough.Warn));
 
 					// Long-text markup is only kept when there is more than one element. A single
 					// element is still shown in the rows below.
@@ -155,7 +155,7 @@ namespace GaebXmlData
 					// allows null; Description.MarkupElements must return a list. The first
 					// element's types seed the running row type, and an empty list falls back to
 					// not-editable outline text.
-					EditableMarkupElementType myEditableMarkupType = markups.Count > 0 ? markups[0].EditableMarkupTypeRaw : EditableMarkupElementType.ImportantTextSlateNotEditable;
+					EditableMarkupElementType myEditableMarkupType = markups.Count > 0 ? markups[0].EditableMarkupTypeRaw : EditableMarkupElementType.NotEditable;
 					MarkupElementType myMarkupType = markups.Count > 0 ? markups[0].MarkupType : MarkupElementType.OutlineText;
 					textElement.EditableMarkupType = myEditableMarkupType;
 					textElement.MarkupType = myMarkupType;

@@ -346,7 +346,7 @@ namespace GaebXmlData {
                 // that norm on, an amount computed internally through SetVatAmount also counts.
                 // XmlSerializer reads this property to decide whether VATAmount is written, so the
                 // same object can serialize differently depending on the current file version.
-                if (ParserGlobals.Instance.CurrentGaebVersion < InfoClass.GaebVersion.GaebJulyNorm2013_33) {
+                if (ParserGlobals.Instance.CurrentGaebVersion < GaebVersion.Version33) {
                     return this.vATAmountFieldSpecified;
                 }
                 else {
@@ -531,7 +531,7 @@ namespace GaebXmlData {
                             }
                         }
                         else {
-                            if (!awardInfo.AwardInfo.BidDateSpecified && gaeb?.GAEBInfo?.DateSpecified.GetValueOrDefault() == true) {
+                            if (!awardInfo.AwardInfo.BidDateSpecified && gaeb?.GAEBInfo?.DateSpecified == true) {
                                 awardInfo.AwardInfo.BidDateField = gaeb.GAEBInfo.DateAsDateTime;
                                 awardInfo.AwardInfo.BidDateSpecified = true;
                             }

@@ -476,7 +476,7 @@ namespace GaebXmlData
             }
             catch (Exception ex)
             {
-                ParserGlobals.Instance.FileLog.LogException(Tools.LogLevel.Error, "tgp::GetGAEB90Export", ex);
+                ParserGlobals.Instance.FileLog.LogException(FenveLin.Tools.LogLevel.Error, "tgp::GetGAEB90Export", ex);
                 loadStatistics.AddFatalError("Exception", null);
 
                 var message = string.Format("Fehler beim Exportieren einer D83[nl]{0}", StringHelper.Message(ex, 3));

@@ -102,10 +102,10 @@ namespace GaebXmlData
                             path = fi.DirectoryName + pathSep + file;
                         }
 
-                        // The missing-attachment warning is given only for the standard offer
-                        // variant. It is added to the award messages and the load statistics and
+                        // The missing-attachment warning is given only while no offer is loaded.
+                        // It is added to the award messages and the load statistics and
                         // written to the file log.
-                        if (File.Exists(path) == false && parentInfo.OfferLoaded == AngVariants.standard)
+                        if (File.Exists(path) == false && parentInfo.OfferLoaded == InfoClass.FileLoadedType.none)
                         {
                             string text = string.Format("Die Datei \"{0}\", auf die ein Link verweist, konnte nicht gefunden werden.", file);
                             tMessageSource messageSource = new tMessageSource(parentInfo.OZ, parentInfo.ID);

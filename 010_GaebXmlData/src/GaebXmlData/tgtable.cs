@@ -262,7 +262,7 @@ namespace GaebXmlData
                             }
                             catch (System.Exception exception)
                             {
-                                ParserGlobals.Instance.FileLog.LogException(Tools.LogLevel.Error, "tgTable::MarkupElements", exception);
+                                ParserGlobals.Instance.FileLog.LogException(FenveLin.Tools.LogLevel.Error, "tgTable::MarkupElements", exception);
                             }
 
                             if (columns > maxColumns)

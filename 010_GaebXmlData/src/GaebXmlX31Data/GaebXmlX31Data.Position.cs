@@ -261,7 +261,7 @@ namespace GaebXmlX31Data
 
 	////////////////////////////////////////////////////////////
 	[XmlType("QDetermItem")]
-	public class tgQDetermItem
+	public partial class tgQDetermItem
 	{
         private tgQDetermItemQTakeoff qTakeoffField;
 

@@ -148,7 +148,7 @@ namespace FenveLin
                                 
                                 // Counts the lines of record type "21" straight from the file, as
                                 // an independent cross-check against what the parser built.
-                                int GotItems = Import.DA90ImportData.CountLines(filePath, "21");
+                                int GotItems = Import.DA90ImportData.CountLinesFile(filePath, "21");
                                 erg.Statistics.SetCounterAward(CounterTypeEnum.PositionsInFile, GotItems);
 
                                 int? nErgItemsCount = erg.Statistics.GetCounterAward(CounterTypeEnum.PositionsTotal);
@@ -295,7 +295,7 @@ namespace FenveLin
                         // Counted before the backup split, so this is the position count of the
                         // file as it sits on disk. It is used below as the quote-side "in file"
                         // counter.
-                        int nCountItems = this.CountItems(filePath, null);
+                        int nCountItems = this.CountItemsFromFile(filePath, null, true);
                         
                         // A present GAEBBackup means the file is a combined save: the backup holds
                         // the original tender, and the loaded object holds the priced version.
@@ -410,7 +410,7 @@ namespace FenveLin
                             
                             // This count is taken with erg passed in, unlike the earlier count, so
                             // any problems found while counting are reported in the result.
-                            int GotItems = this.CountItems(filePath, erg);
+                            int GotItems = this.CountItemsFromFile(filePath, erg, false);
                             erg.Statistics.SetCounterAward(CounterTypeEnum.PositionsInFile, GotItems);
 
 

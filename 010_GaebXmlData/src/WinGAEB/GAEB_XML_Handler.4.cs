@@ -286,7 +286,7 @@ namespace FenveLin
             if (MyGAEB.PrjInfo != null && MyGAEB.PrjInfo.Descrip != null && MyGAEB.PrjInfo.Descrip.Items != null && MyGAEB.PrjInfo.Descrip.Items.Length > 0) {
               // The statistics object passed here is a dummy, so messages from turning the
               // description into strings do not appear in the load statistics.
-              headerDataObject.Descrip = MyGAEB.PrjInfo.Descrip.Strings(LoadStatistics.LoadStatistics.GetDummy(), null).ToArray( );
+              headerDataObject.Descrip = MyGAEB.PrjInfo.Descrip.Strings(LoadStatistics.LoadStatistics.GetDummy(), null, tgspan.SuppressStrikeThrough.Suppress).ToArray( );
             }
 
             // Auftraggeber
@@ -371,7 +371,7 @@ namespace FenveLin
               // The three states stay distinct: yes gives true, any other stated value gives
               // false, and an unstated value gives null.
               if(MyGAEB.PrjInfo.BidCommPermSpecified) {
-                if(MyGAEB.PrjInfo.BidCommPerm == BidComm.Yes) {
+                if(MyGAEB.PrjInfo.BidCommPerm == tgYesNo.Yes) {
                   headerDataObject.BidCommPerm = true;
                 } else {
                   headerDataObject.BidCommPerm = false;

@@ -9,6 +9,7 @@ using PrintDll;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Windows.Input;
+using System.Windows.Controls.Primitives;
 using WinGAEB.Controls;
 using FenveLin;
 using FenveLin.Tools;
@@ -43,6 +44,53 @@ namespace WinGAEB.LVView
             // when its container is cleaned up.
             System.Windows.Controls.VirtualizingStackPanel.AddCleanUpVirtualizedItemHandler
                (this, new CleanUpVirtualizedItemEventHandler(CleanupVirtualizedItem));
+            CreateResources();
+        }
+
+        /// <summary>
+        /// The styles UILVItemBuilder takes from Resources, and the item template: each item is
+        /// one UILVItemPanel, shown at Zoom.
+        /// </summary>
+        void CreateResources()
+        {
+            Style itemPanelStyle = new Style(typeof(StackPanel));
+            itemPanelStyle.Setters.Add(new Setter(Panel.BackgroundProperty, Brushes.Transparent));
+            itemPanelStyle.Setters.Add(new Setter(FrameworkElement.LayoutTransformProperty, new ScaleTransform(_zoom, _zoom)));
+            Resources.Add("ItemPanel", itemPanelStyle);
+
+            Style textEditBoxStyle = new Style(typeof(TextBox));
+            textEditBoxStyle.Setters.Add(new Setter(FrameworkElement.MarginProperty, new Thickness(1d, 0d, 1d, 0d)));
+            textEditBoxStyle.Setters.Add(new Setter(FrameworkElement.MinWidthProperty, 40d));
+            textEditBoxStyle.Setters.Add(new Setter(TextBox.TextWrappingProperty, TextWrapping.Wrap));
+            Resources.Add("TextEditBox", textEditBoxStyle);
+
+            Style numberEditBoxStyle = new Style(typeof(TextBox), textEditBoxStyle);
+            numberEditBoxStyle.Setters.Add(new Setter(FrameworkElement.MinWidthProperty, 80d));
+            numberEditBoxStyle.Setters.Add(new Setter(TextBox.TextAlignmentProperty, TextAlignment.Right));
+            Resources.Add("NumberEditBox", numberEditBoxStyle);
+
+            Style multiLineTextEditBoxStyle = new Style(typeof(TextBox), textEditBoxStyle);
+            multiLineTextEditBoxStyle.Setters.Add(new Setter(TextBoxBase.AcceptsReturnProperty, true));
+            multiLineTextEditBoxStyle.Setters.Add(new Setter(FrameworkElement.MinHeightProperty, 40d));
+            Resources.Add("MultiLineTextEditBox", multiLineTextEditBoxStyle);
+
+            Style formulaTextEditBoxStyle = new Style(typeof(TextBox), multiLineTextEditBoxStyle);
+            formulaTextEditBoxStyle.Setters.Add(new Setter(Control.FontFamilyProperty, new FontFamily(MarkupElement.FIXED_LENGTH_FONT)));
+            Resources.Add("FormulaTextEditBox", formulaTextEditBoxStyle);
+
+            Style formulaCommentTextEditBoxStyle = new Style(typeof(TextBox), textEditBoxStyle);
+            formulaCommentTextEditBoxStyle.Setters.Add(new Setter(Control.FontStyleProperty, FontStyles.Italic));
+            Resources.Add("FormulaCommentTextEditBox", formulaCommentTextEditBoxStyle);
+
+            Style linkRunStyle = new Style(typeof(Run));
+            linkRunStyle.Setters.Add(new Setter(TextElement.ForegroundProperty, Brushes.Blue));
+            linkRunStyle.Setters.Add(new Setter(Inline.TextDecorationsProperty, TextDecorations.Underline));
+            linkRunStyle.Setters.Add(new Setter(FrameworkContentElement.CursorProperty, Cursors.Hand));
+            Resources.Add("LinkRun", linkRunStyle);
+
+            DataTemplate itemTemplate = new DataTemplate();
+            itemTemplate.VisualTree = new FrameworkElementFactory(typeof(UILVItemPanel));
+            ItemTemplate = itemTemplate;
         }
 
         void CleanupVirtualizedItem(object sender, CleanUpVirtualizedItemEventArgs e)

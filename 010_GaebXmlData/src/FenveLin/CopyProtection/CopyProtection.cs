@@ -28,7 +28,7 @@ namespace FenveLin.CopyProtection {
 	/// 0x80000000, which would not fit in a signed int.
 	/// </summary>
 	[FlagsAttribute]
-	public enum FeatureCode : uint {
+	public enum FeatureCode : ulong {
 		/** @brief Kein Feature */
 		F_None					= 0,
 
@@ -126,6 +126,16 @@ namespace FenveLin.CopyProtection {
 		F_ZEITBEGRENZT			= 0x40000000,
 
 		/** @brief Demo-Berechtigung*/
-		F_DEMO					= 0x80000000
+		F_DEMO					= 0x80000000,
+
+		/** @brief Beyond the 32 bits of a key: no key carries these */
+		F_XML					= 0x100000000,
+		F_XSLT					= 0x200000000,
+		F_XPAGE					= 0x400000000,
+		F_PDF					= 0x800000000,
+		F_KANKORE				= 0x1000000000,
+		F_SIGNATUR				= 0x2000000000,
+		F_VERSCHLUESSELUNG		= 0x4000000000,
+		F_PSS					= 0x8000000000
 	}
 }

@@ -596,17 +596,17 @@ namespace FenveLin.Import
                 {
                     if (!string.IsNullOrEmpty(tempImportLine.Vat))
                     {
-                        DataPos.VatLevel tempLevel = DataPos.VatLevel.None;
+                        VatLevel tempLevel = VatLevel.None;
                         try
                         {
                             // The line's Vat holds a level name or number that Enum.Parse turns
                             // into a level. Text that cannot be parsed is logged and clears the
                             // field.
-                            tempLevel = (DataPos.VatLevel)Enum.Parse(typeof(DataPos.VatLevel), tempImportLine.Vat);
+                            tempLevel = (VatLevel)Enum.Parse(typeof(VatLevel), tempImportLine.Vat);
                         }
                         catch (Exception exception)
                         {
-                            tempLevel = DataPos.VatLevel.None;
+                            tempLevel = VatLevel.None;
                             ParserGlobals.Instance.FileLog.LogException(Tools.LogLevel.Error, "DA90ImportData::ReplaceVatLevels()", exception);
                         }
 
@@ -614,22 +614,22 @@ namespace FenveLin.Import
                         {
                             // Unknown or None levels clear the rate and are not counted as
                             // replaced.
-                            case DataPos.VatLevel.None:
+                            case VatLevel.None:
                             default:
                                 tempImportLine.Vat = null;
                                 break;
 
-                            case DataPos.VatLevel.Zero:
+                            case VatLevel.Zero:
                                 tempImportLine.Vat = "0";
                                 ++replaced;
                                 break;
 
-                            case DataPos.VatLevel.Low:
+                            case VatLevel.Low:
                                 tempImportLine.Vat = this.LowVat;
                                 ++replaced;
                                 break;
 
-                            case DataPos.VatLevel.Standard:
+                            case VatLevel.Standard:
                                 tempImportLine.Vat = this.Vat;
                                 ++replaced;
                                 break;

@@ -50,7 +50,7 @@ namespace FenveLin.Import
             {
                 int iCtr = 0;
                 // alle raus die hinter dem Trenner stehen, desweiteren alle auch die in der Mitte stehen
-                foreach (char charToVerify in trimmedQty.ToCharArray(0, trimmedQty.Length).Reverse<char>())
+                foreach (char charToVerify in Enumerable.Reverse(trimmedQty.ToCharArray(0, trimmedQty.Length)))
                 {
                     if (iCtr++ == _rightDecimalDigits)
                     {

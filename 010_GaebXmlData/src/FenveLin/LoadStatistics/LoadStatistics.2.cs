@@ -421,13 +421,13 @@ namespace FenveLin.LoadStatistics
                     // object came from.
                     if (myGAEB.Award.BoQ.BoQInfo.Totals != null && !ParserGlobals.Instance.ReadOnlyModus)
                     {
-                        this.GaebData.TotalsCalculated = myGAEB.Award.BoQ.BoQInfo.Totals;
+                        this.GaebData.TotalsCalculated = (tGaebTotals)myGAEB.Award.BoQ.BoQInfo.Totals;
                         this.GaebData.TotalsCalculated.ReadNotCalculated = false;
                     }
 
                     if (myGAEB.Award.BoQ.BoQInfo.TotalsFromLoaded8x != null)
                     {
-                        this.GaebData.TotalsRead = myGAEB.Award.BoQ.BoQInfo.TotalsFromLoaded8x;
+                        this.GaebData.TotalsRead = (tGaebTotals)myGAEB.Award.BoQ.BoQInfo.TotalsFromLoaded8x;
                         this.GaebData.TotalsRead.ReadNotCalculated = true;
                     }
 
@@ -488,7 +488,7 @@ namespace FenveLin.LoadStatistics
                                 newGroup.LotGroupNumber = item.LotGrNo;
                                 if (item.Totals != null)
                                 {
-                                    newGroup.TotalsRead = item.Totals;
+                                    newGroup.TotalsRead = (tGaebTotals)item.Totals;
                                 }
                                 // RefLotNo is enumerated without a null check, so a group without
                                 // references throws and ends the enrichment through the outer
@@ -501,7 +501,7 @@ namespace FenveLin.LoadStatistics
                                     {
                                         var LotDescriptor = LoadedCategries[refitem.IDRef];
                                         //ist nachher nicht genauso interessant
-                                        newGroup.AddLot(LotDescriptor);
+                                        newGroup.AddLot((tGaebLotDescriptor)LotDescriptor);
                                     }
                                 }
                                 GroupList.Add(newGroup);

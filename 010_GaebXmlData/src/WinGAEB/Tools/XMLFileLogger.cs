@@ -1,7 +1,5 @@
 using System;
 using System.Windows;
-using FenveLin;
-using FenveLin.Tools;
 
 namespace WinGAEB.Tools
 {
