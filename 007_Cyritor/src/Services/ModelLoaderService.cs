@@ -426,7 +426,7 @@ internal class ModelLoaderService : IModelLoaderService
         if (UseDeduplication)
         {
             var transform = MathTypeConversionHelper.ToStrideMatrix(node.Transform);
-            transform.Decompose(out var scale, out var rotation, out var translation);
+            transform.Decompose(out Vector3 scale, out Quaternion rotation, out Vector3 translation);
 
             transformComponent.Scale = scale;
             transformComponent.Position = translation;

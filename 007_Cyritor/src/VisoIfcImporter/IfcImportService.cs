@@ -9,6 +9,7 @@ using Cyritor.Interfaces;
 using Cyritor.Shared;
 using Cyritor.Shared.Dto;
 using VisoIfcImporter.Interfaces;
+using Shape = Cyritor.DataObjects.Shape;
 
 namespace VisoIfcImporter;
 

@@ -70,6 +70,7 @@ namespace GaebXmlData
         /// </summary>
         public static bool operator ==(tgCommunication op1, tgCommunication op2)
         {
+            if ((object)op1 == null || (object)op2 == null) return (object)op1 == (object)op2;
             bool o1QFNull = op1.questionField == null;
             bool o2QFNull = op2.questionField == null;
             bool tbc = (o1QFNull && o2QFNull) || (!o1QFNull && !o2QFNull && op1.questionField == op2.questionField);

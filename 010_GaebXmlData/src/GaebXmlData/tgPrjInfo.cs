@@ -119,6 +119,7 @@ namespace GaebXmlData
 
         public static bool operator ==(tgPrjInfo op1, tgPrjInfo op2)
         {
+            if ((object)op1 == null || (object)op2 == null) return (object)op1 == (object)op2;
             bool tbc = (op1.namePrjField == null && op2.namePrjField == null) || (op1.namePrjField != null && op2.namePrjField != null && op1.namePrjField == op2.namePrjField);
             tbc = tbc && ((op1.lblPrjField == null && op2.lblPrjField == null) || (op1.lblPrjField != null && op2.lblPrjField != null && op1.lblPrjField == op2.lblPrjField));
             // Descrip and each Communication/AddText entry are compared by reference through the

@@ -308,6 +308,28 @@ namespace WinGAEB
             }
         }
 
+        /// <summary>
+        /// Once the protocol is loaded, clicks in its document go to ClickEventHandler, so a click
+        /// on a message's position jumps to it in the list view.
+        /// </summary>
+        private void WebBrowserNavigated(object sender, NavigationEventArgs e)
+        {
+            try
+            {
+                _validationWindowDocument = _validationWindow?.WebBrowser.Document as IHTMLDocument2;
+                if (_validationWindowDocument != null)
+                {
+                    _validationWindowDocumentEvent = (HTMLDocumentEvents2_Event)_validationWindowDocument;
+                    _validationWindowDocumentClickEventHandler = new HTMLDocumentEvents2_onclickEventHandler(ClickEventHandler);
+                    _validationWindowDocumentEvent.onclick += _validationWindowDocumentClickEventHandler;
+                }
+            }
+            catch (Exception exc)
+            {
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "WebBrowserNavigated", exc);
+            }
+        }
+
         private bool ClickEventHandler(IHTMLEventObj e)
         {
             if (e != null)

@@ -22,6 +22,24 @@ namespace mshtml
     }
 
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [Guid("626FC520-A41E-11CF-A731-00A0C9082637")]
+    public interface IHTMLDocument
+    {
+    }
+
+    /// <summary>
+    /// The document object as the browser control's Document returns it.
+    /// </summary>
+    [ComImport]
+    [Guid("626FC520-A41E-11CF-A731-00A0C9082637")]
+    [TypeIdentifier("3050f1c5-98b5-11cf-bb82-00aa00bdce0b", "mshtml.HTMLDocument")]
+    public interface HTMLDocument : DispHTMLDocument
+    {
+    }
+
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [Guid("332C4425-26CB-11D0-B483-00C04FD90119")]
     [TypeIdentifier]
     public interface IHTMLDocument2 : IHTMLDocument
@@ -51,6 +69,7 @@ namespace mshtml
     /// </summary>
     [ComEventInterface(typeof(HTMLDocumentEvents2), typeof(HTMLDocumentEvents2))]
     [ComImport]
+    [Guid("3050F613-98B5-11CF-BB82-00AA00BDCE0B")]
     [TypeIdentifier("3050f1c5-98b5-11cf-bb82-00aa00bdce0b", "mshtml.HTMLDocumentEvents2_Event")]
     public interface HTMLDocumentEvents2_Event
     {
@@ -61,6 +80,26 @@ namespace mshtml
     public delegate bool HTMLDocumentEvents2_onclickEventHandler([In][MarshalAs(UnmanagedType.Interface)] IHTMLEventObj pEvtObj);
 
     [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [Guid("3050F32D-98B5-11CF-BB82-00AA00BDCE0B")]
+    [TypeIdentifier]
+    public interface IHTMLEventObj
+    {
+        /// <summary>
+        /// The element the event was raised on.
+        /// </summary>
+        [DispId(1001)]
+        IHTMLElement srcElement
+        {
+            [DispId(1001)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+    }
+
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [Guid("3050F1FF-98B5-11CF-BB82-00AA00BDCE0B")]
     [TypeIdentifier]
     public interface IHTMLElement
