@@ -77,7 +77,7 @@ namespace WinGAEB
             }
             catch (Exception ex)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Err, "OnCopyContentToClipboard", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "OnCopyContentToClipboard", ex);
             }
         }
 
@@ -89,7 +89,7 @@ namespace WinGAEB
             }
             catch (Exception ex)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Err, "OnPrint", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "OnPrint", ex);
             }
         }
 
@@ -105,7 +105,7 @@ namespace WinGAEB
             }
             catch (Exception ex)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Err, "OnSend", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "OnSend", ex);
             }
         }
 

@@ -59,7 +59,7 @@ namespace WinGAEB {
         /// view. The view depends on whether any position is still visible under the new flags.
         /// </summary>
         public void SetPositionDetailButtons() {
-            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.LongText) != 0) {
+            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.CompleteText) != 0) {
                 LongTextBtn.IsChecked = true;
             }
             else {
@@ -72,26 +72,26 @@ namespace WinGAEB {
                 ShortTextMultiBtn.IsChecked = false;
             }
 
-            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.PriceParts) != 0) {
+            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.UPCompX) != 0) {
                 PricePartsBtn.IsChecked = true;
             }
             else {
                 PricePartsBtn.IsChecked = false;
             }
 
-            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.PosType) != 0) {
+            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.ItemType) != 0) {
                 PosTypeBtn.IsChecked = true;
             }
             else {
                 PosTypeBtn.IsChecked = false;
             }
-            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.SubSet) != 0) {
+            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.QtySplit) != 0) {
                 SubSetBtn.IsChecked = true;
             }
             else {
                 SubSetBtn.IsChecked = false;
             }
-            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.TextCatNumber) != 0) {
+            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.CtlgNo) != 0) {
                 TextCatNumberBtn.IsChecked = true;
             }
             else {
@@ -109,25 +109,25 @@ namespace WinGAEB {
             else {
                 DiscountBtn.IsChecked = false;
             }
-            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.Vat) != 0) {
+            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.VatControl) != 0) {
                 VatBtn.IsChecked = true;
             }
             else {
                 VatBtn.IsChecked = false;
             }
-            if ((_currentVisibilityCache.DataElementType & DataElementType.Kopfdaten) != 0) {
+            if ((_currentVisibilityCache.DataElementType & DataElementType.HeaderInfo) != 0) {
                 KopfdatenBtn.IsChecked = true;
             }
             else {
                 KopfdatenBtn.IsChecked = false;
             }
-            if ((_currentVisibilityCache.DataElementType & DataElementType.Vortexte) != 0) {
+            if ((_currentVisibilityCache.DataElementType & DataElementType.Preface) != 0) {
                 VortexteBtn.IsChecked = true;
             }
             else {
                 VortexteBtn.IsChecked = false;
             }
-            if ((_currentVisibilityCache.DataElementType & DataElementType.Nachtexte) != 0) {
+            if ((_currentVisibilityCache.DataElementType & DataElementType.Trailer) != 0) {
                 NachtexteBtn.IsChecked = true;
             }
             else {
@@ -180,7 +180,7 @@ namespace WinGAEB {
                     };
                     recentDocumentsGallery.Items.Add(tb);
                 } catch (Exception ex) {
-                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "Error adding recent Document", ex);
+                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "Error adding recent Document", ex);
                 }
             
             }
@@ -263,7 +263,7 @@ namespace WinGAEB {
             e.Handled = true;
           }
           catch (Exception ex) {
-            WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "Hyperlink_RequestNavigate", ex);
+            WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "Hyperlink_RequestNavigate", ex);
           }
         }
 
@@ -331,19 +331,19 @@ namespace WinGAEB {
 
             // Virtualization is switched off only for the top-level view. All other views keep it
             // on for long item lists.
-            if (cacheType == SingleVisibilityCache.CacheTypeEnum.TopLevelPositions)
+            if (cacheType == SingleVisibilityCache.CacheTypeEnum.Grouping)
                 VirtualizingPanel.SetIsVirtualizing(LVView, false);
             else {
                 VirtualizingPanel.SetIsVirtualizing(LVView, true);
             }
             // These filter buttons are read from the cache that is active before the switch below.
-            OpenEntriesBtn.IsChecked = _currentVisibilityCache.IsFilterActive(SingleVisibilityCache.Filter.OpenPosition);
-            BidderDataIndexBtn.IsChecked = _currentVisibilityCache.IsFilterActive(SingleVisibilityCache.Filter.AbgabeTrue);
-            FilledEntriesBtn.IsChecked = _currentVisibilityCache.IsFilterActive(SingleVisibilityCache.Filter.AbgabeEmpty);
+            OpenEntriesBtn.IsChecked = _currentVisibilityCache.IsFilterActive(SingleVisibilityCache.Filter.OpenEntries);
+            BidderDataIndexBtn.IsChecked = _currentVisibilityCache.IsFilterActive(SingleVisibilityCache.Filter.BidderDataIndex);
+            FilledEntriesBtn.IsChecked = _currentVisibilityCache.IsFilterActive(SingleVisibilityCache.Filter.FilledEntries);
             // Wechsel auf andere Anzeige
             _currentVisibilityCache = _visibilityCaches[cacheType];
 
-            if (cacheType == SingleVisibilityCache.CacheTypeEnum.TopLevelPositions) {
+            if (cacheType == SingleVisibilityCache.CacheTypeEnum.Grouping) {
                 // Damit die Kopfpositionen nicht aus Versehen geändert werden.
                 if (ParserGlobals.Instance.CurrentState != State.NACHTRAG) { 
                     // Outside the NACHTRAG state, discount editing is stripped from the top-level
@@ -417,7 +417,7 @@ namespace WinGAEB {
                             // replaced. A failure resets the return value to the temporary path.
                             File.Copy(fileName, fileNameReturn, false);
                         } catch (Exception ex) {
-                            WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "MainWindow::RemoveFromTemp", ex);
+                            WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::RemoveFromTemp", ex);
                             fileNameReturn = fileName;
                         }
                     }
@@ -432,7 +432,7 @@ namespace WinGAEB {
                         // is then offered a renamed copy instead of the existing file.
                         sameFileExists = FileCompare(file2Name, fileName);
                     } catch (Exception ex) {
-                        WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "MainWindow::RemoveFromTemp", ex);
+                        WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::RemoveFromTemp", ex);
                         sameFileExists = false;
                     }
 
@@ -446,7 +446,7 @@ namespace WinGAEB {
                             try {
                                 fileNameReturn = file2Name;
                             } catch (Exception ex) {
-                                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "MainWindow::RemoveFromTemp", ex);
+                                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::RemoveFromTemp", ex);
                                 fileNameReturn = fileName;
                             }
                         }
@@ -472,7 +472,7 @@ namespace WinGAEB {
                                 // the existence check and the copy.
                                 File.Copy(fileName, fileNameReturn, false);
                             } catch (Exception ex) {
-                                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "MainWindow::RemoveFromTemp", ex);
+                                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::RemoveFromTemp", ex);
                                 fileNameReturn = fileName;
                             }
                         }
@@ -600,7 +600,7 @@ namespace WinGAEB {
                 e.Handled = true;
             }
             catch (Exception ex) {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "CopyLongText", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "CopyLongText", ex);
             }
         }
 

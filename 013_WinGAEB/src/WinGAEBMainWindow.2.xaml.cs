@@ -436,7 +436,7 @@ namespace WinGAEB
                                 // SaveAsNeeded is cleared because the offer has just been written
                                 // to disk.
                                 _myDataHandler.SaveAsNeeded = false;
-                                if (_myDataHandler.MyGAEB.GaebFormatType == FenveLin.InfoClass.GAEBType.Da83)
+                                if (_myDataHandler.MyGAEB.GaebFormatType == FenveLin.InfoClass.GAEBType.GAEB90)
                                     _myDataHandler.SaveD84ToFile(additionalFilePath);
                                 else
                                 {
@@ -476,7 +476,7 @@ namespace WinGAEB
                             FenveLin.LoadStatistics.LoadStatistics additionalStatistics = null;
                             // A binary DA83 tender loads its offer as an additional offer; XML
                             // tenders use the x84 reader.
-                            if (_myDataHandler.MyGAEB.GaebFormatType == FenveLin.InfoClass.GAEBType.Da83)
+                            if (_myDataHandler.MyGAEB.GaebFormatType == FenveLin.InfoClass.GAEBType.GAEB90)
                             {
                                 additionalStatistics = _myDataHandler.LoadAdditionalOffer(nameA84, true);
                             }

@@ -26,7 +26,7 @@ namespace WinGAEB
         #region PricePartsCommand
         private void PricePartsCommandHandler(object sender, RoutedEventArgs e)
         {
-            TogglePositionDetailVisibility(MarkupElementType.UP);
+            TogglePositionDetailVisibility(MarkupElementType.UPCompX);
             UpdateVisibilitiesFromCache();
         }
 
@@ -64,7 +64,7 @@ namespace WinGAEB
         #region PosTypeCommand
         private void PosTypeCommandHandler(object sender, RoutedEventArgs e)
         {
-            TogglePositionDetailVisibility(MarkupElementType.PositionTypeReference);
+            TogglePositionDetailVisibility(MarkupElementType.ItemType);
             UpdateVisibilitiesFromCache();
         }
 
@@ -91,7 +91,7 @@ namespace WinGAEB
         #region SubSetCommand
         private void SubSetCommandHandler(object sender, RoutedEventArgs e)
         {
-            TogglePositionDetailVisibility(MarkupElementType.SN);
+            TogglePositionDetailVisibility(MarkupElementType.QtySplit);
             UpdateVisibilitiesFromCache();
         }
 
@@ -126,7 +126,7 @@ namespace WinGAEB
         #region TextCatNumberCommand
         private void TextCatNumberCommandHandler(object sender, RoutedEventArgs e)
         {
-            TogglePositionDetailVisibility(MarkupElementType.TextCatalogRef);
+            TogglePositionDetailVisibility(MarkupElementType.CtlgNo);
             UpdateVisibilitiesFromCache();
         }
 
@@ -272,7 +272,7 @@ namespace WinGAEB
         #region VatInputVisibilityCommand
         private void VatInputVisibilityCommandHandler(object sender, RoutedEventArgs e)
         {
-            TogglePositionDetailVisibility(MarkupElementType.MP1);
+            TogglePositionDetailVisibility(MarkupElementType.VatControl);
             UpdateVisibilitiesFromCache();
         }
 
@@ -320,21 +320,21 @@ namespace WinGAEB
             MarkupElement.AddFlag(EditableMarkupElementType.RT, ref editableBaseMarkupElementType);
 
             // Gruppe Ausschreibungstext ist immer sichtbar
-            MarkupElement.RemoveFlag(MarkupElementType.TextOutlVis, ref markupElementType);
+            MarkupElement.RemoveFlag(MarkupElementType.OutlineText, ref markupElementType);
 
-            MarkupElement.AddFlag(MarkupElementType.UP, ref markupElementType);
-            MarkupElement.AddFlag(MarkupElementType.PositionTypeReference, ref markupElementType);
-            MarkupElement.AddFlag(MarkupElementType.TextCatalogRef, ref markupElementType);
-            MarkupElement.AddFlag(MarkupElementType.CompText, ref markupElementType);
+            MarkupElement.AddFlag(MarkupElementType.UPCompX, ref markupElementType);
+            MarkupElement.AddFlag(MarkupElementType.ItemType, ref markupElementType);
+            MarkupElement.AddFlag(MarkupElementType.CtlgNo, ref markupElementType);
+            MarkupElement.AddFlag(MarkupElementType.CompleteText, ref markupElementType);
             MarkupElement.AddFlag(EditableMarkupElementType.DS, ref editableBaseMarkupElementType);
 
             // Mengenermittlung
             if (VatBtn.IsEnabled)
             {
-                MarkupElement.AddFlag(MarkupElementType.MP1, ref markupElementType);
+                MarkupElement.AddFlag(MarkupElementType.VatControl, ref markupElementType);
             }
 
-            MarkupElement.AddFlag(MarkupElementType.SN, ref markupElementType);
+            MarkupElement.AddFlag(MarkupElementType.QtySplit, ref markupElementType);
 
             // BO is added only under a licence that permits bidder comments, so show-all cannot
             // reveal a feature the licence does not grant.
@@ -391,18 +391,18 @@ namespace WinGAEB
             }
 
             // Gruppe Ausschreibungstext ist immer sichtbar
-            MarkupElement.AddFlag(MarkupElementType.TextOutlVis, ref markupElementType);
+            MarkupElement.AddFlag(MarkupElementType.OutlineText, ref markupElementType);
 
-            MarkupElement.RemoveFlag(MarkupElementType.UP, ref markupElementType);
-            MarkupElement.RemoveFlag(MarkupElementType.PositionTypeReference, ref markupElementType);
-            MarkupElement.RemoveFlag(MarkupElementType.TextCatalogRef, ref markupElementType);
-            MarkupElement.RemoveFlag(MarkupElementType.CompText, ref markupElementType);
+            MarkupElement.RemoveFlag(MarkupElementType.UPCompX, ref markupElementType);
+            MarkupElement.RemoveFlag(MarkupElementType.ItemType, ref markupElementType);
+            MarkupElement.RemoveFlag(MarkupElementType.CtlgNo, ref markupElementType);
+            MarkupElement.RemoveFlag(MarkupElementType.CompleteText, ref markupElementType);
             MarkupElement.RemoveFlag(EditableMarkupElementType.DS, ref editableBaseMarkupElementType);
 
             // Mengenermittlung
-            MarkupElement.RemoveFlag(MarkupElementType.MP1, ref markupElementType);
+            MarkupElement.RemoveFlag(MarkupElementType.VatControl, ref markupElementType);
 
-            MarkupElement.RemoveFlag(MarkupElementType.SN, ref markupElementType);
+            MarkupElement.RemoveFlag(MarkupElementType.QtySplit, ref markupElementType);
 
             if (WinGAEBGlobals.Instance.GlobalCopyProtection.BidderCommentAllowed)
             {
@@ -552,7 +552,7 @@ namespace WinGAEB
                 // When no document is loaded, the start view depends on licensing. The no-licence
                 // start view is shown only when there is no active key string and the settings
                 // also say viewer-only.
-                if (ParserGlobals.Instance.CurrentState == State.NoData)
+                if (ParserGlobals.Instance.CurrentState == State.NoFileOpen)
                 {
                     if (string.IsNullOrWhiteSpace(WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.ActiveLicenseKey?.LicenseKey) &&
                         WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.IsViewerOnly)
@@ -571,7 +571,7 @@ namespace WinGAEB
             }
             catch (Exception exception)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "WinGAEBMainWindow::RegisterCommandHandler", exception);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "WinGAEBMainWindow::RegisterCommandHandler", exception);
             }
         }
 
@@ -714,7 +714,7 @@ namespace WinGAEB
                 }
                 catch (Exception g)
                 {
-                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "MainWindow::ZeroBillCommandHandler", g);
+                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::ZeroBillCommandHandler", g);
                 }
             }
         }
@@ -757,7 +757,7 @@ namespace WinGAEB
             }
             catch (Exception exception)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "MainWindow::ZeroBillCommandHandler", exception);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::ZeroBillCommandHandler", exception);
             }
         }
 
@@ -837,7 +837,7 @@ namespace WinGAEB
                     if (_myDataHandler.MyGAEB?.IsDA86() == true)
                     {
                         // GAEB 90 order files are rejected before the dialog opens.
-                        if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.Gaeb90)
+                        if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GAEB90)
                         {
                             string caption = "Abrechnung speichern";
                             string text = "Abrechnung für GAEB 90 Dateien ist nicht implementiert";
@@ -862,35 +862,35 @@ namespace WinGAEB
                         if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceTypeSpecified)
                         {
                             string invoiceTypeFileNameSegment = "";
-                            if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.Item0)
+                            if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.deduction)
                             {
                                 invoiceTypeFileNameSegment = "Abschlag";
                             }
                             else
                             {
-                                if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.Item1)
+                                if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.finalaccount)
                                 {
                                     invoiceTypeFileNameSegment = "Schluss";
                                 }
                                 else
                                 {
-                                    if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.Item2)
+                                    if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.partfinalaccount)
                                     {
                                         invoiceTypeFileNameSegment = "Teilschluss";
                                     }
                                     else
                                     {
-                                        if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.Item3)
+                                        if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.advancepayment)
                                         {
                                             invoiceTypeFileNameSegment = "Vorauszahlung";
                                         }
                                         else
                                         {
-                                            if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.Item4)
+                                            if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.singleinvoice)
                                             {
                                                 invoiceTypeFileNameSegment = "Einzelrechnung";
                                             }
-                                            else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.Item5)
+                                            else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.reviewedinvoice)
                                             {
                                                 invoiceTypeFileNameSegment = "Prüfrechnung";
                                             }
@@ -934,7 +934,7 @@ namespace WinGAEB
                         openFileDialog.FileName = fileName;
                         if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
-                            if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.Gaeb90)
+                            if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GAEB90)
                             {
                                 System.Windows.MessageBox.Show(this, "Aufmaß für GAEB 90 Dateien ist nicht implementiert", "Aufmaß speichern");
                                 return;
@@ -958,7 +958,7 @@ namespace WinGAEB
             }
             catch (Exception exception)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "MainWindow::SaveX86BillCommandHandler",
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::SaveX86BillCommandHandler",
                     exception);
             }
 
@@ -981,7 +981,7 @@ namespace WinGAEB
                 }
                 catch (Exception exception)
                 {
-                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "SaveX86BillCommandHandler", exception);
+                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveX86BillCommandHandler", exception);
                 }
             }
         }

@@ -104,7 +104,7 @@ namespace WinGAEB
             var _printItemBuilder = new LVItemBuilder();
             LVItemBuilderManager.CreateItemBuilder("PrintItemBuilder", _printItemBuilder);
 
-            if (!WinGAEBGlobals.Instance.AppArgs.HasFlag(FenveLin.ApplicationArguments.OnlyPrint)
+            if (!WinGAEBGlobals.Instance.AppArgs.HasFlag(FenveLin.ApplicationArguments.PrintDocument)
                 && !WinGAEBGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.UseWinGAEBVergabe) 
                 && !WinGAEBGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.UseWinGAEBVergabe3))
             {
@@ -120,7 +120,7 @@ namespace WinGAEB
                 };
             }
 
-            this._currentVisibilityCache = this._visibilityCaches[SingleVisibilityCache.CacheTypeEnum.ShowAllPositions];
+            this._currentVisibilityCache = this._visibilityCaches[SingleVisibilityCache.CacheTypeEnum.All];
             if (SystemParameters.WorkArea.Width > 1280)
             {
                 this.WindowState = WindowState.Normal;
@@ -204,7 +204,7 @@ namespace WinGAEB
         public void OnValidationWindowClosed()
         {
             this.TempTopmost();
-            if (((int)WinGAEBGlobals.Instance.AppArgs & (int)ApplicationArguments.ValidateLeft) != 0)
+            if (((int)WinGAEBGlobals.Instance.AppArgs & (int)ApplicationArguments.DockWindow) != 0)
             {
                 this.LeftWindowDock();
             }
@@ -225,7 +225,7 @@ namespace WinGAEB
             bool quiet = false;
             bool closeApplicationImmediately = false; // Ausstieg über Args
 
-            if (((int)WinGAEBGlobals.Instance.AppArgs & (int)ApplicationArguments.OnlyPrint) != 0)
+            if (((int)WinGAEBGlobals.Instance.AppArgs & (int)ApplicationArguments.PrintDocument) != 0)
             {
                 quiet = true;
             }
@@ -605,7 +605,7 @@ namespace WinGAEB
             }
             catch (Exception ex)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Exception, "MainWindow::NewBindUpToHere", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::NewBindUpToHere", ex);
             }
         }
 
@@ -630,7 +630,7 @@ namespace WinGAEB
             }
             catch (Exception ex)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Exception, "MainWindow::FlowDocPreviewKeyDown", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::FlowDocPreviewKeyDown", ex);
             }
         }
 
@@ -640,8 +640,7 @@ namespace WinGAEB
         {
             if (OpenEntriesBtn.IsChecked == true)
             {
-                _currentVisibilityCache.ContainsEditableMarkupElementType = ContainsEditableMarkupElementType.ContainsEditableMarkupElementType_IN |
-                ContainsEditableMarkupElementType.ContainsEditableMarkupElementType_IN_ONLY | ContainsEditableMarkupElementType.EditableMarkupElementType_ZU;
+                _currentVisibilityCache.ContainsEditableMarkupElementType = ContainsEditableMarkupElementType.OpenEntries;
             }
 
             if (BidderDataIndexBtn.IsChecked == true)
@@ -662,10 +661,7 @@ namespace WinGAEB
 
             if (FilledEntriesBtn.IsChecked == true)
             {
-                _currentVisibilityCache.ContainsEditableMarkupElementType = ContainsEditableMarkupElementType.ContainsEditableMarkupElementType_IN |
-                ContainsEditableMarkupElementType.ContainsEditableMarkupElementType_IN_ONLY |
-                ContainsEditableMarkupElementType.ContainsEditableMarkupElementType_EINS |
-                ContainsEditableMarkupElementType.EditableMarkupElementType_ZU;
+                _currentVisibilityCache.ContainsEditableMarkupElementType = ContainsEditableMarkupElementType.FilledEntries;
             }
         }
         public void TogglePositionDetailVisibility(MarkupElementType elementType)

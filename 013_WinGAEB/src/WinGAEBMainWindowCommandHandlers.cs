@@ -751,9 +751,9 @@ namespace WinGAEB
                     // The profile is only rebuilt when the type actually changes. Clicking the
                     // active mode again therefore keeps any toggles the user has made in the
                     // current cache.
-                    if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.ShowAllEditable )
+                    if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.AllElementsNoDetailsPlus )
                     {
-                        SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.ShowAllEditable, false );
+                        SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.AllElementsNoDetailsPlus, false );
                     }
                 }
                 else
@@ -762,16 +762,16 @@ namespace WinGAEB
                     // ends up in the catch below and is only logged.
                     if( _myDataHandler.MyGAEB != null && _myDataHandler.MyGAEB.ContainsX86BillMarker() )
                     {
-                        if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.ShowAll_X86 )
+                        if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.AllElementsNoDetails )
                         {
-                            SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.ShowAll_X86, false );
+                            SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.AllElementsNoDetails, false );
                         }
                     }
                     else
                     {
-                        if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.ShowAll )
+                        if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.All )
                         {
-                            SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.ShowAll, false );
+                            SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.All, false );
                         }
                     }
                 }
@@ -819,12 +819,12 @@ namespace WinGAEB
 
                 // Virtualization is turned off before the negotiation-protocol profile is applied.
                 // The end compilation then builds all its items at once.
-                if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.ShowNegotiationProtocol )
+                if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.EndCompilation )
                 {
                     // Virtualization stays off after leaving this mode, because no other mode
                     // handler shown here switches it back on.
                     LVView.SetValue( VirtualizingStackPanel.IsVirtualizingProperty, false );
-                    SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.ShowNegotiationProtocol, false );
+                    SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.EndCompilation, false );
                 }
             }
             catch( Exception exc )
@@ -867,9 +867,9 @@ namespace WinGAEB
                 EndCompilationBtn.IsChecked = false;
                 ShowBidUpDownBtn.IsChecked = true;
 
-                if (_currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.ShowQuantitiesAndPrices)
+                if (_currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.BidUpDown)
                 {
-                    SetCurrentVisibilityCache(SingleVisibilityCache.CacheTypeEnum.ShowQuantitiesAndPrices, false);
+                    SetCurrentVisibilityCache(SingleVisibilityCache.CacheTypeEnum.BidUpDown, false);
                 }
             }
             catch (Exception exc)
@@ -925,15 +925,15 @@ namespace WinGAEB
             try
             {
                 //update visibilities
-                if( ( _currentVisibilityCache.DataElementType & DataElementType.HedDataViewer ) == DataElementType.HedDataViewer )
+                if( ( _currentVisibilityCache.DataElementType & DataElementType.HeaderInfo ) == DataElementType.HeaderInfo )
                 {
                     // The flag is cleared and set with bitwise operations so that the other
                     // DataElementType flags stay as they are.
-                    _currentVisibilityCache.DataElementType &= ~DataElementType.HedDataViewer;
+                    _currentVisibilityCache.DataElementType &= ~DataElementType.HeaderInfo;
                 }
                 else
                 {
-                    _currentVisibilityCache.DataElementType |= DataElementType.HedDataViewer;
+                    _currentVisibilityCache.DataElementType |= DataElementType.HeaderInfo;
                 }
 
                 UpdateVisibilitiesFromCache();
@@ -978,13 +978,13 @@ namespace WinGAEB
             try
             {
                 //update visibilities
-                if( ( _currentVisibilityCache.DataElementType & DataElementType.PreTxtViewer ) == DataElementType.PreTxtViewer )
+                if( ( _currentVisibilityCache.DataElementType & DataElementType.Preface ) == DataElementType.Preface )
                 {
-                    _currentVisibilityCache.DataElementType &= ~DataElementType.PreTxtViewer;
+                    _currentVisibilityCache.DataElementType &= ~DataElementType.Preface;
                 }
                 else
                 {
-                    _currentVisibilityCache.DataElementType |= DataElementType.PreTxtViewer;
+                    _currentVisibilityCache.DataElementType |= DataElementType.Preface;
                 }
 
                 UpdateVisibilitiesFromCache();
@@ -1029,13 +1029,13 @@ namespace WinGAEB
             try
             {
                 //update visibilities
-                if( ( _currentVisibilityCache.DataElementType & DataElementType.PstTxtViewer ) == DataElementType.PstTxtViewer )
+                if( ( _currentVisibilityCache.DataElementType & DataElementType.Trailer ) == DataElementType.Trailer )
                 {
-                    _currentVisibilityCache.DataElementType &= ~DataElementType.PstTxtViewer;
+                    _currentVisibilityCache.DataElementType &= ~DataElementType.Trailer;
                 }
                 else
                 {
-                    _currentVisibilityCache.DataElementType |= DataElementType.PstTxtViewer;
+                    _currentVisibilityCache.DataElementType |= DataElementType.Trailer;
                 }
 
                 UpdateVisibilitiesFromCache();
@@ -1092,16 +1092,16 @@ namespace WinGAEB
                 if( _myDataHandler != null && ParserGlobals.Instance.LoadingEditableDA86 == true )
                 {
                     //only x86 files are editable and can be sent back
-                    if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.ShowPositionListEditable )
+                    if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.PositionListPlus )
                     {
-                        SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.ShowPositionListEditable, false );
+                        SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.PositionListPlus, false );
                     }
                 }
                 else
                 {
-                    if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.ShowPositionList )
+                    if( _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.PositionList )
                     {
-                        SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.ShowPositionList, false );
+                        SetCurrentVisibilityCache( SingleVisibilityCache.CacheTypeEnum.PositionList, false );
                     }
                 }
             }
@@ -1157,9 +1157,9 @@ namespace WinGAEB
                 }
                 else
                 {
-                    _currentVisibilityCache.ContainsEditableMarkupElementType = ( ContainsEditableMarkupElementType.OpenPrice
-                        | ContainsEditableMarkupElementType.OpenTextComplement
-                        | ContainsEditableMarkupElementType.UsedUpBudget );
+                    _currentVisibilityCache.ContainsEditableMarkupElementType = ( ContainsEditableMarkupElementType.ContainsEmptyPrice
+                        | ContainsEditableMarkupElementType.ContainsEmptyBidderComplement
+                        | ContainsEditableMarkupElementType.ContainsNoEditableMarkupIsHeader );
                     _currentVisibilityCache.MarkupElementType &= ~MarkupElementType.MarkElem; //behold the visibility of the parents
                 }
 
@@ -1184,7 +1184,7 @@ namespace WinGAEB
                         // The filters for open entries, filled entries and bidder data can be used
                         // with DA83 or editable DA86 files. They are disabled while the
                         // negotiation protocol is shown.
-                        e.CanExecute = _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.ShowNegotiationProtocol;
+                        e.CanExecute = _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.EndCompilation;
                     }
                     else
                     {
@@ -1218,9 +1218,9 @@ namespace WinGAEB
                 }
                 else
                 {
-                    _currentVisibilityCache.ContainsEditableMarkupElementType = ( ContainsEditableMarkupElementType.FilledPrice
-                        | ContainsEditableMarkupElementType.FilledTextComplement
-                        | ContainsEditableMarkupElementType.UsedUpBudget );
+                    _currentVisibilityCache.ContainsEditableMarkupElementType = ( ContainsEditableMarkupElementType.ContainsFilledPrice
+                        | ContainsEditableMarkupElementType.ContainsFilledBidderComplement
+                        | ContainsEditableMarkupElementType.ContainsNoEditableMarkupIsHeader );
                     // The filled-entries filter adds MarkElem instead of removing it, so marker
                     // elements stay visible while the filter is active.
                     _currentVisibilityCache.MarkupElementType |= MarkupElementType.MarkElem; //behold the visibility of the parents
@@ -1234,7 +1234,7 @@ namespace WinGAEB
                     // The resulting four visibility values are written to the debug log so that
                     // the filter state applied to the data context can be traced.
                     String info = String.Format( CultureInfo.CurrentCulture, "_myDataHandler.DataContext.SetVisibility( {0}, {1}, {2}, {3})", _currentVisibilityCache.DataElementType, _currentVisibilityCache.MarkupElementType, _currentVisibilityCache.EditableMarkupElementType, _currentVisibilityCache.ContainsEditableMarkupElementType );
-                    WinGAEBGlobals.Instance.FileLog.Log( LogLevel.Debug, "FilledEntriesCommandHandler", info );
+                    WinGAEBGlobals.Instance.FileLog.Log( LogLevel.Blather, "FilledEntriesCommandHandler", info );
                 }
             }
             catch( Exception exc )
@@ -1251,7 +1251,7 @@ namespace WinGAEB
                     if( _myDataHandler.IsFileOpen == true
                             && ( _myDataHandler.MyGAEB?.IsDA83() == true || ParserGlobals.Instance.LoadingEditableDA86 == true ) )
                     {
-                        e.CanExecute = _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.ShowNegotiationProtocol;
+                        e.CanExecute = _currentVisibilityCache.CacheType != SingleVisibilityCache.CacheTypeEnum.EndCompilation;
                     }
                     else
                     {
@@ -1285,10 +1285,10 @@ namespace WinGAEB
                 }
                 else
                 {
-                    _currentVisibilityCache.ContainsEditableMarkupElementType = (ContainsEditableMarkupElementType.OpenTextComplement
-                        | ContainsEditableMarkupElementType.FilledTextComplement
-                        | ContainsEditableMarkupElementType.UsedUpBudget
-                        | ContainsEditableMarkupElementType.ShortTextMulti );
+                    _currentVisibilityCache.ContainsEditableMarkupElementType = (ContainsEditableMarkupElementType.ContainsEmptyBidderComplement
+                        | ContainsEditableMarkupElementType.ContainsFilledBidderComplement
+                        | ContainsEditableMarkupElementType.ContainsNoEditableMarkupIsHeader
+                        | ContainsEditableMarkupElementType.ContainsFilledBidderComment );
                     _currentVisibilityCache.MarkupElementType &= ~MarkupElementType.MarkElem; //behold the visibility of the parents
                 }
 
@@ -1324,7 +1324,7 @@ namespace WinGAEB
                         // An exact match with ShowAll is required. The editable and x86 full-view
                         // profiles therefore disable this filter even though they are also full
                         // views.
-                        e.CanExecute = _currentVisibilityCache.CacheType == SingleVisibilityCache.CacheTypeEnum.ShowAll;
+                        e.CanExecute = _currentVisibilityCache.CacheType == SingleVisibilityCache.CacheTypeEnum.All;
                     }
                     else
                     {

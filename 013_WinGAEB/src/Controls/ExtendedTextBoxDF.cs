@@ -42,7 +42,7 @@ namespace WinGAEB.Controls
                                 try
                                 {
                                     this.Focus();
-                                    WinGAEBGlobals.Instance.FileLog.TraceMessage(LogLevel.Debug, "ExtendedTextBox::DelayedFocus", String.Format("Focus: {0}", this.ID));
+                                    WinGAEBGlobals.Instance.FileLog.TraceMessage(LogLevel.Blather, "ExtendedTextBox::DelayedFocus", String.Format("Focus: {0}", this.ID));
                                 }
                                 catch (Exception ef)
                                 {

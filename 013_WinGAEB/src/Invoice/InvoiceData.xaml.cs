@@ -62,7 +62,7 @@ namespace WinGAEB.Invoice
                     CtlgAssignCheckBox.IsChecked = false;
                 }
                 //Steuerelemente belegen
-                if (InvoiceDialogType == DialogTypeEnum.FirstInvoice)
+                if (InvoiceDialogType == DialogTypeEnum.NewInvoice)
                 {
                     InvoiceNo.Text = "";
 
@@ -109,13 +109,13 @@ namespace WinGAEB.Invoice
                         // The combo indexes follow the XAML item order: 0 for AB, 1 for ZR, 2 for
                         // SL and 3 for ZA. FillMyData maps them back in the same order, so
                         // reordering the items breaks both methods.
-                        if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.AB)
+                        if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.deduction)
                             InvoiceType.SelectedIndex = 0;
-                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.ZR)
+                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.partfinalaccount)
                             InvoiceType.SelectedIndex = 1;
-                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.SL)
+                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.finalaccount)
                             InvoiceType.SelectedIndex = 2;
-                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.ZA)
+                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.advancepayment)
                             InvoiceType.SelectedIndex = 3;
                     }
                     else
@@ -143,7 +143,7 @@ namespace WinGAEB.Invoice
                     }
 
                     // Auftragstyp = Invoice.SettlementType
-                    if (MyData.InvoiceHeader.SettlementType == tgInvoiceHeaderSettlementType.Normal)
+                    if (MyData.InvoiceHeader.SettlementType == tgInvoiceHeaderSettlementType.accumulated)
                     {
                         SettlementType.SelectedIndex = 0;
                     }
@@ -177,13 +177,13 @@ namespace WinGAEB.Invoice
                         dpEndOfWorkDate.SelectedDate = MyData.Award.QtyDetermInfo.ServiceProvisionEndDateAsDate;
                     if (MyData.InvoiceHeader.InvoiceTypeSpecified)
                     {
-                        if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.AB)
+                        if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.deduction)
                             InvoiceType.SelectedIndex = 0;
-                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.ZR)
+                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.partfinalaccount)
                             InvoiceType.SelectedIndex = 1;
-                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.SL)
+                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.finalaccount)
                             InvoiceType.SelectedIndex = 2;
-                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.ZA)
+                        else if (MyData.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.advancepayment)
                             InvoiceType.SelectedIndex = 3;
                     }
                     else
@@ -198,7 +198,7 @@ namespace WinGAEB.Invoice
                             SequentialNo.Text = MyData.InvoiceHeader.SequentialNo;
                         }
                     }
-                    if (MyData.InvoiceHeader.SettlementType == tgInvoiceHeaderSettlementType.Normal)
+                    if (MyData.InvoiceHeader.SettlementType == tgInvoiceHeaderSettlementType.accumulated)
                     {
                         SettlementType.SelectedIndex = 0;
                     }
@@ -768,16 +768,16 @@ namespace WinGAEB.Invoice
                     switch (InvoiceType.SelectedIndex)
                     {
                         case 0:
-                            MyData.InvoiceHeader.InvoiceType = tgInvoiceHeaderInvoiceType.AB;
+                            MyData.InvoiceHeader.InvoiceType = tgInvoiceHeaderInvoiceType.deduction;
                             break;
                         case 1:
-                            MyData.InvoiceHeader.InvoiceType = tgInvoiceHeaderInvoiceType.ZR;
+                            MyData.InvoiceHeader.InvoiceType = tgInvoiceHeaderInvoiceType.partfinalaccount;
                             break;
                         case 2:
-                            MyData.InvoiceHeader.InvoiceType = tgInvoiceHeaderInvoiceType.SL;
+                            MyData.InvoiceHeader.InvoiceType = tgInvoiceHeaderInvoiceType.finalaccount;
                             break;
                         case 3:
-                            MyData.InvoiceHeader.InvoiceType = tgInvoiceHeaderInvoiceType.ZA;
+                            MyData.InvoiceHeader.InvoiceType = tgInvoiceHeaderInvoiceType.advancepayment;
                             break;
                         default:
                             MyData.InvoiceHeader.InvoiceTypeSpecified = false;
@@ -790,12 +790,12 @@ namespace WinGAEB.Invoice
                     MyData.InvoiceHeader.SequentialNo = null;
                 if (SettlementType.SelectedIndex == 0)
                 {
-                    MyData.InvoiceHeader.SettlementType = tgInvoiceHeaderSettlementType.Normal;
+                    MyData.InvoiceHeader.SettlementType = tgInvoiceHeaderSettlementType.accumulated;
                     MyData.InvoiceHeader.SettlementTypeSpecified = true;
                 }
                 else
                 {
-                    MyData.InvoiceHeader.SettlementType = tgInvoiceHeaderSettlementType.Closing;
+                    MyData.InvoiceHeader.SettlementType = tgInvoiceHeaderSettlementType.periodic;
                     MyData.InvoiceHeader.SettlementTypeSpecified = true;
                 }
                 if (!string.IsNullOrEmpty(OutlineAddText.Text))

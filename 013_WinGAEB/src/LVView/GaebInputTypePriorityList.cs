@@ -100,8 +100,8 @@ namespace WinGAEB.LVView
             // so first added ones gets higher priority
             _inputTypePriority = new List<GaebInputFieldType>();
             _inputTypePriority.Add(GaebInputFieldType.Lv);
-            _inputTypePriority.Add(GaebInputFieldType.Qty);
-            _inputTypePriority.Add(GaebInputFieldType.Up);
+            _inputTypePriority.Add(GaebInputFieldType.Quantity);
+            _inputTypePriority.Add(GaebInputFieldType.UnitPrice);
             _inputTypePriority.Add(GaebInputFieldType.Ip);
             _inputTypePriority.Add(GaebInputFieldType.Date);
             _inputTypePriority.Add(GaebInputFieldType.Bold);

@@ -1063,7 +1063,7 @@ namespace WinGAEB.LVView
 				catch (Exception exc)
 				{
 					// Key errors are only logged, so a bad key press never crashes the view.
-					WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Medium, "OnPreviewKeyDown", exc);
+					WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Warning, "OnPreviewKeyDown", exc);
 				}
 			}
 		}

@@ -155,12 +155,12 @@ namespace WinGAEB.LVView
                 {
                     // Only inline-type elements need the TextBlock container, and it is created
                     // lazily so that consecutive inline elements share one wrapped text block.
-                    if (realElement.Type == ElementType.LineBreak
-                        || realElement.Type == ElementType.Span
-                        || realElement.Type == ElementType.Button
-                        || realElement.Type == ElementType.Checkbox
+                    if (realElement.Type == ElementType.br
+                        || realElement.Type == ElementType.span
+                        || realElement.Type == ElementType.button
+                        || realElement.Type == ElementType.checkbox
                         || realElement.Type == ElementType.Image
-                        || realElement.Type == ElementType.Link)
+                        || realElement.Type == ElementType.link)
                     {
                         markupElementListItemsContainer = new TextBlock();
                         markupElementListItemsContainer.TextWrapping = TextWrapping.Wrap;
@@ -180,11 +180,11 @@ namespace WinGAEB.LVView
                 {
                     // A line break, span, image, button, link or checkbox always goes through the
                     // container check above first, so the container is not null in these cases.
-                    case ElementType.LineBreak:
+                    case ElementType.br:
                         markupElementListItemsContainer.Inlines.Add(new LineBreak());
                         break;
 
-                    case ElementType.PageBreak:
+                    case ElementType.pbr:
                         // A page break without a viewer throws, which gives a caller that builds
                         // without a viewer a signal to break the page; inside a viewer it is
                         // ignored.
@@ -195,8 +195,8 @@ namespace WinGAEB.LVView
 
                         break;
 
-                    case ElementType.DIV:
-                    case ElementType.Paragraph:
+                    case ElementType.div:
+                    case ElementType.p:
                         {
                             UIElement divAsGrid = CreateDiv(realElement);
 
@@ -214,7 +214,7 @@ namespace WinGAEB.LVView
 
                         break;
 
-                    case ElementType.Table:
+                    case ElementType.table:
                         UIElement applicationTable = CreateTable(realElement);
                         if (applicationTable != null)
                         {
@@ -225,7 +225,7 @@ namespace WinGAEB.LVView
                         UpdateParentPanel(parentPanel, parentPanel.MaxWidth);
                         break;
 
-                    case ElementType.Span:
+                    case ElementType.span:
                         {
                             Inline markupElementAsInline = null;
                             Inline spanAsSpan = CreateSpan(realElement);
@@ -279,8 +279,8 @@ namespace WinGAEB.LVView
                         markupElementListItemsContainer.Inlines.Add(imageUIElement);
                         break;
 
-                    case ElementType.Bullits:
-                    case ElementType.Numbers:
+                    case ElementType.ul:
+                    case ElementType.ol:
                         // MaxWidth is changed for list building and restored at the end of this
                         // case; CreateList and BuildAndFillOneGrid both reduce it while they run.
                         double oldMaxWidth = MaxWidth;
@@ -366,7 +366,7 @@ namespace WinGAEB.LVView
                         MaxWidth = oldMaxWidth;
                         break;
 
-                    case ElementType.Button:
+                    case ElementType.button:
                         // While the document is still loading, buttons and checkboxes are shown as
                         // plain spans; live controls are only created afterwards.
                         if (ParserGlobals.Instance.CurrentState == State.Loading)
@@ -395,7 +395,7 @@ namespace WinGAEB.LVView
 
                         break;
 
-                    case ElementType.Link:
+                    case ElementType.link:
                         Inline linkAsRun = CreateLink(realElement);
 
                         if (linkAsRun == null)
@@ -406,7 +406,7 @@ namespace WinGAEB.LVView
                         markupElementListItemsContainer.Inlines.Add(linkAsRun);
                         break;
 
-                    case ElementType.Checkbox:
+                    case ElementType.checkbox:
                         if (ParserGlobals.Instance.CurrentState == State.Loading)
                         {
                             Inline spannedCheckbox = CreateSpan(realElement);
@@ -554,7 +554,7 @@ namespace WinGAEB.LVView
                 int columncount = 0;
                 // Only visible TR children become rows; rowcount counts just these, so hidden rows
                 // leave no gaps in the grid.
-                if (rows.Type == ElementType.Table_TR && rows.VisibleEx)
+                if (rows.Type == ElementType.tr && rows.VisibleEx)
                 {
                     // add the next row
                     RowDefinition rd = new RowDefinition();
@@ -843,22 +843,22 @@ namespace WinGAEB.LVView
             KeyValuePair<string, string> pair;
             switch (markupElement.EditType)
             {
-                case EditableElementType.Number:
+                case EditableElementType.eNumber:
                     switch (markupElement.NumberFormat)
                     {
                         case NumberFormatType.LongCurrency:
-                        case NumberFormatType.Currency:
+                        case NumberFormatType.eCurrency:
                             textboxDataBinding.ValidationRules.Add(new CurrencyValidationRule());
                             // The key handler is added only for currency and long percentage
                             // boxes; the other number formats get validation only.
                             newTextbox.KeyDown += NumberBoxKeyDown;
                             break;
 
-                        case NumberFormatType.Percentage:
+                        case NumberFormatType.ePercentage:
                             textboxDataBinding.ValidationRules.Add(new PercentageValidationRule());
                             break;
 
-                        case NumberFormatType.LongPercentage:
+                        case NumberFormatType.eSignedPercentage:
                             PercentageValidationRule percentageValidationRule = new PercentageValidationRule();
                             // The long percentage accepts negative values as well, from -Max to
                             // Max.
@@ -869,7 +869,7 @@ namespace WinGAEB.LVView
 
                             break;
 
-                        case NumberFormatType.Integer:
+                        case NumberFormatType.eUInteger:
                             textboxDataBinding.ValidationRules.Add(new IntegerValidationRule());
                             break;
 
@@ -882,12 +882,12 @@ namespace WinGAEB.LVView
                     newTextbox.Style = Resources["NumberEditBox"] as Style;
                     break;
 
-                case EditableElementType.Multiline:
+                case EditableElementType.eMultiline:
                     newTextbox.Style = Resources["MultiLineTextEditBox"] as Style;
                     newTextbox.CatchesEnter = true;
                     break;
 
-                case EditableElementType.FormulaMultiLine:
+                case EditableElementType.eFormula:
                     newTextbox.Style = Resources["FormulaTextEditBox"] as Style;
                     newTextbox.CatchesEnter = true;
                     textboxDataBinding.Converter = new StringEmptyConverter();
@@ -896,16 +896,16 @@ namespace WinGAEB.LVView
                     textboxDataBinding.ConverterParameter = "Formelzeile:";
                     break;
 
-                case EditableElementType.FormulaComment:
+                case EditableElementType.eFormulaComment:
                     newTextbox.Style = Resources["FormulaCommentTextEditBox"] as Style;
                     break;
 
-                case EditableElementType.String:
+                case EditableElementType.eText:
                     newTextbox.Style = Resources["TextEditBox"] as Style;
                     break;
 
-                case EditableElementType.Date:
-                    if (markupElement.NumberFormat == NumberFormatType.Date)
+                case EditableElementType.eDate:
+                    if (markupElement.NumberFormat == NumberFormatType.eDate)
                     {
                         textboxDataBinding.ValidationRules.Add(new DateValidationRule());
                     }
@@ -928,7 +928,7 @@ namespace WinGAEB.LVView
             {
                 // Multiline boxes are always jumpable under a fixed field type; other boxes are
                 // added only outside editable DA86 loading or when the element allows it.
-                if (markupElement.EditType != EditableElementType.Multiline)
+                if (markupElement.EditType != EditableElementType.eMultiline)
                 {
                     if (!ParserGlobals.Instance.LoadingEditableDA86 || markupElement.EditableIfX86)
                     {
@@ -939,7 +939,7 @@ namespace WinGAEB.LVView
                 else
                 {
                     newTextbox.GotFocus += TheLVViewer.TextBoxFocus;
-                    _masterPanel.AddJumpableItem(newTextbox, GaebInputFieldType.VatPercentageOrPositionCommentExceptText);
+                    _masterPanel.AddJumpableItem(newTextbox, GaebInputFieldType.BidderComment);
                 }
             }
 
@@ -1009,7 +1009,7 @@ namespace WinGAEB.LVView
             }
 
             // create binding for input with discount(%) on position-level
-            if (markupElement.ValidDataParent.IsPosition && markupElement.InputFieldType == GaebInputFieldType.PositionDiscount)
+            if (markupElement.ValidDataParent.IsPosition && markupElement.InputFieldType == GaebInputFieldType.DiscountPercent)
             {
                 Binding rabattPosTextBoxBinding = new Binding("DiscountOnPositionLevelAllowed");
                 rabattPosTextBoxBinding.Mode = BindingMode.OneWay;
@@ -1076,7 +1076,7 @@ namespace WinGAEB.LVView
             }
 
             // exception copy string in tool, the only run element that can actively born focus != InputField
-            if (markupElement.NumberFormat == NumberFormatType.Currency)
+            if (markupElement.NumberFormat == NumberFormatType.eCurrency)
             {
                 newBoundRun.Focusable = true;
             }
@@ -1099,7 +1099,7 @@ namespace WinGAEB.LVView
             Inline newTextBox;
             switch (markupElement.NumberFormat)
             {
-                case NumberFormatType.Currency:
+                case NumberFormatType.eCurrency:
 
                     // create an textbox (textblock for breakline support)
                     BindableRun runSuffix = new BindableRun();
@@ -1133,8 +1133,8 @@ namespace WinGAEB.LVView
                     newTextBox = null;
                     break;
 
-                case NumberFormatType.Percentage:
-                case NumberFormatType.LongPercentage:
+                case NumberFormatType.ePercentage:
+                case NumberFormatType.eSignedPercentage:
                     Run newRun = new Run();
 #pragma warning disable VSTHRD010 // Aufruf von Member vom JoinableTaskFactory-Member hier nicht möglich
                     Style styleR = new Style(typeof(Run));
@@ -1286,7 +1286,7 @@ namespace WinGAEB.LVView
 
             // figure out which bullet type should be used
             string bulletType = "disc";
-            if (listElement.Type == ElementType.Numbers)
+            if (listElement.Type == ElementType.ol)
             {
                 bulletType = "decimal";
             }
@@ -1310,7 +1310,7 @@ namespace WinGAEB.LVView
             int numbersCounter = 1;
 
             // check if we have an ordered list to get the start integer
-            if (listElement.Type == ElementType.Numbers)
+            if (listElement.Type == ElementType.ol)
             {
                 ListMarkupElement theList = listElement as ListMarkupElement;
                 if (theList != null && !string.IsNullOrWhiteSpace(theList.StartValue) && int.TryParse(theList.StartValue, out int theStart))
@@ -1390,7 +1390,7 @@ namespace WinGAEB.LVView
             int itemsLeft = childCount - (itemsPerGrid * gridCount);
 
             // check for a ordered type list and get the start integer
-            if (listElement.Type == ElementType.Numbers)
+            if (listElement.Type == ElementType.ol)
             {
                 ListMarkupElement theList = listElement as ListMarkupElement;
                 if (theList != null && !string.IsNullOrWhiteSpace(theList.StartValue) && int.TryParse(theList.StartValue, out int listStart))
@@ -1455,7 +1455,7 @@ namespace WinGAEB.LVView
             // figure out which bullet type should be used
             string bulletType = "disc";
 
-            if (listElement != null && listElement.Type == ElementType.Numbers)
+            if (listElement != null && listElement.Type == ElementType.ol)
             {
                 bulletType = "decimal";
             }

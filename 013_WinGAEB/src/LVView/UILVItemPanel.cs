@@ -53,7 +53,7 @@ namespace WinGAEB.LVView
             }
             catch(InvalidCastException ex)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Fatal, "DataContextChanged", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Critical, "DataContextChanged", ex);
             }
         }
 

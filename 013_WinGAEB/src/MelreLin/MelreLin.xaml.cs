@@ -53,28 +53,28 @@ namespace WinGAEB
                         var filter = "GAEB X83 Angebotsaufforderung (*.x83)|*.x83|Alle Dateien|*.*";
                         switch (_myDataHandler.MyGAEB.Award.DP)
                         {
-                            case tgAwardDP._80:
+                            case tgAwardDP.Item80:
                                 // The label names X81 but the pattern is *.x80, so what the user
                                 // sees and what the dialog filters by differ for DP 80.
                                 filter = "GAEB X81 LV Katalog (*.x80)|*.x80|Alle Dateien|*.*";
                                 break;
-                            case tgAwardDP._81:
+                            case tgAwardDP.Item81:
                                 filter = "GAEB X81 Leistungsbeschreibung (*.x81)|*.x81|Alle Dateien|*.*";
                                 break;
-                            case tgAwardDP._82:
+                            case tgAwardDP.Item82:
                                 filter = "GAEB X82 Kostenansatz (*.x82)|*.x82|Alle Dateien|*.*";
                                 break;
-                            case tgAwardDP._83:
-                            case tgAwardDP._83Z:
+                            case tgAwardDP.Item83:
+                            case tgAwardDP.Item83Z:
                                 filter = "GAEB X83 Angebotsaufforderung (*.x83)|*.x83|Alle Dateien|*.*";
                                 break;
-                            case tgAwardDP._85:
+                            case tgAwardDP.Item85:
                                 filter = "GAEB X85 Nebenangebot (*.x85)|*.x85|Alle Dateien|*.*";
                                 break;
-                            case tgAwardDP._86:
-                            case tgAwardDP._86Z:
-                            case tgAwardDP._86R:
-                            case tgAwardDP._86RZ:
+                            case tgAwardDP.Item86:
+                            case tgAwardDP.Item86Z:
+                            case tgAwardDP.Item86ZE:
+                            case tgAwardDP.Item86ZR:
                                 filter = "GAEB X86 Auftrag (*.x86)|*.x86|Alle Dateien|*.*";
                                 break;
                         }
@@ -118,7 +118,7 @@ namespace WinGAEB
                     }
                     catch(Exception ex)
                     {
-                        WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "SaveAsReducedXMLCommandHandler", ex);
+                        WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveAsReducedXMLCommandHandler", ex);
                     }
                 }
 
@@ -130,7 +130,7 @@ namespace WinGAEB
 
             catch (Exception Ex)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "MainWindow::SaveAsReducedXMLCommandHandler", Ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error, "MainWindow::SaveAsReducedXMLCommandHandler", Ex);
             }
             else
             {
@@ -473,7 +473,7 @@ namespace WinGAEB
             }
             catch (Exception ex)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR,"MainWindow::PrintCommandHandler", ex); 
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error,"MainWindow::PrintCommandHandler", ex); 
             }
             LVView.FocusElement();
         }
@@ -628,7 +628,7 @@ namespace WinGAEB
                         // 3 for DA81 data; without it GAEB 90 is index 2.
                         od.FilterIndex = 1;
                         if (_myDataHandler.MyGAEB != null)
-                            if (_myDataHandler.MyGAEB.GaebFormatType == GAEBType.GAEBDA81)
+                            if (_myDataHandler.MyGAEB.GaebFormatType == GAEBType.GAEB90)
                                 od.FilterIndex = 3;
                     }
                     else
@@ -636,7 +636,7 @@ namespace WinGAEB
                         od.Filter = "GAEB X84-Dokumente (*.x84)|*.x84|GAEB 90 Dateien (*.d84)|*.d84|Alle Dateien|*.*";
                         od.FilterIndex = 1;
                         if (_myDataHandler.MyGAEB != null)
-                            if (_myDataHandler.MyGAEB.GaebFormatType == GAEBType.GAEBDA81)
+                            if (_myDataHandler.MyGAEB.GaebFormatType == GAEBType.GAEB90)
                                 od.FilterIndex = 2;
                     }
                     od.InitialDirectory = _myDataHandler.CurrentMainFileInfo.DirectoryName;
@@ -761,7 +761,7 @@ namespace WinGAEB
             }
             catch (Exception ex)
             {
-                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR,"MainWindow::PageViewCommandHandler", ex);
+                WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error,"MainWindow::PageViewCommandHandler", ex);
             }
             LVView.FocusElement();
         }
@@ -801,7 +801,7 @@ namespace WinGAEB
                 }
                 catch (Exception ex)
                 {
-                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.ERROR,"MainWindow::QuickPrintCommandHandler", ex);
+                    WinGAEBGlobals.Instance.FileLog.LogException(LogLevel.Error,"MainWindow::QuickPrintCommandHandler", ex);
                 }
                 finally
                 {

@@ -49,7 +49,7 @@ namespace WinGAEB
                         {
                             // A GAEB 90 source cannot produce a quantity sheet, so the handler
                             // returns before any dialog is shown.
-                            if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GaebParser90)
+                            if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GAEB90)
                             {
                                 string caption = "Aufmaß speichern";
                                 string message = "Aufmaß für GAEB 90 Dateien ist nicht implementiert";
@@ -82,27 +82,27 @@ namespace WinGAEB
                                     invoiceType = _myDataHandler.MyGAEB.InvoiceHeader.InvoiceType;
                                     // An invoice type not listed here leaves the type word empty,
                                     // and the name then contains only the surrounding spaces.
-                                    if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.AR)
+                                    if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.deduction)
                                     {
                                         typeSearchText = "Abschlag";
                                     }
-                                    else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.SR)
+                                    else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.finalaccount)
                                     {
                                         typeSearchText = "Schluss";
                                     }
-                                    else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.TR)
+                                    else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.partfinalaccount)
                                     {
                                         typeSearchText = "Teilschluss";
                                     }
-                                    else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.VR)
+                                    else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.advancepayment)
                                     {
                                         typeSearchText = "Vorauszahlung";
                                     }
-                                    else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.Einzelrechnung)
+                                    else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.singleinvoice)
                                     {
                                         typeSearchText = "Einzelrechnung";
                                     }
-                                    else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.Prüfrechnung)
+                                    else if (_myDataHandler.MyGAEB.InvoiceHeader.InvoiceType == tgInvoiceHeaderInvoiceType.reviewedinvoice)
                                     {
                                         typeSearchText = "Prüfrechnung";
                                     }
@@ -141,7 +141,7 @@ namespace WinGAEB
                             dlg.FileName = invoiceFileName;
                             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                             {
-                                if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GaebParser90)
+                                if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GAEB90)
                                 {
                                     string caption = "Aufmaß speichern";
                                     string message = "Aufmaß für GAEB 90 Dateien ist nicht implementiert";
@@ -175,7 +175,7 @@ namespace WinGAEB
                         else
                         {
                             // Filter setzen
-                            if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GaebParser90)
+                            if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GAEB90)
                             {
                                 dlg.Filter = "D84 GAEB 90 Angebot (*.d84)|*.d84";
                                 dlg.FilterIndex = 1;
@@ -277,7 +277,7 @@ namespace WinGAEB
                                 // go ahead without asking.
                                 if (bidderNameLengthCheck)
                                 {
-                                    if (_myDataHandler.MyGAEB.GaebFormatType != InfoClass.GAEBType.GaebParser90)
+                                    if (_myDataHandler.MyGAEB.GaebFormatType != InfoClass.GAEBType.GAEB90)
                                         if (System.Windows.MessageBox.Show(
                                                 "Ihr Firmenname ist länger als die von GAEB XML vorgesehenen 40 Zeichen. Dies kann in seltenen Fällen zu Problemen bei der Verarbeitung Ihres Angebots führen.\rSoll der Firmenname gekürzt und der zu lange Teil in ein zweites Feld umgebrochen werden?",
                                                 "Frage",
@@ -311,7 +311,7 @@ namespace WinGAEB
                                 // prompt below is not shown.
                                 if (!string.IsNullOrEmpty(filename))
                                 {
-                                    if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GaebParser90)
+                                    if (_myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GAEB90)
                                     {
                                         if (_myDataHandler.SaveD84ToFile(filename))
                                             e.Handled = true;
@@ -376,7 +376,7 @@ namespace WinGAEB
                 // The && binds tighter than ||, so LoadingEditableDA86 alone enables the command,
                 // even in viewer mode or without the external write right.
                 e.CanExecute = WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal &&
-                               !WinGAEBGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.Viewer) ||
+                               !WinGAEBGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.ReadOnly) ||
                                ParserGlobals.Instance.LoadingEditableDA86;
 
             }
@@ -461,10 +461,10 @@ namespace WinGAEB
             {
                 // For DA81, 82, 83, 85 or 86 documents read by the XML 81 parser, the raw write
                 // right decides. GAEB 90 documents are always allowed.
-                if (_myDataHandler.MyGAEB.IsDA8_01256_() == true && _myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GaebParser81)
+                if (_myDataHandler.MyGAEB.IsDA8_01256_() == true && _myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GAEBXML)
                     e.CanExecute = WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowedRaw;
                 else
-                    e.CanExecute = _myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GaebParser90; // for 90
+                    e.CanExecute = _myDataHandler.MyGAEB.GaebFormatType == InfoClass.GAEBType.GAEB90; // for 90
             }
             else
                 e.CanExecute = false;
@@ -546,16 +546,16 @@ namespace WinGAEB
                     // An OZ mask that is too long aborts the conversion. A long index only
                     // produces a warning and the conversion continues with the index cut off. Any
                     // other error aborts.
-                    if (comp != OzMask.CompatibilityError.NoError)
+                    if (comp != OzMask.CompatibilityError.None)
                     {
-                        if (comp == OzMask.CompatibilityError.ErrorOzTooLong)
+                        if (comp == OzMask.CompatibilityError.TooLong)
                         {
                             System.Windows.MessageBox.Show("Die OZ-Maske ist für die Kovertierungt nach GAEB 90 zu lang. Eine Konvertierung ist nicht möglich",
                             "Fehler beim Konvertieren",
                             MessageBoxButton.OK, MessageBoxImage.Hand);
                             return;
                         }
-                        else if (comp == OzMask.CompatibilityError.ErrorIndexTooLong)
+                        else if (comp == OzMask.CompatibilityError.TooLongIndexOnly)
                         {
                             System.Windows.MessageBox.Show("Die OZ-Maske ist für die Kovertierungt nach GAEB 90 zu lang. Eine Konvertierung kann dazu führen, dass die Datei mit anderer GAEB-fähiger Software nicht verarbeitet werden kann. Der Index wird abgeschnitten.",
                             "Problem beim Konvertieren",
@@ -672,7 +672,7 @@ namespace WinGAEB
                                    && _myDataHandler.MyGAEB.IsDA86ZE() != true
                                    && _myDataHandler.MyGAEB.IsDA86ZR() != true)
                                ;
-                e.CanExecute &= _myDataHandler.MyGAEB.GaebFormatType != InfoClass.GAEBType.GaebParser90;
+                e.CanExecute &= _myDataHandler.MyGAEB.GaebFormatType != InfoClass.GAEBType.GAEB90;
 
             }
             else

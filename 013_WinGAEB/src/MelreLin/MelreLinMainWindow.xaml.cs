@@ -290,7 +290,7 @@ namespace WinGAEB
 
             // With a manual license or a DA 8 document, external write access also needs the Excel
             // import/export right and an editable DA86 load. Everything else may always write.
-            if (WinGAEBGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.ManualLicense) || (_myDataHandler.CurrentMainFile != null && (this._myDataHandler.MyGAEB?.IsDA8_01256_() ?? false)))
+            if (WinGAEBGlobals.Instance.AppArgs.HasFlag(ApplicationArguments.License) || (_myDataHandler.CurrentMainFile != null && (this._myDataHandler.MyGAEB?.IsDA8_01256_() ?? false)))
             {
                 WinGAEBGlobals.Instance.GlobalCopyProtection.D84WriteAllowedExternal = WinGAEBGlobals.Instance.GlobalCopyProtection.ExcelImportExport && FenveLin.ParserGlobals.Instance.LoadingEditableDA86;
             }
@@ -355,7 +355,7 @@ namespace WinGAEB
                     this.PosListBtn.IsChecked = false;
                     this.EndCompilationBtn.IsChecked = false;
                     this.ShowBidUpDownBtn.IsChecked = true;
-                    this.SetCurrentVisibilityCache(SingleVisibilityCache.CacheTypeEnum.A89Only, false);
+                    this.SetCurrentVisibilityCache(SingleVisibilityCache.CacheTypeEnum.BidUpDown, false);
                     // The Bill bit is subtracted only when it is set, so the subtraction can never
                     // clear a different flag or underflow.
                     if ((this._currentVisibilityCache.EditableMarkupElementType & EditableMarkupElementType.Bill) == EditableMarkupElementType.Bill)
@@ -382,11 +382,11 @@ namespace WinGAEB
                     // bills not editable.
                     if (FenveLin.ParserGlobals.Instance.LoadingEditableDA86)
                     {
-                        this.SetCurrentVisibilityCache(SingleVisibilityCache.CacheTypeEnum.UapAll, false);
+                        this.SetCurrentVisibilityCache(SingleVisibilityCache.CacheTypeEnum.AllElementsNoDetailsPlus, false);
                     }
                     else if (this._myDataHandler.MyGAEB != null && this._myDataHandler.MyGAEB.ContainsX86BillMarker())
                     {
-                        this.SetCurrentVisibilityCache(SingleVisibilityCache.CacheTypeEnum.PmAll, false);
+                        this.SetCurrentVisibilityCache(SingleVisibilityCache.CacheTypeEnum.AllElementsNoDetails, false);
                     }
                     else
                     {

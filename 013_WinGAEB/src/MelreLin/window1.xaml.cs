@@ -245,7 +245,7 @@ namespace WinGAEB
                     string sAdd = string.Empty;
                     // The command-line license is passed on only when the app was started with the
                     // Admin flag, so the child instance runs under the same license.
-                    if ((WinGAEBGlobals.Instance.AppArgs & ApplicationArguments.Admin) == ApplicationArguments.Admin)
+                    if ((WinGAEBGlobals.Instance.AppArgs & ApplicationArguments.License) == ApplicationArguments.License)
                         sLic = string.Format(CultureInfo.InvariantCulture, " -k \"{0}\"", (System.Windows.Application.Current as App).CommandLineLicense);
                     if (_validationWithAdditionalFile)
                         sAdd = string.Format(CultureInfo.InvariantCulture, " -a \"{0}\"", addFile);

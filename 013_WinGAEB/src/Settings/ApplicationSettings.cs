@@ -77,7 +77,7 @@ namespace WinGAEB.Settings
 
             ReducedVAT = 7.0;
             ReducedVATSpecified = false;
-            Currency = Currency.EURO;
+            Currency = Currency.EUR;
             CurrencyStrings = new CurrencyStrings("EUR");
             CurrenciesStrings = new List<CurrencyStrings>();
 
@@ -250,7 +250,7 @@ namespace WinGAEB.Settings
                     }
                 }
                 catch (Exception e)
-                { ParserGlobals.Instance.FileLog.LogException(LogLevel.ERROR, "ExcelExportOptions", e); }
+                { ParserGlobals.Instance.FileLog.LogException(LogLevel.Error, "ExcelExportOptions", e); }
             }
         }
 
