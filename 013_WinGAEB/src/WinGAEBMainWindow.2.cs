@@ -65,7 +65,7 @@ namespace WinGAEB {
             else {
                 LongTextBtn.IsChecked = false;
             }
-            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.ShortText) != 0) {
+            if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.OutlineTextMulti) != 0) {
                 ShortTextMultiBtn.IsChecked = true;
             }
             else {

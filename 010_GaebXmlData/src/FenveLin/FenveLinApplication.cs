@@ -54,7 +54,24 @@ namespace FenveLin {
 		NoLongtextExport	= 1 << 13,
 		SyntaxCheck			= 1 << 14,
 		BimLinks			= 1 << 15,
-		DockWindow			= 1 << 16
+		DockWindow			= 1 << 16,
+		// console
+		reduce8x			= 1 << 17,
+		reduce8384			= 1 << 18,
+		reduce8631			= 1 << 19,
+		reduce8686			= 1 << 20,
+		OldVerifyFile		= 1 << 21,
+		saveXlsx			= 1 << 22,
+		PdfPrint			= 1 << 23,
+		noExtendedFontSizeLimitation = 1 << 24,
+		// desktop application
+		Ext24Test			= 1 << 25,
+		AutoCreateDA84		= 1 << 26,
+		NoBALErrorWindow	= 1 << 27,
+		AutoSaveAfterCloseProhibited = 1 << 28,
+		UseWinGAEBVergabe	= 1 << 29,
+		UseWinGAEBVergabe3	= 1 << 30,
+		HideWriteFunctions	= 1 << 31
 
 	}
 }

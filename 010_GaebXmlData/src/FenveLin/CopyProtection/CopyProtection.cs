@@ -136,6 +136,10 @@ namespace FenveLin.CopyProtection {
 		F_KANKORE				= 0x1000000000,
 		F_SIGNATUR				= 0x2000000000,
 		F_VERSCHLUESSELUNG		= 0x4000000000,
-		F_PSS					= 0x8000000000
+		F_PSS					= 0x8000000000,
+		WorkWithoutLicense		= 0x10000000000,
+
+		/** @brief Reduzierte GAEB XML (Konsole), mit der Kommandozeilen-Lizenz */
+		GaebXmlToReducedGaebXml	= F_KOMMANDOZEILE
 	}
 }

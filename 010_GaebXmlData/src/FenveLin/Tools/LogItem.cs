@@ -9,6 +9,8 @@ namespace FenveLin.Tools {
 		Warning,
 		Error,
 		Critical,
+		// always written
+		Prio0,
 	}
 
  	public enum LogFormat 
