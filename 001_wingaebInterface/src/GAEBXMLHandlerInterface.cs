@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using FenveLin.LoadStatistics;
-using FenveLin.Loader;
 
 namespace wingaebInterface
 {

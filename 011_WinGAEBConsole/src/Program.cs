@@ -327,7 +327,7 @@ namespace WinGAEBConsole
                         _resultFileToCreate = args[i + 1];
                         i++;
                     }
-                    else if ((argument == "-v") || (argument == "/v"))
+                    else if ((argument == "-v") || (argument == "/v") || (argument == "--validate"))
                     {
                         _appArgs |= ApplicationArguments.VerifyFile;
                         _statisticsFileToCreate = args[i + 1];
@@ -837,11 +837,11 @@ namespace WinGAEBConsole
 
                     if (fileContent != null)
                     {
-                        // noGAEBDA means the content was not recognised as any GAEB exchange
+                        // none means the content was not recognised as any GAEB exchange
                         // phase. This is reported as code 2.
                         if (MyDataHandler.C_ReadGaebXmlString(fileContent,
                             inputFileName) ==
-                            InfoClass.GAEBType.noGAEBDA)
+                            InfoClass.GAEBType.none)
                         {
                             returnCode = (int)CreationReturnCodes.fileNotExisting;
                             Console.Error.WriteLine("Ladefehler");
@@ -986,7 +986,7 @@ namespace WinGAEBConsole
                         {
                             if (MyDataHandler.C_ReadGaebXmlString(fileContent1,
                                     inputFileName1) ==
-                                InfoClass.GAEBType.noGAEBDA)
+                                InfoClass.GAEBType.none)
                             {
                                 returnCode = (int)CreationReturnCodes.fileNotExisting;
                                 Console.Error.WriteLine("Ladefehler");

@@ -386,10 +386,17 @@ namespace FenveLin
 
 				loadStatistics = null;
 				Exception resultException = null;
-				_myGAEB.GetGAEB90Export
+				GAEB90ExportRootNode root = _myGAEB.GetGAEB90Export
 					(_vatRateCenter
 					, InfoClassObject.TopLevelAreLots
 					, out loadStatistics);
+				// the export tree writes its records to a file, which is read back as the result
+				string tempFile = System.IO.Path.GetTempFileName();
+				if (!loadStatistics.HasFatalErrors() && root.SaveToGAEB90File(tempFile, out resultException, loadStatistics))
+				{
+					result = System.IO.File.ReadAllText(tempFile, Encoding.GetEncoding("CP850"));
+				}
+				System.IO.File.Delete(tempFile);
 				if (loadStatistics.HasFatalErrors())
 				{
 					// Errors are put on top so the conversion failure is listed before the

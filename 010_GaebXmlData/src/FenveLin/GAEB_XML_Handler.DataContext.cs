@@ -16,8 +16,8 @@ namespace FenveLin
         /// <summary>
         /// Builds the data-context tree anew from the loaded GAEB data (after loading, merging or
         /// importing) and hands it to the views. track collects the messages of the build and
-        /// becomes the handler's load statistics; awardFileType and caller are the loaded request
-        /// and offer types, ozMask the OZ structure of a GAEB 90 file.
+        /// becomes the handler's load statistics when a main file is loaded; awardFileType and
+        /// caller are the loaded request and offer types, ozMask the OZ structure of a GAEB 90 file.
         /// </summary>
         public void UpdateDataContext(LoadStatistics.LoadStatistics track, string calculateFileNamesFromPath,
             InfoClass.FileLoadedType awardFileType, InfoClass.FileLoadedType caller, InfoClass.GAEBType gaebFormatType,
@@ -36,10 +36,15 @@ namespace FenveLin
             if (_myGAEB != null)
             {
                 _myGAEB.UpdateTree(root, info);
+                _myGAEB.MyInternalInfo.PositionCount = root.Positions;
             }
 
             _infoClassObject = info;
-            _loadStatistics = track;
+            // an additional file's statistics are merged into the main file's by the callers
+            if (_loadStatistics == null || caller == InfoClass.FileLoadedType.none)
+            {
+                _loadStatistics = track;
+            }
             DataContext = root;
         }
     }
