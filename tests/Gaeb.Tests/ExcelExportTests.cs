@@ -1,0 +1,38 @@
+using System.Linq;
+using ClosedXML.Excel;
+using FenveLin;
+using Xunit;
+using static Gaeb.Tests.GaebFiles;
+
+namespace Gaeb.Tests
+{
+    public class ExcelExportTests
+    {
+        [Fact]
+        public void XlsxExport_HasHeaderGroupAndPositions()
+        {
+            var handler = Load("tender.x83");
+
+            using (var stream = handler.XlsxExcelExportString(ExportType.everything, out var statistics))
+            using (var workbook = new XLWorkbook(stream))
+            {
+                var sheet = workbook.Worksheets.First();
+                var header = sheet.Row(1).CellsUsed().Select(c => c.GetString()).ToList();
+                int Col(string name) => header.IndexOf(name) + 1;
+                Assert.True(Col("TYP") > 0 && Col("OZ") > 0 && Col("Menge") > 0 && Col("Einheit") > 0 && Col("Kurztext") > 0);
+
+                var rows = sheet.RowsUsed().Skip(1).ToList();
+                Assert.Contains(rows, r => r.Cell(Col("TYP")).GetString() == "H0");
+                var group = rows.Single(r => r.Cell(Col("TYP")).GetString() == "H1");
+                Assert.Equal("01", group.Cell(Col("OZ")).GetString());
+                Assert.Equal("Erdarbeiten", group.Cell(Col("Kurztext")).GetString());
+
+                var positions = rows.Where(r => r.Cell(Col("TYP")).GetString() == "PE").ToList();
+                Assert.Equal(new[] { "01.0010", "01.0020" }, positions.Select(r => r.Cell(Col("OZ")).GetString()));
+                Assert.Equal(new[] { "Oberboden abtragen", "Baugrube ausheben" }, positions.Select(r => r.Cell(Col("Kurztext")).GetString()));
+                Assert.Equal(new[] { 125.0, 80.0 }, positions.Select(r => r.Cell(Col("Menge")).GetDouble()));
+                Assert.All(positions, r => Assert.Equal("m3", r.Cell(Col("Einheit")).GetString()));
+            }
+        }
+    }
+}

@@ -1,0 +1,147 @@
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using FenveLin;
+using FenveLin.LoadStatistics;
+using Xunit;
+using static Gaeb.Tests.GaebFiles;
+
+namespace Gaeb.Tests
+{
+    /// <summary>
+    /// The console's jobs, called on FenveLin.GAEB_XML_Handler the way WinGAEBConsole's Program
+    /// calls them (behind its licence check).
+    /// </summary>
+    public class GaebHandlerTests
+    {
+        static XNamespace Ns(XDocument doc) => doc.Root.Name.Namespace;
+
+        static XElement[] Items(XDocument doc) => doc.Descendants(Ns(doc) + "Item").ToArray();
+
+        [Fact]
+        public void ReadOneFile_BuildsTreeOfGroupAndPositions()
+        {
+            var handler = Load("tender.x83");
+
+            var group = Node(Node(handler.DataContext, "Leistungsverzeichnis"), "01 Erdarbeiten");
+            Assert.Equal(NodeType.Node, group.Type);
+            Assert.Equal(new[] { "0010 Oberboden abtragen", "0020 Baugrube ausheben" }, group.Children.Select(c => c.Name));
+            var position = group.Children[0];
+            Assert.Equal(NodeType.Position, position.Type);
+            Assert.Equal("01.0010", position.Oz);
+            Assert.Equal("Oberboden abtragen", position.ShortTextString);
+            Assert.Contains("Dicke bis 30 cm.", position.LongTextString);
+            Assert.Equal(125.000M, position.OwnPrice.Quantity);
+            Assert.Equal("m3", position.OwnPrice.QuantityUnit);
+            Assert.Equal(2, handler.DataContext.Positions);
+            Assert.False(handler.GetLoadStatistics().HasFatalErrors());
+        }
+
+        [Fact]
+        public void ReadTwoFiles_TakesOfferPricesIntoTender()
+        {
+            var handler = Load("tender.x83", "offer.x84");
+
+            var group = Node(Node(handler.DataContext, "Leistungsverzeichnis"), "01 Erdarbeiten");
+            Assert.Equal(new[] { 12.50M, 20.00M }, group.Children.Select(c => c.OwnPrice.SinglePrice));
+            Assert.Equal(3162.50M, group.SumPrices.TreePriceFullAsDecimal);
+            // the offer matches the tender in its positions
+            Assert.Empty(XDocument.Parse(handler.NewLoadStatisticsFromGaebXmlToReducedXml()).Descendants("Errors").Elements());
+        }
+
+        [Fact]
+        public void LoadStatistics_DescribeTenderAndOffer()
+        {
+            var handler = Load("tender.x83", "offer.x84");
+
+            var protocol = XDocument.Parse(handler.NewLoadStatisticsFromGaebXmlToReducedXml()).Root.Element("GaebData");
+            Assert.Equal("83", protocol.Element("FileInformationAward").Element("DataExchangePhase").Value);
+            Assert.Equal("Rohbau", protocol.Element("FileInformationAward").Element("BoQName").Value);
+            Assert.Equal("offer.x84", protocol.Element("FileInformationQuote").Element("FileName").Value);
+            Assert.Equal("3162.50", protocol.Element("TotalsRead").Element("Total").Value);
+
+            var old = XDocument.Parse(handler.LoadStatisticsFromGaebXmlToReducedXml()).Root;
+            Assert.Equal("LoadStatistics", old.Name.LocalName);
+            Assert.Empty(old.Element("Errors").Elements());
+            // the tender's messages and the offer's
+            var info = old.Element("Info").Elements().Select(i => i.Element("Key").Value + ": " + i.Element("Value").Value).ToList();
+            Assert.Contains("Eingelesene Daten XML String: Es wurden 2090 Zeichen eingelesen.", info);
+            Assert.Contains("Zugeordnete Daten: Es wurden Daten in 2 Positionen übernommen.", info);
+        }
+
+        [Fact]
+        public void GaebXmlToReducedXml_KeepsPositionsAndMakesProvisionalItemsWithoutTotal()
+        {
+            var handler = new GAEB_XML_Handler(null);
+            var tender = Read("tender.x83").Replace("<QU>m3</QU>", "<QU>m3</QU><Provis>WithTotal</Provis>");
+
+            var reduced = XDocument.Parse(handler.C_GaebXmlToReducedXml(tender, ".x83"));
+
+            Assert.Equal("http://www.gaeb.de/GAEB_DA_XML/200407", Ns(reduced).NamespaceName);
+            Assert.Equal("wingaeb xml reduced", reduced.Descendants(Ns(reduced) + "ProgSystem").Single().Value);
+            Assert.Equal(new[] { "0010", "0020" }, Items(reduced).Select(i => (string)i.Attribute("RNoPart")));
+            Assert.Equal(new[] { "125.000", "80.000" }, Items(reduced).Select(i => i.Element(Ns(reduced) + "Qty").Value));
+            Assert.All(Items(reduced), i => Assert.Equal("WithoutTotal", i.Element(Ns(reduced) + "Provis").Value));
+            Assert.Equal(2, XDocument.Parse(handler.GetLoadStatisticsAsString()).Descendants("ErrorNumber").Count(e => e.Value == "W2242"));
+        }
+
+        [Fact]
+        public void GaebXml83And84ToReducedX84_CarriesOfferPrices()
+        {
+            var reduced = XDocument.Parse(new GAEB_XML_Handler(null).C_GaebXml83And84ToReducedX84(Read("tender.x83"), Read("offer.x84")));
+
+            Assert.Equal("84", reduced.Descendants(Ns(reduced) + "DP").Single().Value);
+            Assert.Equal(new[] { "12.50", "20.00" }, Items(reduced).Select(i => i.Element(Ns(reduced) + "UP").Value));
+            Assert.Equal(new[] { "1562.50", "1600.00" }, Items(reduced).Select(i => i.Element(Ns(reduced) + "IT").Value));
+            // an offer carries no texts
+            Assert.Empty(reduced.Descendants(Ns(reduced) + "Description"));
+        }
+
+        [Fact]
+        public void GaebXml86And31ToReducedX31_CarriesMeasuredQuantities()
+        {
+            var reduced = XDocument.Parse(new GAEB_XML_Handler(null).C_GaebXml86And31ToReducedX31(Read("order.x86"), Read("quantities.x31")));
+
+            Assert.Equal("31", reduced.Descendants(Ns(reduced) + "DP").Single().Value);
+            Assert.Equal(new[] { "130.000", "75.500" },
+                Items(reduced).Select(i => i.Element(Ns(reduced) + "QtyDeterm").Element(Ns(reduced) + "Qty").Value));
+        }
+
+        [Fact]
+        public void GaebXml86And86ToReducedX86_KeepsIdsOfOldOrderAndNewQuantities()
+        {
+            var handler = new GAEB_XML_Handler(null);
+
+            var merged = XDocument.Parse(handler.C_GaebXml86And86ToReducedX86(Read("order.x86"), Read("order2.x86")));
+
+            // positions of the old order keep its IDs, a position only in the new one is marked new
+            Assert.Equal(new[] { "I1", "I2", "NEU00001" }, Items(merged).Select(i => (string)i.Attribute("ID")));
+            Assert.Equal(new[] { "125.000", "90.000", "10.000" }, Items(merged).Select(i => i.Element(Ns(merged) + "Qty").Value));
+            Assert.Equal(new[] { "1562.50", "1800.00", "300.00" }, Items(merged).Select(i => i.Element(Ns(merged) + "IT").Value));
+        }
+
+        [Fact]
+        public void ErrorPaths_GiveTheTypesTheConsoleMapsToItsCodes()
+        {
+            // code 2: the file is missing
+            Assert.Equal("unknown", GAEB_XML_Handler.FileType(Path("missing.x83"), out Exception missing));
+            Assert.IsType<System.IO.FileNotFoundException>(missing);
+
+            // code 2: not GAEB, nothing is read
+            Assert.Equal("OTHERXML", GAEB_XML_Handler.FileType(Path("notgaeb.xml"), out Exception ex));
+            Assert.Null(ex);
+            var handler = new GAEB_XML_Handler(null);
+            Assert.Equal(InfoClass.GAEBType.none, handler.C_ReadGaebXmlString(Read("notgaeb.xml"), ".xml"));
+            Assert.True(handler.GetLoadStatistics().HasFatalErrors());
+
+            // code 7: GAEB 2000
+            Assert.Equal("GAEB2000", GAEB_XML_Handler.FileType(Path("old2000.p83"), out ex));
+            Assert.Null(ex);
+
+            // a second file that is not a usable offer is refused with fatal errors
+            handler = Load("tender.x83");
+            Assert.True(handler.C_LoadAdditionalOffer(Read("old2000.p83"), Path("old2000.p83")).HasFatalErrors());
+            Assert.True(handler.C_LoadAdditionalOffer(Read("notgaeb.xml"), Path("notgaeb.xml")).HasFatalErrors());
+        }
+    }
+}
