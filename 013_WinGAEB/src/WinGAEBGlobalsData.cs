@@ -199,7 +199,7 @@ public class WinGAEBGlobalsData : ParserGlobalsData {
     }
 
     // Created outside the try so logging works even when folder setup failed.
-    FileLog = new FileLogger(WingaebLogPath + "wingaeblog.txt", LogLevel.Info, LogFormat.WingaebFormat, "", true, true);
+    FileLog = new FileLogger(WingaebLogPath + "wingaeblog.txt", LogLevel.Info, LogFormat.WithDateTimeAndLogLevel, "", true, true);
     FileLog.Log(LogLevel.Info, "Init", "Globals initialized.");
   }
   public const string JumpAnchorExtension = "_jumpanchor";

@@ -97,13 +97,13 @@ namespace WinGAEB {
             else {
                 TextCatNumberBtn.IsChecked = false;
             }
-            if ((_currentVisibilityCache.EditableMarkupElementType & EditableMarkupElementType.BidderComment) != 0) {
+            if ((_currentVisibilityCache.EditableMarkupElementType & EditableMarkupElementType.EmptyBidderComment) != 0) {
                 BidderCommentBtn.IsChecked = true;
             }
             else {
                 BidderCommentBtn.IsChecked = false;
             }
-            if ((_currentVisibilityCache.EditableMarkupElementType & EditableMarkupElementType.Discount) != 0) {
+            if ((_currentVisibilityCache.EditableMarkupElementType & EditableMarkupElementType.EmptyDiscount) != 0) {
                 DiscountBtn.IsChecked = true;
             }
             else {
@@ -349,8 +349,8 @@ namespace WinGAEB {
                     // Outside the NACHTRAG state, discount editing is stripped from the top-level
                     // view every time it is selected. A toggle made there earlier does not survive
                     // a view switch.
-                    if ((_currentVisibilityCache.EditableMarkupElementType & EditableMarkupElementType.Discount) != 0) {
-                        _currentVisibilityCache.EditableMarkupElementType &= ~EditableMarkupElementType.Discount;
+                    if ((_currentVisibilityCache.EditableMarkupElementType & EditableMarkupElementType.EmptyDiscount) != 0) {
+                        _currentVisibilityCache.EditableMarkupElementType &= ~EditableMarkupElementType.EmptyDiscount;
                     }
                 }
             }

@@ -64,7 +64,7 @@ namespace WinGAEB
             // variant or the general one.
             if (!string.IsNullOrWhiteSpace(text) && text.Contains(@"https:"))
             {
-                if (loadStatistics.DialogWanted == FenveLin.LoadStatistics.LoadStatistics.DialogWantedEnum.Plusneeded)
+                if (loadStatistics.DialogWanted == FenveLin.LoadStatistics.LoadStatistics.DialogWantedEnum.Smaller)
                 {
                     SmallerErrorWindow grossInfo = new SmallerErrorWindow(loadStatistics, "Fehler")
                     {

@@ -175,12 +175,12 @@ namespace WinGAEB
                     // both stay in step. Outside that view, only BO changes.
                     if (PosListBtn.IsChecked == true)
                     {
-                        TogglePositionDetailVisibility(EditableMarkupElementType.BidderComment);
+                        TogglePositionDetailVisibility(EditableMarkupElementType.EmptyBidderComment);
                         TogglePositionDetailVisibility(EditableMarkupElementType.BD);
                     }
                     else
                     {
-                        TogglePositionDetailVisibility(EditableMarkupElementType.BidderComment);
+                        TogglePositionDetailVisibility(EditableMarkupElementType.EmptyBidderComment);
                     }
                 }
                 else
@@ -195,12 +195,12 @@ namespace WinGAEB
             {
                 if (PosListBtn.IsChecked == true)
                 {
-                    TogglePositionDetailVisibility(EditableMarkupElementType.BidderComment);
+                    TogglePositionDetailVisibility(EditableMarkupElementType.EmptyBidderComment);
                     TogglePositionDetailVisibility(EditableMarkupElementType.BD);
                 }
                 else
                 {
-                    TogglePositionDetailVisibility(EditableMarkupElementType.BidderComment);
+                    TogglePositionDetailVisibility(EditableMarkupElementType.EmptyBidderComment);
                 }
             }
             UpdateVisibilitiesFromCache();
@@ -236,7 +236,7 @@ namespace WinGAEB
         #region DiscountDataCommand
         private void DiscountCommandHandler(object sender, RoutedEventArgs e)
         {
-            TogglePositionDetailVisibility(EditableMarkupElementType.Discount);
+            TogglePositionDetailVisibility(EditableMarkupElementType.EmptyDiscount);
             UpdateVisibilitiesFromCache();
         }
 
@@ -326,7 +326,7 @@ namespace WinGAEB
             MarkupElement.AddFlag(MarkupElementType.ItemType, ref markupElementType);
             MarkupElement.AddFlag(MarkupElementType.CtlgNo, ref markupElementType);
             MarkupElement.AddFlag(MarkupElementType.CompleteText, ref markupElementType);
-            MarkupElement.AddFlag(EditableMarkupElementType.Discount, ref editableBaseMarkupElementType);
+            MarkupElement.AddFlag(EditableMarkupElementType.EmptyDiscount, ref editableBaseMarkupElementType);
 
             // Mengenermittlung
             if (VatBtn.IsEnabled)
@@ -340,7 +340,7 @@ namespace WinGAEB
             // reveal a feature the licence does not grant.
             if (WinGAEBGlobals.Instance.GlobalCopyProtection.BidderCommentAllowed)
             {
-                MarkupElement.AddFlag(EditableMarkupElementType.BidderComment, ref editableBaseMarkupElementType);
+                MarkupElement.AddFlag(EditableMarkupElementType.EmptyBidderComment, ref editableBaseMarkupElementType);
             }
 
             _currentVisibilityCache.MarkupElementType = markupElementType;
@@ -397,7 +397,7 @@ namespace WinGAEB
             MarkupElement.RemoveFlag(MarkupElementType.ItemType, ref markupElementType);
             MarkupElement.RemoveFlag(MarkupElementType.CtlgNo, ref markupElementType);
             MarkupElement.RemoveFlag(MarkupElementType.CompleteText, ref markupElementType);
-            MarkupElement.RemoveFlag(EditableMarkupElementType.Discount, ref editableBaseMarkupElementType);
+            MarkupElement.RemoveFlag(EditableMarkupElementType.EmptyDiscount, ref editableBaseMarkupElementType);
 
             // Mengenermittlung
             MarkupElement.RemoveFlag(MarkupElementType.VatControl, ref markupElementType);
@@ -406,7 +406,7 @@ namespace WinGAEB
 
             if (WinGAEBGlobals.Instance.GlobalCopyProtection.BidderCommentAllowed)
             {
-                MarkupElement.RemoveFlag(EditableMarkupElementType.BidderComment, ref editableBaseMarkupElementType);
+                MarkupElement.RemoveFlag(EditableMarkupElementType.EmptyBidderComment, ref editableBaseMarkupElementType);
             }
 
             _currentVisibilityCache.MarkupElementType = markupElementType;

@@ -1353,12 +1353,12 @@ namespace WinGAEB
             {
                 TogglePositionDetailVisibility( EditableMarkupElementType.ShortTextMulti );
                 TogglePositionDetailVisibility( EditableMarkupElementType.LongTextMulti );
-                TogglePositionDetailVisibility( MarkupElementType.InvisibleSinglePosition );
-                TogglePositionDetailVisibility( MarkupElementType.VisibleSinglePosition );
+                TogglePositionDetailVisibility( MarkupElementType.OutlineText );
+                TogglePositionDetailVisibility( MarkupElementType.CompleteText );
                 // The single-position detail is being hidden here. The short and long multi-line
                 // text flags are then forced back on, because the toggles above may have just
                 // cleared them.
-                if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.InvisibleSinglePosition) == MarkupElementType.InvisibleSinglePosition)
+                if ((_currentVisibilityCache.MarkupElementType & MarkupElementType.OutlineText) == MarkupElementType.OutlineText)
                 {
                     // Only missing bits are set, which is the same as a plain OR. Bits that are
                     // already set are left as they are.
@@ -1374,8 +1374,8 @@ namespace WinGAEB
             }
             else
             {
-                TogglePositionDetailVisibility( MarkupElementType.InvisibleSinglePosition );
-                TogglePositionDetailVisibility( MarkupElementType.VisibleSinglePosition );
+                TogglePositionDetailVisibility( MarkupElementType.OutlineText );
+                TogglePositionDetailVisibility( MarkupElementType.CompleteText );
             }
 
             UpdateVisibilitiesFromCache();
@@ -1410,7 +1410,7 @@ namespace WinGAEB
         {
             // Only the visible short-description flag is toggled. The multi-line short text flag
             // used by the long-text toggle is not changed.
-            TogglePositionDetailVisibility( MarkupElementType.VisibleShortDescription );
+            TogglePositionDetailVisibility( MarkupElementType.OutlineTextMulti );
             UpdateVisibilitiesFromCache();
         }
         private void ShortTextMultiCanExecuteHandler( object sender, CanExecuteRoutedEventArgs e )

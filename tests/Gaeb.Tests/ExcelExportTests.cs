@@ -19,10 +19,11 @@ namespace Gaeb.Tests
                 var sheet = workbook.Worksheets.First();
                 var header = sheet.Row(1).CellsUsed().Select(c => c.GetString()).ToList();
                 int Col(string name) => header.IndexOf(name) + 1;
-                Assert.True(Col("TYP") > 0 && Col("OZ") > 0 && Col("Menge") > 0 && Col("Einheit") > 0 && Col("Kurztext") > 0);
+                Assert.Equal(new[] { "TYP", "OZ", "Hierarchie", "Typ", "Menge", "Einheit", "Kurztext" }, header.Intersect(new[] { "TYP", "OZ", "Hierarchie", "Typ", "Menge", "Einheit", "Kurztext" }));
 
                 var rows = sheet.RowsUsed().Skip(1).ToList();
-                Assert.Contains(rows, r => r.Cell(Col("TYP")).GetString() == "H0");
+                var bill = rows.Single(r => r.Cell(Col("Hierarchie")).GetString() == "LV");
+                Assert.Equal("Angebotsaufforderung", bill.Cell(Col("Typ")).GetString());
                 var group = rows.Single(r => r.Cell(Col("TYP")).GetString() == "H1");
                 Assert.Equal("01", group.Cell(Col("OZ")).GetString());
                 Assert.Equal("Erdarbeiten", group.Cell(Col("Kurztext")).GetString());

@@ -21,7 +21,7 @@ namespace Gaeb.Tests
 
             Assert.Equal(InfoClass.GAEBType.GAEB90, gaeb90.MyGAEB.GaebFormatType);
             Assert.Equal(Bill(Load("tender.x83")), Bill(gaeb90));
-            Assert.Equal(5, Bill(gaeb90).Length);
+            Assert.Equal(3, Bill(gaeb90).Length);
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace Gaeb.Tests
 
         /// <summary>Group and position nodes of the bill: name, OZ, texts and the row as displayed.</summary>
         public static string[] Bill(GAEB_XML_Handler handler) =>
-            Node(handler.DataContext, "Leistungsverzeichnis").Children.Where(c => c.Oz != null)
+            Node(handler.DataContext, "Leistungsverzeichnis").Children.Where(c => !string.IsNullOrEmpty(c.Oz))
                 .SelectMany(g => new[] { g }.Concat(g.Children))
                 .Select(n => string.Join(" | ", n.Name, n.Oz, n.ShortTextString, n.LongTextString, n.Markup.ToString()))
                 .ToArray();

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using FenveLin;
-using FenveLin.LoadStatistics;
 using Xunit;
 using static Gaeb.Tests.GaebFiles;
 
@@ -65,7 +64,7 @@ namespace Gaeb.Tests
             Assert.Empty(old.Element("Errors").Elements());
             // the tender's messages and the offer's
             var info = old.Element("Info").Elements().Select(i => i.Element("Key").Value + ": " + i.Element("Value").Value).ToList();
-            Assert.Contains("Eingelesene Daten XML String: Es wurden 2090 Zeichen eingelesen.", info);
+            Assert.Contains($"Eingelesene Daten XML String: Es wurden {Read("tender.x83").Length} Zeichen eingelesen.", info);
             Assert.Contains("Zugeordnete Daten: Es wurden Daten in 2 Positionen übernommen.", info);
         }
 

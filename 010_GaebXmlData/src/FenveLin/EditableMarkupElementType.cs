@@ -18,9 +18,18 @@ namespace FenveLin {
         EmptyPrice = 1 << 2,
         EmptyBidderComplement = 1 << 3,
         EmptyStrikeDisc = 1 << 4,
+        BD = 1 << 5,
+        NP = 1 << 6,
+        RT = 1 << 7,
         FilledBidderComment = 1 << 8,
         FilledDiscount = 1 << 9,
         FilledPrice = 1 << 10,
         FilledBidderComplement = 1 << 11,
+        Bill = 1 << 12,
+        ShortTextMulti = 1 << 13,
+        LongTextMulti = 1 << 14,
+        EditableMarkupElementType_LT = 1 << 15,
+        EditableMarkupElementType_BW = 1 << 16,
+        EditableMarkupElementType_AO = 1 << 17,
     }
 }

@@ -25,7 +25,8 @@ namespace FenveLin {
 		twd = 15,
 		button = 16,
 		link = 17,
-		checkbox = 18
+		checkbox = 18,
+		Status = 19
 	}
 
 	/// <summary>
@@ -50,7 +51,9 @@ namespace FenveLin {
 		TotalsSum = 1 << 8,
 		CompleteTextUnswitched = 1 << 9,
 		CompletionTextIdentifier = 1 << 10,
-		LangtextAbsatz = 1 << 11
+		LangtextAbsatz = 1 << 11,
+		PIs = 1 << 12,
+		MarkElem = 1 << 13
 	}
 
 	/// <summary>
@@ -89,6 +92,7 @@ namespace FenveLin {
 		ePercentage = 3,
 		eSignedPercentage = 4,
 		eUInteger = 5,
-		eDate = 6
+		eDate = 6,
+		LongCurrency = 7
 	}
 }

@@ -510,9 +510,11 @@ namespace FenveLin
             x31, x80, x81, x82, x83, x84, x85, x86,	// alle Formen des GAEB XML-Formats
             d81, d82, d83, d84, d85, d86,				// alle Formen des GAEB 90-Formats
             csv,										// csv-Datei mit Vergleichstabelle
-            other
+            other,
+            X86WHOleAward, X86WithData,					// Unterarten der X86
+            GAEBXML, OriginalFile, AdditionalFile, AnotherInvoiceFile	// Anlass eines Neuaufbaus nach dem Rechnungsdialog
         }
-        public enum GAEBType { none, GAEBXML, GAEB90 }
+        public enum GAEBType { none, GAEBXML, GAEB90, ADH, Dimap }
 
         public bool ConserveIDs { get; set; }
 

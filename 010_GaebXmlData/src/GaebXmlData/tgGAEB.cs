@@ -804,6 +804,12 @@ namespace GaebXmlData
 			}
 		}
 
+		/// <summary>
+		/// Extension (with dot) of the file last loaded into this object; set by the handler that loads it.
+		/// </summary>
+		[System.Xml.Serialization.XmlIgnoreAttribute()]
+		public string LastExtension { get; set; }
+
 		[System.Xml.Serialization.XmlIgnoreAttribute()]
 		public InfoClass.FileLoadedType MainFileType
 		{

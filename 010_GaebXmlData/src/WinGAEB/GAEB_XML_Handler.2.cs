@@ -100,6 +100,7 @@ namespace FenveLin
                             // rest of the application works on _myGAEB whatever the source format.
                             // GaebBuildInfo supplies the OZ mask passed to UpdateDataContext.
                             _myGAEB = GaebXmlData.tgGAEB.BuildObjectTree(parDA.Baum,erg,out GaebBuildInfo);
+                            if (_myGAEB != null) _myGAEB.LastExtension = Path.GetExtension(filePath);
 
                             //what file was loaded?
                             if (parDA.Baum.DP() == "84") // DA84 file loaded
@@ -383,6 +384,8 @@ namespace FenveLin
                             //else, just normal OK
                         }
 
+                        // after a combined load _myGAEB is the tender taken from the backup, filled from this file
+                        _myGAEB.LastExtension = Path.GetExtension(filePath);
                         // Continues only while a main file is set. Price-only outcomes above
                         // cleared it and return with no data context update and no count check.
                         if (CurrentMainFile != null)

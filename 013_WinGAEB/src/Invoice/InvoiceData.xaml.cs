@@ -216,7 +216,7 @@ namespace WinGAEB.Invoice
                     if (MyData.Award.CTR.AddText[0].DetailAddText != null)
                     {
                         string strDetailAddText = StringHelper.StringListFusion(
-                            MyData.Award.CTR.AddText[0].DetailAddText.Strings(FenveLin.LoadStatistics.LoadStatistics.GetDummy(), null, SuppressStrikeThrough.KeepBreaks));
+                            MyData.Award.CTR.AddText[0].DetailAddText.Strings(FenveLin.LoadStatistics.LoadStatistics.GetDummy(), null, SuppressStrikeThrough.No));
                         // The detail text is stored with "<br></br>" as its line break, and that
                         // is turned back into CRLF for the multi-line text box. FillMyData applies
                         // the reverse replacement.

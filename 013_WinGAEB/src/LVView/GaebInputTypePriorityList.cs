@@ -57,18 +57,14 @@ namespace WinGAEB.LVView
     /// Holds a helper list to get the order for tabbing throug the inputfields.
     /// This list has a order like this:
     /// type | name
-    /// Lv			editable ctrl box       --> LV
-    /// QtyInput	text box                --> Menge
-    /// UPInput     text box                --> EP
-    /// IPInput     text box                --> GP
-    /// DateInput	DateBox                 --> Datum
-    /// Bold		check box               --> fett
-    /// Italic	    check box               --> kursiv
-    /// LineThrough	check box               --> durchgestrichen
-    /// Underline   check box               --> underline
-    /// PageBreak   check box               --> Page break
-    /// Foreground	color picker            --> color
-    /// Justify     combo box (dropdown)    --> Ausrichtung
+    /// BidderComplement	text box    --> Bieterergänzung im Langtext
+    /// Quantity	text box                --> Menge
+    /// UnitPrice   text box                --> EP
+    /// SumPrice    text box                --> GP
+    /// Pricesplit  text box                --> EP-Anteile
+    /// DiscountPercent, DiscountAmount, CashDiscount, Vat --> Nachlass, Skonto, MwSt
+    /// BidderComment  multi-line box       --> Bieterkommentar
+    /// Formula, Address                    --> Mengenansatz, Anschrift
     /// </summary>
     public class GaebInputTypePriorityList : List<InternalObjectHelper>
     {
@@ -99,24 +95,24 @@ namespace WinGAEB.LVView
             // filtering the enumeration items
             // so first added ones gets higher priority
             _inputTypePriority = new List<GaebInputFieldType>();
-            _inputTypePriority.Add(GaebInputFieldType.Lv);
+            _inputTypePriority.Add(GaebInputFieldType.BidderComplement);
             _inputTypePriority.Add(GaebInputFieldType.Quantity);
             _inputTypePriority.Add(GaebInputFieldType.UnitPrice);
-            _inputTypePriority.Add(GaebInputFieldType.Ip);
-            _inputTypePriority.Add(GaebInputFieldType.Date);
-            _inputTypePriority.Add(GaebInputFieldType.Bold);
-            _inputTypePriority.Add(GaebInputFieldType.Italic);
-            _inputTypePriority.Add(GaebInputFieldType.LineThrough);
-            _inputTypePriority.Add(GaebInputFieldType.Underline);
-            _inputTypePriority.Add(GaebInputFieldType.PageBreak);
-            _inputTypePriority.Add(GaebInputFieldType.Foreground);
-            _inputTypePriority.Add(GaebInputFieldType.Justify);
+            _inputTypePriority.Add(GaebInputFieldType.SumPrice);
+            _inputTypePriority.Add(GaebInputFieldType.Pricesplit);
+            _inputTypePriority.Add(GaebInputFieldType.DiscountPercent);
+            _inputTypePriority.Add(GaebInputFieldType.DiscountAmount);
+            _inputTypePriority.Add(GaebInputFieldType.CashDiscount);
+            _inputTypePriority.Add(GaebInputFieldType.Vat);
+            _inputTypePriority.Add(GaebInputFieldType.BidderComment);
+            _inputTypePriority.Add(GaebInputFieldType.Formula);
+            _inputTypePriority.Add(GaebInputFieldType.Address);
             _tabPrioritySorter = new TabPrioritySorter(_inputTypePriority);
             // Types that can be edited but are excluded from tab navigation. These are not in the
             // priority list.
             _notJumpable = new List<GaebInputFieldType>();
-            _notJumpable.Add(GaebInputFieldType.Cb);
-            _notJumpable.Add(GaebInputFieldType.CbOpen);
+            _notJumpable.Add(GaebInputFieldType.SumPriceAfterDisc);
+            _notJumpable.Add(GaebInputFieldType.SumPriceGross);
         }
 
         public GaebInputTypePriorityList()
