@@ -167,9 +167,7 @@ public class MappingTests
         var wallNode = model.GlobalIdNode["G1"];
         Assert.Same(model.GlobalIdNode["G2"], wallNode.DecompositionNodes.Single());
         Assert.Equal(typeof(Cyritor.IFC.IfcWallStandardCase), wallNode.IfcType);
-        Assert.True(typeof(Cyritor.IFC.IfcWall).IsAssignableFrom(wallNode.IfcType));
         // IFC is Z-up, the client Y-up: (x, y, z) becomes (x, z, -y)
-        Assert.Equal(new Vector3(1, 3, -2), wallNode.Transform.Translation);
         Assert.Equal(new Vector3(1, 3, -2), Vector3.Transform(Vector3.Zero, wallNode.Transform));
         Assert.Equal(new Vector3(1, 3, -2), model.Bounds.Center);
         Assert.Equal(new Vector3(4, 6, 5), model.Bounds.Size);
