@@ -88,11 +88,11 @@ namespace Gaeb.Tests
         public void GaebXml83And84ToReducedX84_CarriesOfferPrices()
         {
             var reduced = XDocument.Parse(new GAEB_XML_Handler(null).C_GaebXml83And84ToReducedX84(Read("tender.x83"), Read("offer.x84")));
-            System.IO.File.WriteAllText("/tmp/tot/out.xml", reduced.ToString());
 
             Assert.Equal("84", reduced.Descendants(Ns(reduced) + "DP").Single().Value);
             Assert.Equal(new[] { "12.50", "20.00" }, Items(reduced).Select(i => i.Element(Ns(reduced) + "UP").Value));
             Assert.Equal(new[] { "1562.50", "1600.00" }, Items(reduced).Select(i => i.Element(Ns(reduced) + "IT").Value));
+            Assert.Equal("3162.50", reduced.Descendants(Ns(reduced) + "BoQInfo").Single().Element(Ns(reduced) + "Totals").Element(Ns(reduced) + "Total").Value);
             // an offer carries no texts
             Assert.Empty(reduced.Descendants(Ns(reduced) + "Description"));
         }

@@ -19,7 +19,7 @@ namespace FenveLin
 
         public OnChangeTypeOldValNewVal CallOnChangeResult = (oldVal, newVal) => { };
         public OnChangeTypeOldValNewVal CallOnChangeDiscount = (oldVal, newVal) => { };
-        public OnChangeType CallOnChangeFull = (newVal) => { };
+        private OnChangeType _callOnChangeFull = (newVal) => { };
         public OnChangeType CallOnChangeDiscount2 = (newVal) => { };
         public OnChangeType CallOnChangeRelativeDiscountFromAbsolute = (newVal) => { };
         public OnChangeStringType CallOnChangeRelativeDiscountString = (newVal) => { };
@@ -30,7 +30,22 @@ namespace FenveLin
         public OnChangeType CallOnChangeHighVatAmount = (newVal) => { };
         public OnChangeType CallOnChangeLowVatAmount = (newVal) => { };
         public OnChangeType CallOnChangeVatAmount = (newVal) => { };
-        public OnChangeType CallOnChangeTotalGros = (newVal) => { };
+        private OnChangeType _callOnChangeTotalGros = (newVal) => { };
+
+        /// <summary>
+        /// A field bound to a sum gets the current sum at once, so its GAEB element holds it too.
+        /// </summary>
+        public event OnChangeType CallOnChangeFull
+        {
+            add { _callOnChangeFull += value; value(TreePriceFullAsDecimal); }
+            remove { _callOnChangeFull -= value; }
+        }
+
+        public event OnChangeType CallOnChangeTotalGros
+        {
+            add { _callOnChangeTotalGros += value; value(TotalGros); }
+            remove { _callOnChangeTotalGros -= value; }
+        }
 
         private readonly VatRateCenter _vatRateCenter;
         private bool _vatRatesSubscribed;
@@ -242,7 +257,7 @@ namespace FenveLin
                 result = new DoubleDecimal(full);
             }
 
-            CallOnChangeFull(full.NetSum);
+            _callOnChangeFull(full.NetSum);
 
             if (result.LowVatNet != _result.LowVatNet || result.HighVatNet != _result.HighVatNet)
             {
@@ -308,7 +323,7 @@ namespace FenveLin
             CallOnChangeHighVatAmount(HighVatAmount);
             CallOnChangeLowVatAmount(LowVatAmount);
             CallOnChangeVatAmount(HighVatAmount + LowVatAmount);
-            CallOnChangeTotalGros(TotalGros);
+            _callOnChangeTotalGros(TotalGros);
         }
 
         public double? HighVatRate

@@ -754,7 +754,7 @@ namespace WinGAEB
             PageView = new RibbonApplicationMenuItem();
             MainMenu = AddItems(new RibbonApplicationMenu(), SaveOfferBtn, SaveOfferBtnAs, LoadAdditionalOfferBtn, CloseDocumentBtn,
                 ConvertToGAEB90Btn, ConvertToExcelBtn, ConvertToX83Btn, ConvertToX86Btn, ConvertToReducedXMLBtn,
-                SendOfferBtn, QuickPrint, PageView, new RibbonApplicationMenuItem { Command = WinGAEBCustomCommands.Settings });
+                SendOfferBtn, QuickPrint, PageView);
             ribbonBar.ApplicationMenu = MainMenu;
 
             // main area
