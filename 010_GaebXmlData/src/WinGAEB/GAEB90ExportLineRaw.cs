@@ -1211,59 +1211,13 @@ namespace FenveLin {
   /// <summary>
   /// GAEB90 Line 33, the summary line of a Lot. The lot node formats it itself from these fields.
   /// </summary>
-  public class GAEB90ExportLine33 : GAEB90ExportLineRaw {
-    private string _summe;
-    private string _summin;
-    private string _aufabfak;
-    private string _aufabdm;
-    private string _aufabdmm;
-
+  public class GAEB90ExportLine33 : GAEB90ExportLine32 {
     public GAEB90ExportLine33()
       : base() {
       LineType = "33";
-      _summe = "            ";
-      _summin = " ";
-      _aufabfak = "       ";
-      _aufabdm = "            ";
-      _aufabdmm = " ";
       SumPriceGross = "            ";
     }
 
-    public string Summe {
-      get { return _summe; }
-      set {
-        if (_summe != value) {
-          _summe = value;
-          Filled = true;
-        }
-      }
-    }
-    public string Summin {
-      get { return _summin; }
-      set { _summin = value; }
-    }
-    public string Aufabfak {
-      get { return _aufabfak; }
-      set {
-        if (_aufabfak != value) {
-          _aufabfak = value;
-          Filled = true;
-        }
-      }
-    }
-    public string Aufabdm {
-      get { return _aufabdm; }
-      set {
-        if (_aufabdm != value) {
-          _aufabdm = value;
-          Filled = true;
-        }
-      }
-    }
-    public string Aufabdmm {
-      get { return _aufabdmm; }
-      set { _aufabdmm = value; }
-    }
     public string SumPriceGross { get; set; }
     public string Vat { get; set; }
     public string CashDiscountPercent { get; set; }
