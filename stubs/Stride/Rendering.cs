@@ -209,7 +209,12 @@ namespace Stride.Rendering.Materials
     {
         public void Visit(MaterialGeneratorContext context) => GenerateShader(context);
 
-        public abstract void GenerateShader(MaterialGeneratorContext context);
+        /// <summary>
+        /// Nothing is generated here; a feature of the project's own adds its shader sources.
+        /// </summary>
+        public virtual void GenerateShader(MaterialGeneratorContext context)
+        {
+        }
     }
 
     public interface IMaterialDiffuseFeature : IMaterialFeature
@@ -224,10 +229,6 @@ namespace Stride.Rendering.Materials
         }
 
         public IComputeColor DiffuseMap { get; set; }
-
-        public override void GenerateShader(MaterialGeneratorContext context)
-        {
-        }
     }
 
     public interface IMaterialDiffuseModelFeature : IMaterialFeature
@@ -252,9 +253,6 @@ namespace Stride.Rendering.Materials
 
     public class MaterialDiffuseLambertModelFeature : MaterialFeature, IMaterialDiffuseModelFeature
     {
-        public override void GenerateShader(MaterialGeneratorContext context)
-        {
-        }
     }
 
     public class MaterialMetalnessMapFeature : MaterialFeature, IMaterialSpecularFeature
@@ -265,17 +263,10 @@ namespace Stride.Rendering.Materials
         }
 
         public IComputeScalar MetalnessMap { get; set; }
-
-        public override void GenerateShader(MaterialGeneratorContext context)
-        {
-        }
     }
 
     public class MaterialSpecularMicrofacetModelFeature : MaterialFeature, IMaterialSpecularModelFeature
     {
-        public override void GenerateShader(MaterialGeneratorContext context)
-        {
-        }
     }
 
     public class MaterialGlossinessMapFeature : MaterialFeature, IMaterialMicroSurfaceFeature
@@ -286,17 +277,10 @@ namespace Stride.Rendering.Materials
         }
 
         public IComputeScalar GlossinessMap { get; set; }
-
-        public override void GenerateShader(MaterialGeneratorContext context)
-        {
-        }
     }
 
     public class MaterialTransparencyBlendFeature : MaterialFeature, IMaterialTransparencyFeature
     {
-        public override void GenerateShader(MaterialGeneratorContext context)
-        {
-        }
     }
 
     public class MaterialAttributes

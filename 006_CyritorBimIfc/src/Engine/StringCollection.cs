@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Runtime.InteropServices;
 using static Cyritor.Bim.Ifc.Engine.Core;
 
@@ -7,24 +6,17 @@ namespace Cyritor.Bim.Ifc.Engine;
 /// <summary>
 /// A wrapper around an aggregate of string values, read like IntegerCollection.
 /// </summary>
-public struct StringCollection : IEnumerable<string>, ICollection
+public class StringCollection : ValueCollection<string>
 {
   public StringCollection(
       Model model,
       long handle
     )
+    : base(model, handle)
   {
-    Model = model;
-    Handle = handle;
   }
 
-  public long Handle { get; private set; }
-
-  public Model Model { get; private set; }
-
-  public long Count => Handle != 0 ? SdaiGetMemberCount(Handle) : 0;
-
-  public string Get(
+  public override string Get(
       long index
     )
   {
@@ -32,18 +24,5 @@ public struct StringCollection : IEnumerable<string>, ICollection
     // Unicode is requested so the pointer can be decoded as UTF-16.
     EngiGetAggrElement(Handle, index, SdaiType.Unicode, out value);
     return Marshal.PtrToStringUni(value);
-  }
-
-  public IEnumerator<string> GetEnumerator()
-  {
-    for (long i = 0; i < Count; i++)
-    {
-      yield return Get(i);
-    }
-  }
-
-  IEnumerator IEnumerable.GetEnumerator()
-  {
-    return GetEnumerator();
   }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 
 namespace FenveLin
@@ -580,41 +581,17 @@ namespace FenveLin
         /// </summary>
         public int FillableItems
         {
-            get
-            {
-                int count = OwnFillableItems;
-                foreach (DataClass child in _children)
-                {
-                    count += child.FillableItems;
-                }
-                return count;
-            }
+            get { return OwnFillableItems + _children.Sum(child => child.FillableItems); }
         }
 
         public int OpenFillableItems
         {
-            get
-            {
-                int count = _ownOpenFillableItems;
-                foreach (DataClass child in _children)
-                {
-                    count += child.OpenFillableItems;
-                }
-                return count;
-            }
+            get { return _ownOpenFillableItems + _children.Sum(child => child.OpenFillableItems); }
         }
 
         public int Positions
         {
-            get
-            {
-                int count = OwnPositions;
-                foreach (DataClass child in _children)
-                {
-                    count += child.Positions;
-                }
-                return count;
-            }
+            get { return OwnPositions + _children.Sum(child => child.Positions); }
         }
 
         /// <summary>

@@ -7,13 +7,12 @@ namespace FenveLin
     /// Item (position) section: a type 21 record, the price record (22 for phase 82, else 23), the
     /// price parts (30), a reference record (28), then short (25) and long (26) text lines.
     /// </summary>
-    public class GAEB90ExportNormalbeschreibungNode : GAEB90ExportNode
+    public class GAEB90ExportNormalbeschreibungNode : GAEB90ExportTextNode
     {
         #region Felder
         private GAEB90ExportLine21 _line21 = new GAEB90ExportLine21();
         private GAEB90ExportLine23 _line23 = new GAEB90ExportLine23();
         private GAEB90ExportLine30 _line30 = new GAEB90ExportLine30();
-        private GAEB90ExportTextLines _text = new GAEB90ExportTextLines();
 
         private string _oz = null;
         private string _gaebXmlOz = null;
@@ -130,21 +129,6 @@ namespace FenveLin
             _text.AddShortTextLine(text);
         }
 
-        public override void AddFullTextLine(string text)
-        {
-            _text.AddFullTextLine(text);
-        }
-
-        public override void AddTextComplementLine(string no, string text, string type)
-        {
-            _text.AddLine26(no, type, text);
-        }
-
-        public void AddBidderComplementLine(string no, string text)
-        {
-            _text.AddLine26(no, "B", text);
-        }
-
         public void AddBidderCommentLine(string text)
         {
             _text.AddLine26("  ", "M", text);
@@ -254,10 +238,9 @@ namespace FenveLin
     /// Sub-description of a lead description: a type 24 record, then short (25) and long (26)
     /// text lines.
     /// </summary>
-    public class GAEB90ExportUnterbeschreibungNode : GAEB90ExportNode
+    public class GAEB90ExportUnterbeschreibungNode : GAEB90ExportTextNode
     {
         private GAEB90ExportLine24 _line24 = new GAEB90ExportLine24();
-        private GAEB90ExportTextLines _text = new GAEB90ExportTextLines();
         private decimal _quantity = reservedQtyForBlanks;
 
         public GAEB90ExportUnterbeschreibungNode()
@@ -295,21 +278,6 @@ namespace FenveLin
         public void AddShortTextLine(string text)
         {
             _text.AddShortTextLine(text);
-        }
-
-        public override void AddFullTextLine(string text)
-        {
-            _text.AddFullTextLine(text);
-        }
-
-        public override void AddTextComplementLine(string no, string text, string type)
-        {
-            _text.AddLine26(no, type, text);
-        }
-
-        public void AddBidderComplementLine(string no, string text)
-        {
-            _text.AddLine26(no, "B", text);
         }
 
         public override bool SaveToGAEB90File(StreamWriter streamWriter, ExportHelper exportHelper, LoadStatistics.LoadStatistics loadStatistics)

@@ -74,24 +74,15 @@ namespace FenveLin
     }
 
     /// <summary>
-    /// Notice text: a type 20 record followed by its long text lines (26).
+    /// A node whose own records are followed by its text lines (25 and 26).
     /// </summary>
-    public class GAEB90ExportHinweistextNode : GAEB90ExportNode
+    public abstract class GAEB90ExportTextNode : GAEB90ExportNode
     {
-        private GAEB90ExportLine20 _line20;
-        private GAEB90ExportTextLines _text;
+        private protected GAEB90ExportTextLines _text = new GAEB90ExportTextLines();
 
-        public bool TA { set { _line20.TA = value ? "X" : " "; } }
-        public bool TB { set { _line20.TB = value ? "X" : " "; } }
-        public bool StLB { set { if (value) _line20.Textsys = "1"; } }
-        public bool STLK { set { if (value) _line20.Textsys = "2"; } }
-        public string Stlnr { set { _line20.Stlnr = GAEB90ExportTextLines.Fit(value, 17); } }
-
-        public GAEB90ExportHinweistextNode()
-            : base(TNode.Hinweistext)
+        protected GAEB90ExportTextNode(TNode nodeType)
+            : base(nodeType)
         {
-            _line20 = new GAEB90ExportLine20();
-            _text = new GAEB90ExportTextLines();
         }
 
         public override void AddFullTextLine(string text)
@@ -107,6 +98,26 @@ namespace FenveLin
         public void AddBidderComplementLine(string no, string text)
         {
             _text.AddLine26(no, "B", text);
+        }
+    }
+
+    /// <summary>
+    /// Notice text: a type 20 record followed by its long text lines (26).
+    /// </summary>
+    public class GAEB90ExportHinweistextNode : GAEB90ExportTextNode
+    {
+        private GAEB90ExportLine20 _line20;
+
+        public bool TA { set { _line20.TA = value ? "X" : " "; } }
+        public bool TB { set { _line20.TB = value ? "X" : " "; } }
+        public bool StLB { set { if (value) _line20.Textsys = "1"; } }
+        public bool STLK { set { if (value) _line20.Textsys = "2"; } }
+        public string Stlnr { set { _line20.Stlnr = GAEB90ExportTextLines.Fit(value, 17); } }
+
+        public GAEB90ExportHinweistextNode()
+            : base(TNode.Hinweistext)
+        {
+            _line20 = new GAEB90ExportLine20();
         }
 
         public override bool SaveToGAEB90File(StreamWriter streamWriter, ExportHelper exportHelper, LoadStatistics.LoadStatistics loadStatistics)

@@ -125,34 +125,15 @@ namespace FenveLin
         /// </summary>
         public bool SaveX86ToFile(string filePath, LoadStatistics.LoadStatistics loadStatistics, bool asCompound)
         {
-            bool doResult = false;
-
-            try
+            return SaveFile("SaveX86ToFile", filePath, () =>
             {
-                ParserGlobals.Instance.FileLog.LogInfo("SaveX86ToFile", filePath);
-
                 if (loadStatistics == null)
                 {
                     loadStatistics = new LoadStatistics.LoadStatistics();
                 }
                 GaebXmlData.tgGAEB x86 = asCompound ? _myGAEB.GetX86(loadStatistics) : _myGAEB.GetX86Bill(loadStatistics);
-
-                if (x86.SaveToFile(filePath, false, out _saveException))
-                {
-                    doResult = true;
-                    ParserGlobals.Instance.FileLog.LogInfo("File save success!", filePath);
-                }
-                else
-                {
-                    ParserGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveX86ToFile", _saveException);
-                }
-            }
-            catch (Exception ex)
-            {
-                ParserGlobals.Instance.FileLog.LogException(LogLevel.Error, "Saving file", ex);
-            }
-
-            return doResult;
+                return x86.SaveToFile(filePath, false, out _saveException);
+            });
         }
 
         /// <summary>
@@ -161,38 +142,23 @@ namespace FenveLin
         /// </summary>
         public bool SaveReducedX84ToFile(string filePath, LoadStatistics.LoadStatistics loadStatistics)
         {
-            bool doResult = false;
-
-            try
+            return SaveFile("SaveReducedX84ToFile", filePath, () =>
             {
-                ParserGlobals.Instance.FileLog.LogInfo("SaveReducedX84ToFile", filePath);
-
                 GaebXmlData.tgGAEB x84 = _myGAEB.GetX84(true, loadStatistics ?? new LoadStatistics.LoadStatistics());
                 x84.GAEBBackup = null;
                 x84.CleanX84BeforeSave();
 
-                if (x84.SaveToFile(filePath, true, out _saveException))
+                if (!x84.SaveToFile(filePath, true, out _saveException))
                 {
-                    this.CurrentAdditionalFile = filePath;
-                    this.CurrentAdditionalFileInfo = new FileInfo(filePath);
-                    this.SaveDA84FileAsCompound = false;
-                    this.DataContext.Edited = false;
-                    this.SaveAsNeeded = false;
-
-                    doResult = true;
-                    ParserGlobals.Instance.FileLog.LogInfo("File save success!", filePath);
+                    return false;
                 }
-                else
-                {
-                    ParserGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveReducedX84ToFile", _saveException);
-                }
-            }
-            catch (Exception ex)
-            {
-                ParserGlobals.Instance.FileLog.LogException(LogLevel.Error, "Saving file", ex);
-            }
-
-            return doResult;
+                this.CurrentAdditionalFile = filePath;
+                this.CurrentAdditionalFileInfo = new FileInfo(filePath);
+                this.SaveDA84FileAsCompound = false;
+                this.DataContext.Edited = false;
+                this.SaveAsNeeded = false;
+                return true;
+            });
         }
 
         /// <summary>
@@ -201,25 +167,36 @@ namespace FenveLin
         /// </summary>
         public bool SaveReducedXMLToFile(string filePath, LoadStatistics.LoadStatistics loadStatistics, bool conserveIDs)
         {
-            bool doResult = false;
-
-            try
+            return SaveFile("SaveReducedXMLToFile", filePath, () =>
             {
-                ParserGlobals.Instance.FileLog.LogInfo("SaveReducedXMLToFile", filePath);
-
                 InfoClass infoClass = new InfoClass(loadStatistics, _vatRateCenter, _myGAEB.MainFileType, InfoClass.FileLoadedType.none, _myGAEB.GaebFormatType);
                 infoClass.ConserveIDs = conserveIDs;
                 GaebXmlData.tgGAEB reducedGAEB = _myGAEB.GetReducedXML(loadStatistics, infoClass);
                 reducedGAEB.GAEBBackup = null;
+                return reducedGAEB.SaveToFile(filePath, false, out _saveException);
+            });
+        }
 
-                if (reducedGAEB.SaveToFile(filePath, false, out _saveException))
+        /// <summary>
+        /// Logs a save under the name of the calling method, runs write (true when the file was
+        /// written; else the reason is in _saveException) and logs its outcome or its exception.
+        /// </summary>
+        private bool SaveFile(string method, string filePath, Func<bool> write)
+        {
+            bool doResult = false;
+
+            try
+            {
+                ParserGlobals.Instance.FileLog.LogInfo(method, filePath);
+
+                if (write())
                 {
                     doResult = true;
                     ParserGlobals.Instance.FileLog.LogInfo("File save success!", filePath);
                 }
                 else
                 {
-                    ParserGlobals.Instance.FileLog.LogException(LogLevel.Error, "SaveReducedXMLToFile", _saveException);
+                    ParserGlobals.Instance.FileLog.LogException(LogLevel.Error, method, _saveException);
                 }
             }
             catch (Exception ex)
