@@ -1225,28 +1225,17 @@ namespace FenveLin {
   }
 
   /// <summary>
-  /// GAEB90 Line 99, the end of the LV. The end node formats it itself from these fields; VAT and
-  /// cash discount stay null until set, so the node writes its defaults.
+  /// GAEB90 Line 99, the end of the LV: the fields of line 33 and the sign of the gross sum. The end
+  /// node formats it itself from these fields; VAT and cash discount stay null until set, so the
+  /// node writes its defaults.
   /// </summary>
-  public class GAEB90ExportLine99 : GAEB90ExportLineRaw {
+  public class GAEB90ExportLine99 : GAEB90ExportLine33 {
     public GAEB90ExportLine99()
       : base() {
       LineType = "99";
-      Summe = "            ";
-      Summin = " ";
-      SumPriceGross = "            ";
       SumPriceGrossSign = " ";
     }
 
-    public string Summe { get; set; }
-    public string Summin { get; set; }
-    public string SumPriceGross { get; set; }
     public string SumPriceGrossSign { get; set; }
-    public string Aufabfak { get; set; }
-    public string Aufabdm { get; set; }
-    public string Aufabdmm { get; set; }
-    public string Vat { get; set; }
-    public string CashDiscountPercent { get; set; }
-    public string CashDiscountDays { get; set; }
   }
 }
