@@ -724,7 +724,7 @@ namespace WinGAEB
                                                                 if (ShowInvoiceDialog(false, result2) == true)
                                                                 {
                                                                     _myDataHandler.UpdateDataContext(FenveLin.LoadStatistics.LoadStatistics.GetDummy(), _myDataHandler.CurrentMainFile, _myDataHandler.MyGAEB.MainFileType,
-                                                                          FenveLin.InfoClass.FileLoadedType.AdditionalFile, _myDataHandler.MyGAEB.GaebFormatType, null);
+                                                                          FenveLin.InfoClass.FileLoadedType.x31, _myDataHandler.MyGAEB.GaebFormatType, null);
                                                                     this.SetUIAfterOpen(true, null, false, true);
                                                                 }
                                                             }

@@ -695,9 +695,9 @@ namespace WinGAEB
                     {
                         LoadStatistics loadStatistics = new LoadStatistics();
                         // After the invoice dialog is confirmed, the data context is rebuilt from
-                        // the same main file as an original file, and the UI is refreshed while
+                        // the same main file as an x31 load, and the UI is refreshed while
                         // keeping the files open.
-                        _myDataHandler.UpdateDataContext(loadStatistics, _myDataHandler.CurrentMainFile, _myDataHandler.MyGAEB.MainFileType, InfoClass.FileLoadedType.OriginalFile, _myDataHandler.MyGAEB.GaebFormatType, null);
+                        _myDataHandler.UpdateDataContext(loadStatistics, _myDataHandler.CurrentMainFile, _myDataHandler.MyGAEB.MainFileType, InfoClass.FileLoadedType.x31, _myDataHandler.MyGAEB.GaebFormatType, null);
                         SetUIAfterOpen(true, null, false, true);
                     }
                 }

@@ -885,9 +885,9 @@ namespace WinGAEB
                 {
                     if (_myDataHandler.IsFileOpen == true)
                     {
-                        // The quantity and price view is only offered while the parser is in the
-                        // LvStates sub-state.
-                        if (ParserGlobals.Instance.CurrentSubState == SubState.LvStates)
+                        // The bid up/down view is only offered for a framework agreement with
+                        // up/down bidding (MastAgree sub-state).
+                        if (ParserGlobals.Instance.CurrentSubState == SubState.MastAgree)
                         {
                             e.CanExecute = true;
                         }

@@ -21,7 +21,7 @@ namespace FenveLin {
 	internal enum VATSource {ApplicationDefault = 1, CurrentAward = 2, UserInput = 3}
 
 	public enum State {NoFileOpen, ReadOnlyFileOpen, EditingPrices, EditingQuantities, UpDownBid, Loading, NACHTRAG}
-	public enum SubState {NoSubState, MastAgree, AwardDocument, LoadBiddersComment, LvStates}
+	public enum SubState {NoSubState, MastAgree, AwardDocument, LoadBiddersComment}
 
 	public enum GaebVersion {None, Version31, Version32, Version33}
 

@@ -510,9 +510,7 @@ namespace FenveLin
             x31, x80, x81, x82, x83, x84, x85, x86,	// alle Formen des GAEB XML-Formats
             d81, d82, d83, d84, d85, d86,				// alle Formen des GAEB 90-Formats
             csv,										// csv-Datei mit Vergleichstabelle
-            other,
-            X86WHOleAward, X86WithData,					// Unterarten der X86
-            GAEBXML, OriginalFile, AdditionalFile, AnotherInvoiceFile	// Anlass eines Neuaufbaus nach dem Rechnungsdialog
+            other
         }
         public enum GAEBType { none, GAEBXML, GAEB90, ADH, Dimap }
 

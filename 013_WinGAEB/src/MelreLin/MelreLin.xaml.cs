@@ -578,7 +578,7 @@ namespace WinGAEB
                                     var loadStatistics = new LoadStatistics();
                                     // The data context is rebuilt from the current main file after
                                     // the invoice dialog so the view shows the new billing period.
-                                    _myDataHandler.UpdateDataContext(loadStatistics, _myDataHandler.CurrentMainFile, _myDataHandler.MyGAEB.MainFileType, FileLoadedType.GAEBXML, _myDataHandler.MyGAEB.GaebFormatType, null);
+                                    _myDataHandler.UpdateDataContext(loadStatistics, _myDataHandler.CurrentMainFile, _myDataHandler.MyGAEB.MainFileType, FileLoadedType.x31, _myDataHandler.MyGAEB.GaebFormatType, null);
                                     SetUIAfterOpen(true, null, false, true);
 
                                 }
@@ -845,13 +845,12 @@ namespace WinGAEB
                     // settings before the dialog opens, overriding the user's last choice.
                     WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.ExcelExportOptionsEnum |= ((ExportType.IncludeCurrentQty | ExportType.IncludePlanedQty ));
                     // Bill quantities need the quantity capture license and award data (editable
-                    // DA86 or X86 with quantities); otherwise they are switched off and the
+                    // DA86 or an X86 order); otherwise they are switched off and the
                     // checkbox is locked.
                     if (WinGAEBGlobals.Instance.GlobalCopyProtection.QtyCapture)
                     {
                         if (ParserGlobals.Instance.LoadingEditableDA86 ||
-                            _myDataHandler.MyGAEB.MainFileType == FileLoadedType.X86WHOleAward ||
-                            _myDataHandler.MyGAEB.MainFileType == FileLoadedType.X86WithData)
+                            _myDataHandler.MyGAEB.MainFileType == FileLoadedType.x86)
                         {
                             //Export bill qty
                             WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.ExcelExportOptionsEnum |= ExportType.IncludeBillQty;

@@ -524,7 +524,7 @@ namespace WinGAEB
 
         /// <summary>
         /// Finds the main window through the application's window list (the last match wins). After
-        /// a confirmed dialog it reloads the data context as AnotherInvoiceFile and refreshes the
+        /// a confirmed dialog it reloads the data context as an x31 load and refreshes the
         /// UI.
         /// </summary>
         public static void StaticShowInvoiceDialog()
@@ -542,7 +542,7 @@ namespace WinGAEB
                 if (res == true)
                 {
                     LoadStatistics ls = new LoadStatistics();
-                    mainWindow._myDataHandler.UpdateDataContext(ls, mainWindow._myDataHandler.CurrentMainFile, mainWindow._myDataHandler.MyGAEB.MainFileType, FileLoadedType.AnotherInvoiceFile, mainWindow._myDataHandler.MyGAEB.GaebFormatType, null);
+                    mainWindow._myDataHandler.UpdateDataContext(ls, mainWindow._myDataHandler.CurrentMainFile, mainWindow._myDataHandler.MyGAEB.MainFileType, FileLoadedType.x31, mainWindow._myDataHandler.MyGAEB.GaebFormatType, null);
                     mainWindow.SetUIAfterOpen(true, null, false, true);
                 }
             }
