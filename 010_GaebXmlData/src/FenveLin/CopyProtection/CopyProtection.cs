@@ -24,8 +24,8 @@ namespace FenveLin.CopyProtection {
 	}
 
 	/// <summary>
-	/// Each feature takes one bit of a uint, 32 in all, and every bit is used. F_DEMO is bit 31,
-	/// 0x80000000, which would not fit in a signed int.
+	/// A key carries its features in 32 bits, and every bit is used. F_DEMO is bit 31,
+	/// 0x80000000, which would not fit in a signed int. Names above bit 31 are carried by no key.
 	/// </summary>
 	[FlagsAttribute]
 	public enum FeatureCode : ulong {
@@ -128,7 +128,6 @@ namespace FenveLin.CopyProtection {
 		/** @brief Demo-Berechtigung*/
 		F_DEMO					= 0x80000000,
 
-		/** @brief Beyond the 32 bits of a key: no key carries these */
 		F_XML					= 0x100000000,
 		F_XSLT					= 0x200000000,
 		F_XPAGE					= 0x400000000,
