@@ -627,7 +627,7 @@ namespace FenveLin.CopyProtection
             {
                 key =  string.Format("{0}-", strTime);
             }
-            key = string.Format("{0}{1,8:x}-{2,2:X2}-", key, Features, Workplaces);
+            key = string.Format("{0}{1:X8}-{2,2:X2}-", key, (uint)Features, Workplaces);
             if (!string.IsNullOrWhiteSpace(SecondsStamp))
             {
                 key = string.Format("{0}{1}-{2}-", key, SecondsStamp, AlgorithmChar);
