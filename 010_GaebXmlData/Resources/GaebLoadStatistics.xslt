@@ -10,7 +10,6 @@
         <title>GAEB Prüfprotokoll</title>
       </head>
       <body>
-        <img src="GaebLoadStatisticsLogo.png" alt=""/>
         <h1>GAEB Prüfprotokoll</h1>
         <p><xsl:value-of select="GaebLoadStatisticsInfo/ProgName"/>, <xsl:value-of select="GaebLoadStatisticsInfo/Date"/>&#160;<xsl:value-of select="GaebLoadStatisticsInfo/Time"/></p>
         <xsl:apply-templates select="GaebData/FileInformationAward | GaebData/FileInformationQuote"/>
@@ -47,10 +46,19 @@
         </xsl:choose>
       </td>
       <td><xsl:value-of select="ErrorNumber"/></td>
-      <td><xsl:value-of select="MessageOrigin/OZ"/></td>
+      <td><xsl:apply-templates select="MessageOrigin/OZ | MessageOrigin/ID | MessageOrigin/OZ2 | MessageOrigin/ID2"/></td>
       <td><xsl:value-of select="MessageOrigin/LineNo"/></td>
       <td><xsl:value-of select="ShortDescription"/></td>
       <td><xsl:value-of select="LongDescription"/></td>
     </tr>
+  </xsl:template>
+
+  <!-- OZ2/ID2 are written with the Plus feature: a link whose text the validation window selects on a click -->
+  <xsl:template match="OZ2 | ID2">
+    <a href="#"><xsl:value-of select="."/></a>
+  </xsl:template>
+
+  <xsl:template match="OZ | ID">
+    <xsl:value-of select="."/>
   </xsl:template>
 </xsl:stylesheet>

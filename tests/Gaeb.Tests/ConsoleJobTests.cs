@@ -19,19 +19,19 @@ namespace Gaeb.Tests
             var xmlFile = Path.Combine(dir, "prot.xml");
             var htmlFile = Path.Combine(dir, "prot" + tGaebLoadStatistics.HtmlExtension);
 
-            // as ReadOneFile and SaveLoadStatistics (-v) do
+            // -x -v: the reduce warns at each provisional position, SaveLoadStatistics writes the protocol
             var handler = new GAEB_XML_Handler(null);
-            handler.C_ReadGaebXmlString("Dies ist keine GAEB-Datei.", "lv.x83");
-            ((tGaebLoadStatistics)handler.GetLoadStatistics()).GaebData.FileInformationAward.FileName = "lv.x83";
-            File.WriteAllText(xmlFile, handler.NewLoadStatisticsFromGaebXmlToReducedXml());
+            handler.C_GaebXmlToReducedXml(GaebFiles.Read("tender.x83").Replace("<QU>m3</QU>", "<QU>m3</QU><Provis>WithTotal</Provis>"), ".x83");
+            var protocol = handler.NewLoadStatisticsFromGaebXmlToReducedXml();
+            // with the Plus feature a position is written as OZ2, the link of the validation window
+            File.WriteAllText(xmlFile, protocol.Replace("<OZ>01.0020</OZ>", "<OZ2>01.0020</OZ2>"));
 
             // as SaveHtmlProtocol (-h) does
             Assert.True(tGaebLoadStatistics.WriteHtmlFile(xmlFile, htmlFile));
 
             var html = File.ReadAllText(htmlFile);
-            Assert.Contains("lv.x83", html);
-            Assert.Contains("E1092", html);
-            Assert.Contains("Ladefehler", html);
+            Assert.Matches(@"<tr>\s*<td>Warning</td>\s*<td>W2242</td>\s*<td>01.0010</td>", html);
+            Assert.Matches(@"<td>W2242</td>\s*<td><a href=""#"">01.0020</a></td>", html);
         }
 
         [Fact]

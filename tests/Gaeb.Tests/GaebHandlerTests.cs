@@ -69,6 +69,25 @@ namespace Gaeb.Tests
         }
 
         [Fact]
+        public void OpenDA83File_ReportsE1203OnlyWhenItemsWereNotRead()
+        {
+            // the desktop application's open, XML and GAEB 90
+            foreach (var file in new[] { "tender.x83", "tender.d83" })
+            {
+                var handler = new GAEB_XML_Handler(null);
+                handler.OpenDA83File(Path(file));
+                Assert.Empty(XDocument.Parse(handler.NewLoadStatisticsFromGaebXmlToReducedXml()).Descendants("Errors").Elements());
+            }
+
+            // the second item's record is broken: it is not read
+            var broken = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "broken.d83");
+            System.IO.File.WriteAllText(broken, Read("tender.d83").Replace("25Baugrube ausheben", "26   Baugrube"), System.Text.Encoding.GetEncoding("CP850"));
+            var brokenHandler = new GAEB_XML_Handler(null);
+            brokenHandler.OpenDA83File(broken);
+            Assert.Contains(XDocument.Parse(brokenHandler.NewLoadStatisticsFromGaebXmlToReducedXml()).Descendants("ErrorNumber"), e => e.Value == "E1203");
+        }
+
+        [Fact]
         public void GaebXmlToReducedXml_KeepsPositionsAndMakesProvisionalItemsWithoutTotal()
         {
             var handler = new GAEB_XML_Handler(null);

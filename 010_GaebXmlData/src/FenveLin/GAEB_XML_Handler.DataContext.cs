@@ -37,6 +37,8 @@ namespace FenveLin
             {
                 _myGAEB.UpdateTree(root, info);
                 _myGAEB.MyInternalInfo.PositionCount = root.Positions;
+                // the loaders compare this with the count read from the file (E1203)
+                track.Statistics.SetCounterAward(LoadStatistics.CounterTypeEnum.PositionsTotal, root.Positions);
             }
 
             _infoClassObject = info;
