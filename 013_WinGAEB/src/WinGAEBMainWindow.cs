@@ -93,7 +93,8 @@ namespace WinGAEB
 
             InitializeComponent();
 
-            this.LeftTree.DataContext = this._myDataHandler.DataContext;
+            // the handler replaces its DataContext with a new root on every load; the tree follows it
+            this.LeftTree.SetBinding(FrameworkElement.DataContextProperty, new System.Windows.Data.Binding("DataContext") { Source = this._myDataHandler });
             this.LeftTree.OnSelectItem += new WinGAEB.Controls.ExtendedTreeView.OnSelectItemType(this.OnTreeViewSelectItem);
             this.LVView.SelectedItemChanged += new OnSelectedItemChanged(this.NewBindingUpToHere);
 

@@ -8,6 +8,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Threading;
 using WinGAEB.Styles;
@@ -34,6 +35,36 @@ namespace WinGAEB.Controls
         public ExtendedTreeView()
             : base()
         {
+            CreateResources();
+        }
+
+        /// <summary>
+        /// The tree's view: the items are the Children of the root in DataContext, each node shows
+        /// its OZ and name with its Children below, and its container follows IsExpanded (two-way)
+        /// and Visible.
+        /// </summary>
+        void CreateResources()
+        {
+            SetBinding(ItemsSourceProperty, new Binding("Children"));
+
+            HierarchicalDataTemplate itemTemplate = new HierarchicalDataTemplate(typeof(DataClass));
+            itemTemplate.ItemsSource = new Binding("Children");
+            FrameworkElementFactory header = new FrameworkElementFactory(typeof(StackPanel));
+            header.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            FrameworkElementFactory oz = new FrameworkElementFactory(typeof(TextBlock));
+            oz.SetBinding(TextBlock.TextProperty, new Binding("Oz"));
+            oz.SetValue(FrameworkElement.MarginProperty, new Thickness(0d, 0d, 4d, 0d));
+            header.AppendChild(oz);
+            FrameworkElementFactory name = new FrameworkElementFactory(typeof(TextBlock));
+            name.SetBinding(TextBlock.TextProperty, new Binding("Name"));
+            header.AppendChild(name);
+            itemTemplate.VisualTree = header;
+            ItemTemplate = itemTemplate;
+
+            Style itemContainerStyle = new Style(typeof(TreeViewItem));
+            itemContainerStyle.Setters.Add(new Setter(TreeViewItem.IsExpandedProperty, new Binding("IsExpanded") { Mode = BindingMode.TwoWay }));
+            itemContainerStyle.Setters.Add(new Setter(UIElement.VisibilityProperty, new Binding("Visible") { Converter = new BooleanToVisibilityConverter() }));
+            ItemContainerStyle = itemContainerStyle;
         }
         
 
