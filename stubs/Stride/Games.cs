@@ -1,8 +1,10 @@
 // A stand-in for the Stride engine (Stride.Games: game loop, time, window, game systems), so the viewer's code runs.
-// It opens no window and draws nothing: Tick updates the game systems, the message loop only paces the frames.
+// It opens no window and draws nothing: Tick updates the game systems, the message loop paces the frames and, on
+// Windows, runs the calling thread's window messages.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Stride.Core;
@@ -75,7 +77,8 @@ namespace Stride.Games
     }
 
     /// <summary>
-    /// No window is opened; the message loop waits one frame per call and ends when the game exits.
+    /// No window is opened; the message loop runs the calling thread's pending window messages on Windows, as
+    /// Stride's does, then waits one frame per call, and ends when the game exits or WM_QUIT arrives.
     /// </summary>
     public class GameWindow
     {
@@ -96,10 +99,44 @@ namespace Stride.Games
 
         private sealed class MessageLoop(GameWindow window) : IMessageLoop
         {
-            public bool NextFrame() => !window.m_closed.Wait(s_frame);
+            private const uint PM_REMOVE = 1, WM_QUIT = 0x0012;
+
+            public bool NextFrame()
+            {
+                while (OperatingSystem.IsWindows() && PeekMessage(out var msg, IntPtr.Zero, 0, 0, PM_REMOVE))
+                {
+                    if (msg.Message == WM_QUIT)
+                    {
+                        return false;
+                    }
+                    TranslateMessage(ref msg);
+                    DispatchMessage(ref msg);
+                }
+                return !window.m_closed.Wait(s_frame);
+            }
+
+            [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+            private static extern bool PeekMessage(out Msg msg, IntPtr hWnd, uint filterMin, uint filterMax, uint removeMsg);
+
+            [DllImport("user32.dll")]
+            private static extern bool TranslateMessage(ref Msg msg);
+
+            [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+            private static extern IntPtr DispatchMessage(ref Msg msg);
 
             public void Dispose()
             {
+            }
+
+            [StructLayout(LayoutKind.Sequential)]
+            private struct Msg
+            {
+                public IntPtr HWnd;
+                public uint Message;
+                public IntPtr WParam;
+                public IntPtr LParam;
+                public uint Time;
+                public int X, Y;
             }
         }
     }

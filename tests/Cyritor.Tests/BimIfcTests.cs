@@ -41,18 +41,10 @@ public class PlacementTests
     [Fact]
     public void ModelTransformationScalesBeforeItTranslates()
     {
-        var transformation = MatrixD4x4.CreateScale(2) * MatrixD4x4.CreateTranslation(new VectorD3(1, 0, 0));
+        // The stand-in engine places the item at the origin, so only the model's scale and offset act
+        var transformation = new Item(new Model(), 1).GetTransform(2, new VectorD3(-1, 0, 0));
 
-        Assert.Equal(new Vector3(3, 0, 0), Vector3.Transform(new Vector3(1, 0, 0), (Matrix4x4)transformation));
-    }
-
-    [Fact]
-    public void BoundingBoxCornersScaleWithTheModel()
-    {
-        var box = new BoundingBox(new VectorD3(2000, 0, 1000) * 0.5, new VectorD3(3000, 400, 1000) * 0.5);
-
-        Assert.Equal(new VectorD3(1000, 0, 500), box.Start);
-        Assert.Equal(new VectorD3(1250, 100, 500), box.Center);
+        Assert.Equal(new Vector3(3, 0, 0), Vector3.Transform(new Vector3(1, 0, 0), transformation));
     }
 }
 

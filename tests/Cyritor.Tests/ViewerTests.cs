@@ -273,7 +273,7 @@ public class EngineStartTests
     }
 
     [Fact]
-    public async Task StartReachesTheStartupSceneAndAnImportReachesTheScene()
+    public async Task StartEnablesMovementAndAnImportLetsTheViewSpin()
     {
         var viewer = new TestViewerEngine();
         Thread? runThread = null;
