@@ -358,8 +358,7 @@ namespace PrintDll
 		#endregion
         /// <summary>
         /// Works out the print visibility flags, applies them to the data context and stores them
-        /// in the PrintVisibilities cache, which PrintPrepare reads next to build the view-state
-        /// text.
+        /// in the Temporary cache, which PrintPrepare reads next to build the view-state text.
         /// </summary>
         private void SetPrintElementVisibility(SingleVisibilityCache currentUiVisibilities)
         {

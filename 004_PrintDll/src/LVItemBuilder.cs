@@ -384,7 +384,7 @@ namespace PrintDll
 
                     int colspan = 1;
                     KeyValuePair<string, string> pair;
-                    if (!WinGAEBStyleBase.GetKeyValuePairFromStyleString(cell.Style, "span", out pair) || !int.TryParse(pair.Value, out colspan) || colspan < 1)
+                    if (!WinGAEBStyleBase.GetKeyValuePairFromStyleString(cell.Style, "colspan", out pair) || !int.TryParse(pair.Value, out colspan) || colspan < 1)
                     {
                         colspan = 1;
                     }

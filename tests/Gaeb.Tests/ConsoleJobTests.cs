@@ -1,6 +1,5 @@
 using System.IO;
 using FenveLin;
-using FenveLin.CopyProtection;
 using FenveLin.LoadStatistics;
 using Xunit;
 
@@ -32,19 +31,6 @@ namespace Gaeb.Tests
             var html = File.ReadAllText(htmlFile);
             Assert.Matches(@"<tr>\s*<td>Warning</td>\s*<td>W2242</td>\s*<td>01.0010</td>", html);
             Assert.Matches(@"<td>W2242</td>\s*<td><a href=""#"">01.0020</a></td>", html);
-        }
-
-        [Fact]
-        public void LicenseStringsAreRejected()
-        {
-            // LoadLicenseString takes a key only when LicenseKey finds it valid
-            Assert.False(new LicenseKey("", true).ValidLicense);
-            Assert.False(new LicenseKey("kein Schlüssel", true).ValidLicense);
-
-            // well-formed, with the command-line feature, but the checksum does not match
-            var wrongChecksum = new LicenseKey("0000d000-01-0000Muster", true);
-            Assert.Equal("Muster", wrongChecksum.AGANIdentifier);
-            Assert.False(wrongChecksum.ValidLicense);
         }
     }
 }

@@ -104,13 +104,16 @@ namespace Gaeb.Tests
         }
 
         [Fact]
-        public void GaebXml83And84ToReducedX84_CarriesOfferPrices()
+        public void GaebXml83And84ToReducedX84_CarriesOfferPricesAndTotalsOfTheTree()
         {
-            var reduced = XDocument.Parse(new GAEB_XML_Handler(null).C_GaebXml83And84ToReducedX84(Read("tender.x83"), Read("offer.x84")));
+            // an offer without totals: the group's and the BoQ's are built from the tree
+            var offer = Read("offer.x84").Replace("<Totals><Total>3162.50</Total></Totals>", "");
+            var reduced = XDocument.Parse(new GAEB_XML_Handler(null).C_GaebXml83And84ToReducedX84(Read("tender.x83"), offer));
 
             Assert.Equal("84", reduced.Descendants(Ns(reduced) + "DP").Single().Value);
             Assert.Equal(new[] { "12.50", "20.00" }, Items(reduced).Select(i => i.Element(Ns(reduced) + "UP").Value));
             Assert.Equal(new[] { "1562.50", "1600.00" }, Items(reduced).Select(i => i.Element(Ns(reduced) + "IT").Value));
+            Assert.Equal("3162.50", reduced.Descendants(Ns(reduced) + "BoQCtgy").Single().Element(Ns(reduced) + "Totals").Element(Ns(reduced) + "Total").Value);
             Assert.Equal("3162.50", reduced.Descendants(Ns(reduced) + "BoQInfo").Single().Element(Ns(reduced) + "Totals").Element(Ns(reduced) + "Total").Value);
             // an offer carries no texts
             Assert.Empty(reduced.Descendants(Ns(reduced) + "Description"));
@@ -122,6 +125,8 @@ namespace Gaeb.Tests
             var reduced = XDocument.Parse(new GAEB_XML_Handler(null).C_GaebXml86And31ToReducedX31(Read("order.x86"), Read("quantities.x31")));
 
             Assert.Equal("31", reduced.Descendants(Ns(reduced) + "DP").Single().Value);
+            // the measurement's items have IDs of their own: they are matched by OZ and keep the order's
+            Assert.Equal(new[] { "I1", "I2" }, Items(reduced).Select(i => (string)i.Attribute("ID")));
             Assert.Equal(new[] { "130.000", "75.500" },
                 Items(reduced).Select(i => i.Element(Ns(reduced) + "QtyDeterm").Element(Ns(reduced) + "Qty").Value));
         }

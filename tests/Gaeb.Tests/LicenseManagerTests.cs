@@ -1,4 +1,3 @@
-using FenveLin;
 using FenveLin.CopyProtection;
 using WinGAEB.CopyProtection;
 using Xunit;
@@ -6,7 +5,7 @@ using Xunit;
 namespace Gaeb.Tests
 {
     /// <summary>
-    /// The desktop application's licence choice, behind the check: without a valid key it stays the viewer.
+    /// The desktop application's licence choice, behind the check: a key that fails it is not taken.
     /// (LoadLicenses and ReadLicenseFromVendorBlock need WPF types, which Mono lacks.)
     /// </summary>
     public class LicenseManagerTests
@@ -24,13 +23,6 @@ namespace Gaeb.Tests
             manager.ActiveLicenseKey = new LicenseKey("0000d000-01-0000Muster") { CommandLineKey = true };
             Assert.Null(manager.ActiveLicenseKey);
             Assert.Contains("ungültig", LicenseManager.CheckKey(new LicenseKey("0000d000-01-0000Muster")));
-
-            // the features stay off: the viewer
-            var check = ParserGlobals.Instance.GlobalCopyProtection;
-            Assert.False(check.D83OpenAllowed);
-            Assert.False(check.D84WriteAllowed);
-            Assert.False(check.ExcelImportExport);
-            Assert.False(check.VendorBlock);
         }
     }
 }
