@@ -36,9 +36,10 @@ namespace FenveLin
             if (_myGAEB != null)
             {
                 _myGAEB.UpdateTree(root, info);
-                _myGAEB.MyInternalInfo.PositionCount = root.Positions;
+                int positions = root.Positions;
+                _myGAEB.MyInternalInfo.PositionCount = positions;
                 // the loaders compare this with the count read from the file (E1203)
-                track.Statistics.SetCounterAward(LoadStatistics.CounterTypeEnum.PositionsTotal, root.Positions);
+                track.Statistics.SetCounterAward(LoadStatistics.CounterTypeEnum.PositionsTotal, positions);
             }
 
             _infoClassObject = info;
