@@ -57,6 +57,10 @@ namespace WinGAEB
         protected IHTMLDocument2 _validationWindowDocument;
         public HTMLDocumentEvents2_Event _validationWindowDocumentEvent;
         public HTMLDocumentEvents2_onclickEventHandler _validationWindowDocumentClickEventHandler;
+        // the event interface is embedded, so the click is joined to the document's connection point as compiled
+        // code does for embedded interop events
+        private static readonly System.Runtime.InteropServices.ComAwareEventInfo ValidationWindowDocumentClick =
+            new System.Runtime.InteropServices.ComAwareEventInfo(typeof(HTMLDocumentEvents2_Event), "onclick");
         private bool _validationWithAdditionalFile;
         private FindWindow _FindWindow;
         private Coupons _coupons;

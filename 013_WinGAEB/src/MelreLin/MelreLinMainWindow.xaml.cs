@@ -645,8 +645,7 @@ namespace WinGAEB
                 // The validation window's state belongs to the closed document and is dropped.
                 if (this._validationWindowDocument != null && this._validationWindowDocumentClickEventHandler != null)
                 {
-                    new System.Runtime.InteropServices.ComAwareEventInfo(typeof(mshtml.HTMLDocumentEvents2_Event), "onclick")
-                        .RemoveEventHandler(this._validationWindowDocument, this._validationWindowDocumentClickEventHandler);
+                    ValidationWindowDocumentClick.RemoveEventHandler(this._validationWindowDocument, this._validationWindowDocumentClickEventHandler);
                 }
                 this._validationWindowDocument = null;
                 this._validationWindowDocumentEvent = null;

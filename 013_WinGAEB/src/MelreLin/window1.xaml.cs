@@ -319,11 +319,8 @@ namespace WinGAEB
                 _validationWindowDocument = _validationWindow?.WebBrowser.Document as IHTMLDocument2;
                 if (_validationWindowDocument != null)
                 {
-                    // the event interface is embedded, so the handler is joined to the document's connection point
-                    // as compiled code does for embedded interop events
                     _validationWindowDocumentClickEventHandler = new HTMLDocumentEvents2_onclickEventHandler(ClickEventHandler);
-                    new System.Runtime.InteropServices.ComAwareEventInfo(typeof(HTMLDocumentEvents2_Event), "onclick")
-                        .AddEventHandler(_validationWindowDocument, _validationWindowDocumentClickEventHandler);
+                    ValidationWindowDocumentClick.AddEventHandler(_validationWindowDocument, _validationWindowDocumentClickEventHandler);
                 }
             }
             catch (Exception exc)
