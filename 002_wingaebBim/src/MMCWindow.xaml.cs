@@ -165,10 +165,6 @@ namespace wingaebBim
 					}
 					else
 					{
-						this.IfcFileButton1.IsEnabled = true;
-						this.IfcFileButton1.BorderThickness = new Thickness(0);
-						this.GaebFileButton1.IsEnabled = true;
-						this.GaebFileButton1.BorderThickness = new Thickness(0);
 						//IFC-Dateiliste
 						IfcFilesCB.Visibility = Visibility.Visible;
 						IfcFilesCB.ItemsSource = this._myBimFileHandler.FilesFromMmcXml.BuildingModelFiles;
@@ -182,6 +178,10 @@ namespace wingaebBim
 						GaebFilesCB.ItemsSource = this._myBimFileHandler.FilesFromMmcXml.BoQFiles;
 						GaebFilesCB.SelectedItem = this._myBimFileHandler.FilesFromMmcXml.BoQFiles.First();
 						GaebFilesCB.FontSize = 14;
+						this.IfcFileButton1.IsEnabled = true;
+						this.IfcFileButton1.BorderThickness = new Thickness(0);
+						this.GaebFileButton1.IsEnabled = true;
+						this.GaebFileButton1.BorderThickness = new Thickness(0);
 
 						this.GaebFileDownloadButton.Visibility = Visibility.Visible;
 						this.IfcFileDownloadButton.Visibility = Visibility.Visible;
@@ -363,7 +363,7 @@ namespace wingaebBim
 			// overwritten.
 			if ((sfd.ShowDialog() == true) && sfd.FileName != gaebFile)
 			{
-				File.Copy(gaebFile, sfd.FileName, true);
+				CopyToTarget(gaebFile, sfd.FileName);
 			}
 		}
 
@@ -434,7 +434,27 @@ namespace wingaebBim
 
 			if ((sfd.ShowDialog() == true) && sfd.FileName != ifcFile)
 			{
-				File.Copy(ifcFile, sfd.FileName, true);
+				CopyToTarget(ifcFile, sfd.FileName);
+			}
+		}
+
+		/// <summary>
+		/// Copies a file of the container to the chosen target. A failure, such as a locked or
+		/// read-only target, is shown to the user.
+		/// </summary>
+		private static void CopyToTarget(string file, string target)
+		{
+			try
+			{
+				File.Copy(file, target, true);
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(
+					string.Format(CultureInfo.CurrentCulture, "Die Datei '{0}' konnte nicht gespeichert werden. {1}", target, App.ExceptionMessage(ex, 1)),
+					"Fehler beim Speichern der Datei",
+					MessageBoxButton.OK,
+					MessageBoxImage.Error);
 			}
 		}
 
