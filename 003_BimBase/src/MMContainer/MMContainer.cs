@@ -227,7 +227,7 @@ namespace MMContainer
             FileDescriptions = new MultiModelFileContainedFileDescriptions();
 
             // LinkModel
-            foreach (LinkModel_Type linkModel in LinkModels)
+            foreach (LinkModel_Type linkModel in LinkModels ?? new LinkModel_Type[0])
             {
                 // Link entries with a missing or blank location are skipped. Order is kept, so the
                 // caller's First() picks the first valid link in document order.
@@ -238,7 +238,7 @@ namespace MMContainer
                 }
             }
 
-            foreach (ApplicationModel_Type applicationModel in ApplicationModels)
+            foreach (ApplicationModel_Type applicationModel in ApplicationModels ?? new ApplicationModel_Type[0])
             {
                 // modelType must match the list's label exactly, including case and spaces:
                 // "Building Model" or "Bill of Quantities". Any other type is ignored.
@@ -249,8 +249,8 @@ namespace MMContainer
                     string resLoc = null; // resourceLoactation - Dateiname
 
                     // id muss gefüllt sein, bei GAEB muss data.DataRessource[0].location gefüllt sein
-                    if (applicationModel.ModelData.Length != 0
-                           && applicationModel.ModelData[0].DataRessource.Length != 0 )
+                    if (applicationModel.ModelData?.Length > 0
+                           && applicationModel.ModelData[0]?.DataRessource?.Length > 0 )
                         resLoc = applicationModel.ModelData[0].DataRessource[0].location;
 
                     // An entry is added only when both the id and the file location are non-empty.
@@ -267,8 +267,8 @@ namespace MMContainer
                     string resLoc = null; // resourceLoactation - Dateiname
 
                     // id muss gefüllt sein, bei GAEB muss data.DataRessource[0].location gefüllt sein
-                    if (applicationModel.ModelData.Length != 0
-                           && applicationModel.ModelData[0].DataRessource.Length != 0)
+                    if (applicationModel.ModelData?.Length > 0
+                           && applicationModel.ModelData[0]?.DataRessource?.Length > 0)
                         resLoc = applicationModel.ModelData[0].DataRessource[0].location;
 
                     if (!string.IsNullOrEmpty(id) && !string.IsNullOrEmpty(resLoc))
