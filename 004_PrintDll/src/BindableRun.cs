@@ -11,10 +11,15 @@ namespace PrintDll
     {
         /// <summary>
         /// Runs on every change of BoundText, including binding updates that skip the CLR setter.
-        /// The value becomes Text and is saved unless prices are hidden.
+        /// The value becomes Text and is saved; while prices are hidden it is only saved and the dots stay.
         /// </summary>
         static private void onBoundTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (((BindableRun) d).PrintView == 2)
+            {
+                ((BindableRun) d).savedText = (string) e.NewValue;
+                return;
+            }
             ((Run) d).Text = (string) e.NewValue;
             ((BindableRun) d).SaveText();
         }
