@@ -231,7 +231,7 @@ namespace PrintDll
 	    /// <summary>
 	    /// Maps the detected type to the decoded text. Unknown, other XML and CSV give
 	    /// NoValidInputFile, GAEB 2000 gets its own code, and the text is only read for GAEB 90 and
-	    /// for any other type, which is read as UTF-8.
+	    /// for any other type, which is read in the encoding its XML declaration names.
 	    /// </summary>
 	    private ResultObject GetFileContent(string fileType, Stream inputStream)
 	    {
@@ -251,7 +251,13 @@ namespace PrintDll
 	                rObj.ReturnCode = ReturnCodes.GAEB2000;
 	                break;
                 default:
-	                rObj.ReturnMessage = new StreamReader(inputStream, Encoding.UTF8).ReadToEnd();
+	                Exception readException;
+	                rObj.ReturnMessage = GetStringFromXmlStream(inputStream, out readException);
+	                if (readException != null)
+	                {
+	                    rObj.ReturnCode = ReturnCodes.Exception;
+	                    rObj.ReturnMessage = $"{readException.GetType()}: {readException.Message}";
+	                }
                     break;
             }
 
