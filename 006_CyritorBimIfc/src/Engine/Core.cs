@@ -812,7 +812,11 @@ namespace Cyritor.Bim.Ifc.Engine
 		/// reference for numbers, by pointer for text.
 		/// </summary>
 		[DllImport(IFCENGINEDDL, EntryPoint = "sdaiPutAttr", SetLastError = false, ThrowOnUnmappableChar = false, BestFitMapping = false)]
-		internal static extern void SdaiPutAttr(long instance, long attribute, ValueType valueType, ref long value);
+		private static extern void SdaiPutAttr(long instance, long attribute, long valueType, ref long value);
+		internal static void SdaiPutAttr(long instance, long attribute, ValueType valueType, ref long value)
+		{
+			SdaiPutAttr(instance, attribute, Convert.ToInt64(valueType), ref value);
+		}
 		[DllImport(IFCENGINEDDL, EntryPoint = "sdaiPutAttr", SetLastError = false, ThrowOnUnmappableChar = false, BestFitMapping = false)]
 		internal static extern void SdaiPutAttr(long instance, long attribute, long valueType, ref double value);
 		[DllImport(IFCENGINEDDL, EntryPoint = "sdaiPutAttr", SetLastError = false, ThrowOnUnmappableChar = false, BestFitMapping = false)]
