@@ -35,7 +35,7 @@ namespace Cyritor.Bim.Ifc.Engine
         {
             get;
             private set;
-        }
+        } = 1;
 
         public VectorD3 Translation
         {
