@@ -205,8 +205,8 @@ namespace Cyritor.Bim.Ifc
                             {
                                 var otherFactor = SIUnitHelper.PrefixFactor(other.UnitPrefixEnum);
                                 // Converts into the unprefixed target; for example 25.4 against a
-                                // millimetre component with factor 0.001 gives 25400.
-                                scale = value / otherFactor;
+                                // millimetre component with factor 0.001 gives 0.0254.
+                                scale = value * otherFactor;
                                 return true;
                             }
                         }
