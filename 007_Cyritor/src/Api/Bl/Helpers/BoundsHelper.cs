@@ -29,12 +29,12 @@ internal static class BoundsHelper
     {
         offset = VectorD3.Zero;
 
-        // Degenerate boxes where Start equals End are dropped before the middle box is picked.
+        // Degenerate boxes where Start equals End are dropped before the median of each axis is taken.
         boxes = boxes.Where(b => b.Start != b.End).ToArray();
 
-        var massCenterX = boxes.Select(b => b.Center.X).ElementAtOrDefault(boxes.Count / 2);
-        var massCenterY = boxes.Select(b => b.Center.Y).ElementAtOrDefault(boxes.Count / 2);
-        var massCenterZ = boxes.Select(b => b.Center.Z).ElementAtOrDefault(boxes.Count / 2);
+        var massCenterX = boxes.Select(b => b.Center.X).OrderBy(v => v).ElementAtOrDefault(boxes.Count / 2);
+        var massCenterY = boxes.Select(b => b.Center.Y).OrderBy(v => v).ElementAtOrDefault(boxes.Count / 2);
+        var massCenterZ = boxes.Select(b => b.Center.Z).OrderBy(v => v).ElementAtOrDefault(boxes.Count / 2);
         var massCenter = new VectorD3(massCenterX, massCenterY, massCenterZ);
 
         // Only boxes whose center lies within 100 units of that reference on every axis count.
