@@ -82,25 +82,25 @@ internal class IdGenerator
     {
         return CreateHash(m_prefix, writer =>
         {
-            writer.Write(ambient.A);
-            writer.Write(ambient.R);
-            writer.Write(ambient.G);
-            writer.Write(ambient.B);
+            writer.Write(ambient.A); writer.Write(';');
+            writer.Write(ambient.R); writer.Write(';');
+            writer.Write(ambient.G); writer.Write(';');
+            writer.Write(ambient.B); writer.Write(';');
 
-            writer.Write(specular.A);
-            writer.Write(specular.R);
-            writer.Write(specular.G);
-            writer.Write(specular.B);
+            writer.Write(specular.A); writer.Write(';');
+            writer.Write(specular.R); writer.Write(';');
+            writer.Write(specular.G); writer.Write(';');
+            writer.Write(specular.B); writer.Write(';');
 
-            writer.Write(diffuse.A);
-            writer.Write(diffuse.R);
-            writer.Write(diffuse.G);
-            writer.Write(diffuse.B);
+            writer.Write(diffuse.A); writer.Write(';');
+            writer.Write(diffuse.R); writer.Write(';');
+            writer.Write(diffuse.G); writer.Write(';');
+            writer.Write(diffuse.B); writer.Write(';');
 
-            writer.Write(emissive.A);
-            writer.Write(emissive.R);
-            writer.Write(emissive.G);
-            writer.Write(emissive.B);
+            writer.Write(emissive.A); writer.Write(';');
+            writer.Write(emissive.R); writer.Write(';');
+            writer.Write(emissive.G); writer.Write(';');
+            writer.Write(emissive.B); writer.Write(';');
         });
     }
 
