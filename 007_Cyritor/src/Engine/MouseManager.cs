@@ -352,7 +352,7 @@ public class MouseManager : SyncScript
                 {
                     m_prohibitCurrentSelection = false;
                 }
-                else if (entity == m_entityUnderMouseWhenButtonDown[i])
+                else if (!m_mouseButtonsDragged[i] && entity == m_entityUnderMouseWhenButtonDown[i])
                 {
                     m_inputMediator.NotifyMouseButtonClicked(i, m_componentUnderMouse, m_currentModifiers);
                 }
