@@ -129,13 +129,12 @@ public static class TaskHelper
                 }
                 catch (OperationCanceledException ex)
                 {
-                    // Unlike the other overloads, this message template has no placeholders, so
-                    // the caller location is not written into the text.
-                    Log.Information("Task canceled: ", ex, callerMember, callingFile, callingLine);
+                    // The message template names the caller location, and the exception is logged with it.
+                    Log.Information(ex, "{callerMember} {callingFile}:{callingLine} task canceled", callerMember, callingFile, callingLine);
                 }
                 catch (Exception ex)
                 {
-                    Log.Error("Unhandled exception occured in task-helper: ", ex, callerMember, callingFile, callingLine);
+                    Log.Error(ex, "{callerMember} {callingFile}:{callingLine} unhandled exception occured in task-helper", callerMember, callingFile, callingLine);
                 }
             });
     }
