@@ -95,6 +95,8 @@ internal class DistanceCulling : Culling
 
         if (cachedObject.Size > m_maxSize)
         {
+            cachedObject.Solid.DistanceCulled = false;
+            cachedObject.Wireframe.DistanceCulled = false;
             return;
         }
 
