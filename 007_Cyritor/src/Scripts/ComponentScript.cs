@@ -16,12 +16,20 @@ internal class ComponentScript : SyncScript
     public override void Update()
     {
         // Drains the whole queue each frame, including items added while draining. An action that
-        // throws stops the drain and leaves its task incomplete.
+        // throws faults its task and the drain goes on.
         while (!m_queue.IsEmpty)
         {
             if (m_queue.TryDequeue(out ComponentAction item))
             {
-                item.Action();
+                try
+                {
+                    item.Action();
+                }
+                catch (Exception ex)
+                {
+                    item.TaskCompletionSource.SetException(ex);
+                    continue;
+                }
                 item.TaskCompletionSource.SetResult();
             }
         }
