@@ -251,9 +251,8 @@ namespace Cyritor.Services
                 await update;
             }
 
-            // Only the solid and wireframe main entities are passed for removal; OnTopEntity is
-            // not included.
-            await m_engineService.RemoveComponentsAsync(batches.Select((b) => b.Entity));
+            // The main and on-top entities of the solid and wireframe batches are passed for removal.
+            await m_engineService.RemoveComponentsAsync(batches.SelectMany((b) => new[] { b.Entity, b.OnTopEntity }));
 
             // Buffers are disposed only after the update loop has finished, so no update can touch
             // a disposed buffer.
