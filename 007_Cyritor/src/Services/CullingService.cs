@@ -139,7 +139,8 @@ namespace Cyritor.Services
         private bool UpdateCulling()
         {
             // check for added components
-            if (TrackedElementCount == m_visualNodeService.CurrentNodes.Count)
+            if (TrackedElementCount == m_visualNodeService.CurrentNodes.Count &&
+                m_trackedObjects.Keys.All(id => m_visualNodeService.CurrentNodes.ContainsKey(id)))
             {
                 return false;
             }
