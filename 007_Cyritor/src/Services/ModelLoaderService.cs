@@ -314,7 +314,7 @@ internal class ModelLoaderService : IModelLoaderService
             foreach (var (node, solidEntity, wireEntity) in segment)
             {
                 token.ThrowIfCancellationRequested();
-                var colors = node.StyleIds.Select(s => m_styleColors[s]).ToArray();
+                var colors = node.StyleIds.Select(s => m_styleColors.TryGetValue(s, out var c) ? c : default).ToArray();
                 m_visualNodeService.Update(node.Id, solidEntity, wireEntity, colors);
             }
 
