@@ -129,6 +129,10 @@ internal class ZoomService : IZoomService
 				}
 
 				var boundsArray = modelFiles.Select(m => m.Bounds).ToArray();
+				if (boundsArray.Length == 0)
+				{
+					return;
+				}
 				var calculatedBounds = GetBounds(boundsArray);
 				m_cameraMediator.SetBounds(calculatedBounds);
 				m_cameraMediator.SetCameraMode(CameraType.Perspective);
@@ -154,8 +158,14 @@ internal class ZoomService : IZoomService
 		// camera normal is used, since a zero vector cannot be normalised.
 		centerVector = centerVector.LengthSquared() > 0.001f ? Vector3.Normalize(centerVector) : m_cameraMediator.GetCameraNormalNumerics(); //we need a direction
 
-		// If centerVector is vertical, X and Z are both zero and this normalisation yields NaN.
-		var viewNormal = Vector2.Normalize(new Vector2(centerVector.X, centerVector.Z));
+		// If centerVector is vertical, X and Z are both zero, so the horizontal part of the north
+		// direction is used instead.
+		var horizontalVector = new Vector2(centerVector.X, centerVector.Z);
+		if (horizontalVector.LengthSquared() == 0f)
+		{
+			horizontalVector = new Vector2(DIRECTION_TO_NORTH.X, DIRECTION_TO_NORTH.Z);
+		}
+		var viewNormal = Vector2.Normalize(horizontalVector);
 		var targetSceneOriginPoint = new Vector2(targetBounds.Center.X, targetBounds.Center.Z);
 		var buildingMin = new Vector2(buildingBounds.MinX, buildingBounds.MinZ);
 		var buildingMax = new Vector2(buildingBounds.MaxX, buildingBounds.MaxZ);
