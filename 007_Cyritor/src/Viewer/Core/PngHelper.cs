@@ -37,9 +37,10 @@ namespace Cyritor.Viewer.Core
                 }
             }
 
-            // The source file is opened and not disposed, and its output is rewritten on every
-            // call.
+            // The source file is released once the output is saved, and its output is rewritten
+            // on every call.
             bitmap.Save(fixedPath, ImageFormat.Png);
+            bitmap.Dispose();
             return fixedPath;
         }
     }
