@@ -94,11 +94,10 @@ namespace DalreRel.WinGAEB.WinGAEB.Tools
                             exitLoop = true;
                         }
 
-                        // The loop stops after the first file that compiles cleanly while entries
-                        // are still uncounted, so later schemas in the list may never be added.
+                        // The loop carries on after each file, so every schema in the list is added.
                         if ((exitLoop == false) && (numProcess > 0))
                         {
-                            break;
+                            continue;
                         } else
                         {
                             continue;
