@@ -323,9 +323,9 @@ namespace FenveLin.DataObjects
                 {
                     if (referencedElement.Type == ElementType.table)
                     {
-                        // NeedsSplit is called on the parent tableToSplit, not on
-                        // referencedElement, so the decision depends on the parent's own rows.
-                        bool? split2 = TableElementBuilder.NeedsSplit(tableToSplit, splitParam);
+                        // NeedsSplit is called on the nested referencedElement, so the decision
+                        // depends on that table's own rows.
+                        bool? split2 = TableElementBuilder.NeedsSplit(referencedElement, splitParam);
 
                         if (split2 == true)
                         {
@@ -349,7 +349,7 @@ namespace FenveLin.DataObjects
                                 {
                                     // The last width row seen is cloned, so the new table gets its
                                     // own column widths. If there was no width row, itemToClone
-                                    // stays null and Table() will throw.
+                                    // stays null and the new table is built from its rows alone.
                                     itemToClone = TableElementBuilder.TableWidthRow(child);
                                 }
                                 else if (child.Type == ElementType.tr)
@@ -404,7 +404,9 @@ namespace FenveLin.DataObjects
 
                             // The new table takes over the original flags, captured before they
                             // were widened, not the flags of its own rows.
-                            lastSplitedTable = TableElementBuilder.Table(itemToClone, splittedTableElements);
+                            lastSplitedTable = itemToClone != null
+                                ? TableElementBuilder.Table(itemToClone, splittedTableElements)
+                                : TableElementBuilder.Table(splittedTableElements);
                             lastSplitedTable.MarkupType = tableToSplitMarkupType;
                             lastSplitedTable.EditableMarkupType = tableToSplitEditableMarkupType;
 
