@@ -115,7 +115,14 @@ namespace FenveLin
                 // No breaks only
                 if ((input.IsSingleHtmlTag()) || (content == null) || (content.Length == 0))
                 {
-                    ret = "<" + input.HtmlTagName() + " />";
+                    if (input.IsSingleHtmlTag() || input == ElementType.Image)
+                    {
+                        ret = "<" + input.HtmlTagName() + " />";
+                    }
+                    else
+                    {
+                        ret = input.HtmlOpenTag(style) + input.HtmlCloseTag();
+                    }
                 }
                 else
                 {
@@ -133,8 +140,7 @@ namespace FenveLin
         }
 
         /// <summary>
-        /// Returns null unless input is Image. Values are inserted without escaping, so quotes in
-        /// src, alt or title end the attribute early.
+        /// Returns null unless input is Image. Values are HTML-encoded before insertion.
         /// </summary>
         public static string HtmlImageTag(this ElementType input, string src, string alt, string title)
         {
@@ -145,9 +151,9 @@ namespace FenveLin
                 string extendedTitle = "";
                 if ((title != null) && (title.Length > 0))
                 {
-                    extendedTitle = "title=\"" + title + "\" ";
+                    extendedTitle = "title=\"" + System.Net.WebUtility.HtmlEncode(title) + "\" ";
                 }
-                ret = "<" + input.HtmlTagName() + " src=\"" + src + "\" alt=\"" + alt + "\" " + extendedTitle + "/>";
+                ret = "<" + input.HtmlTagName() + " src=\"" + System.Net.WebUtility.HtmlEncode(src) + "\" alt=\"" + System.Net.WebUtility.HtmlEncode(alt) + "\" " + extendedTitle + "/>";
             }
 
             return ret;
