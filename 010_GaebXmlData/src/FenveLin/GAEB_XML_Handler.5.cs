@@ -341,6 +341,7 @@ namespace FenveLin
                                 this.CurrentAdditionalFile = null;
                                 this.LastLoadedAdditionalFile = null;
                                 this.CurrentAdditionalFileInfo = null;
+                                return theLoadStatistics;
                             }
                         }
                         else if (this._myGAEB.IsDA84() == true)
@@ -366,6 +367,7 @@ namespace FenveLin
                             this.LastLoadedAdditionalFile = null;
 
                             this.CurrentAdditionalFileInfo = null;
+                            return theLoadStatistics;
                         }
 
                         this.DataContext.Edited = false;
