@@ -137,44 +137,44 @@ namespace FenveLin.ImExport
       public List<string> HeaderLines(char separator)
       {
          List<string> sh_XSHE_GAEBInfo = new List<string>();
-         // Each row is "KD", path, name and value separated by tabs; a null value leaves the last
+         // Each row is "KD", path, name and value joined by the given separator; a null value leaves the last
          // field empty.
-         sh_XSHE_GAEBInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", GAEBInfoVersionPath, GAEBInfoVersionName, GAEBInfoVersion));
-         sh_XSHE_GAEBInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", GAEBInfoVersDatePath, GAEBInfoVersDateName, GAEBInfoVersDate));
-         sh_XSHE_GAEBInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", GAEBInfoDatePath, GAEBInfoDateName, GAEBInfoDate));
-         sh_XSHE_GAEBInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", GAEBInfoTimePath, GAEBInfoTimeName, GAEBInfoTime));
-         sh_XSHE_GAEBInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", GAEBInfoProgSystemPath, GAEBInfoProgSystemName, GAEBInfoProgSystem));
-         sh_XSHE_GAEBInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", GAEBInfoProgNamePath, GAEBInfoProgNameName, GAEBInfoProgName));
+         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoVersionPath, GAEBInfoVersionName, GAEBInfoVersion));
+         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoVersDatePath, GAEBInfoVersDateName, GAEBInfoVersDate));
+         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoDatePath, GAEBInfoDateName, GAEBInfoDate));
+         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoTimePath, GAEBInfoTimeName, GAEBInfoTime));
+         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoProgSystemPath, GAEBInfoProgSystemName, GAEBInfoProgSystem));
+         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoProgNamePath, GAEBInfoProgNameName, GAEBInfoProgName));
 
          List<string> sh_XSHE_AwardInfo = new List<string>();
-         sh_XSHE_AwardInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", AwardInfoCurPath, AwardInfoCurName, AwardInfoCur));
+         sh_XSHE_AwardInfo.Add(Row(separator, AwardInfoCurPath, AwardInfoCurName, AwardInfoCur));
 
          List<string> sh_XSHE_PrjInfo = new List<string>();
-         sh_XSHE_PrjInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", AwardDpPath, AwardDpName, AwardDp));
-         sh_XSHE_PrjInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", PrjInfoNamePrjPath, PrjInfoNamePrjName, PrjInfoNamePrj));
-         sh_XSHE_PrjInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", PrjInfoLblPrjPath, PrjInfoLblPrjName, PrjInfoLblPrj));
+         sh_XSHE_PrjInfo.Add(Row(separator, AwardDpPath, AwardDpName, AwardDp));
+         sh_XSHE_PrjInfo.Add(Row(separator, PrjInfoNamePrjPath, PrjInfoNamePrjName, PrjInfoNamePrj));
+         sh_XSHE_PrjInfo.Add(Row(separator, PrjInfoLblPrjPath, PrjInfoLblPrjName, PrjInfoLblPrj));
 
          List<string> sh_XSHE_Address = new List<string>();
-         sh_XSHE_Address.Add(string.Format("KD\t{0}\t{1}\t{2}", OWNAddressName1Path, OWNAddressName1Name, OWNAddressName1));
-         sh_XSHE_Address.Add(string.Format("KD\t{0}\t{1}\t{2}", OWNAddressStreetPath, OWNAddressStreetName, OWNAddressStreet));
-         sh_XSHE_Address.Add(string.Format("KD\t{0}\t{1}\t{2}", OWNAddressPcodePath, OWNAddressPcodeName, OWNAddressPcode));
-         sh_XSHE_Address.Add(string.Format("KD\t{0}\t{1}\t{2}", OWNAddressCityPath, OWNAddressCityName, OWNAddressCity));
+         sh_XSHE_Address.Add(Row(separator, OWNAddressName1Path, OWNAddressName1Name, OWNAddressName1));
+         sh_XSHE_Address.Add(Row(separator, OWNAddressStreetPath, OWNAddressStreetName, OWNAddressStreet));
+         sh_XSHE_Address.Add(Row(separator, OWNAddressPcodePath, OWNAddressPcodeName, OWNAddressPcode));
+         sh_XSHE_Address.Add(Row(separator, OWNAddressCityPath, OWNAddressCityName, OWNAddressCity));
 
 
          List<string> sh_XSHE_OWN = new List<string>();
-         sh_XSHE_OWN.Add(string.Format("KD\t{0}\t{1}\t{2}", OWNAwardNoPath, OWNAwardNoName, OWNAwardNo));
+         sh_XSHE_OWN.Add(Row(separator, OWNAwardNoPath, OWNAwardNoName, OWNAwardNo));
 
 
          List<string> sh_XSHE_BoQInfo = new List<string>();
-         sh_XSHE_BoQInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", BoQInfoNamePath, BoQInfoNameName, BoQInfoName));
-         sh_XSHE_BoQInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", BoQInfoLblBoQPath, BoQInfoLblBoQName, BoQInfoLblBoQ));
-         sh_XSHE_BoQInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", BoQInfoBoQBkdnPath, BoQInfoBoQBkdnName, BoQInfoBoQBkdn));
-         sh_XSHE_BoQInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", BoQInfoDatePath, BoQInfoDateName, BoQInfoDate));
-         sh_XSHE_BoQInfo.Add(string.Format("KD\t{0}\t{1}\t{2}", NoUPCompsPath, NoUPCompsName, NoUPComps));
+         sh_XSHE_BoQInfo.Add(Row(separator, BoQInfoNamePath, BoQInfoNameName, BoQInfoName));
+         sh_XSHE_BoQInfo.Add(Row(separator, BoQInfoLblBoQPath, BoQInfoLblBoQName, BoQInfoLblBoQ));
+         sh_XSHE_BoQInfo.Add(Row(separator, BoQInfoBoQBkdnPath, BoQInfoBoQBkdnName, BoQInfoBoQBkdn));
+         sh_XSHE_BoQInfo.Add(Row(separator, BoQInfoDatePath, BoQInfoDateName, BoQInfoDate));
+         sh_XSHE_BoQInfo.Add(Row(separator, NoUPCompsPath, NoUPCompsName, NoUPComps));
 
          List<string> sh_XSHE_wingaeb = new List<string>();
-         sh_XSHE_wingaeb.Add(string.Format("KD\t{0}\t{1}\t{2}", ElementsTotalPath, ElementsTotalName, ElementsTotal));
-         sh_XSHE_wingaeb.Add(string.Format("KD\t{0}\t{1}\t{2}", PositionsTotalPath, PositionsTotalName, PositionsTotal));
+         sh_XSHE_wingaeb.Add(Row(separator, ElementsTotalPath, ElementsTotalName, ElementsTotal));
+         sh_XSHE_wingaeb.Add(Row(separator, PositionsTotalPath, PositionsTotalName, PositionsTotal));
 
 
          // Group order is fixed: GAEB info, award info, project, address, owner, bill of
@@ -189,6 +189,11 @@ namespace FenveLin.ImExport
          Lines.AddRange(sh_XSHE_wingaeb);
 
          return Lines;
+      }
+
+      private static string Row(char separator, string path, string name, object value)
+      {
+         return "KD" + separator + path + separator + name + separator + value;
       }
    }
 }
