@@ -17,12 +17,12 @@ namespace FenveLin.ImExport
         // Perform static construction.
         static CultureHelper()
         {
-            // Any current culture whose tag ends in "de", such as "de" or "de-DE", switches
-            // parsing to German. That makes "1.234,5" read as 1234.5. Every other culture parses
-            // with the invariant culture.
-            if (System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag.EndsWith("de", StringComparison.CurrentCultureIgnoreCase))
+            // Any current culture whose language is German, such as "de", "de-DE" or "de-AT", parses
+            // in that culture, in which the lines were written. That makes "1234,5" read as 1234.5
+            // under "de-DE". Every other culture parses with the invariant culture.
+            if (string.Equals(System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName, "de", StringComparison.OrdinalIgnoreCase))
             {
-                SelectedCulture = System.Globalization.CultureInfo.GetCultureInfo("de-DE");
+                SelectedCulture = System.Globalization.CultureInfo.CurrentCulture;
             }
         }
     }
