@@ -306,16 +306,22 @@ namespace FenveLin.ImExport
                     }
                     else if (groupLevel < currentGroup.Level)
                     {
-                        // A shallower level is attached two parents up. That is correct only when
-                        // the level drops by exactly one.
-                        currentGroup.Parent.Parent.SubGroups.Add(newGroup);
+                        // A shallower level is attached to the nearest ancestor with a lower level.
+                        var parentGroup = currentGroup.Parent;
+                        while (parentGroup.Level >= groupLevel)
+                        {
+                            parentGroup = parentGroup.Parent;
+                        }
+                        parentGroup.SubGroups.Add(newGroup);
+                        newGroup.Parent = parentGroup;
                         currentGroup = newGroup;
                     }
                     else
                     {
-                        // At the same level a sibling is added, but currentGroup does not change.
-                        // Later items and subgroups still go to the earlier sibling.
+                        // At the same level a sibling is added and becomes the current group.
                         currentGroup.Parent.SubGroups.Add(newGroup);
+                        newGroup.Parent = currentGroup.Parent;
+                        currentGroup = newGroup;
                     }
                 }
                 else
