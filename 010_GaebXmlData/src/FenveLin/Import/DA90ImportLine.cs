@@ -493,13 +493,16 @@ namespace FenveLin.Import
 				{
 					this.UnitPrice = isDiscount + this.UnitPrice;
 				}
-				price = lineToParse.Substring(24, 12);
-				this.SumPrice = mask.PrettyPrint(price);
-				// Wenn in 23 ein Minus steht, handelt es sich um einen Rabatt:
-				isDiscount = lineToParse.Substring(23, 1); // Pos 24
-				if (isDiscount == "-")
+				if (lineToParse.Length >= 36)
 				{
-					this.SumPrice = isDiscount + this.SumPrice;
+					price = lineToParse.Substring(24, 12);
+					this.SumPrice = mask.PrettyPrint(price);
+					// Wenn in 23 ein Minus steht, handelt es sich um einen Rabatt:
+					isDiscount = lineToParse.Substring(23, 1); // Pos 24
+					if (isDiscount == "-")
+					{
+						this.SumPrice = isDiscount + this.SumPrice;
+					}
 				}
 
 				retVal = DA90ImportLine.LineImportResult.ImportedOK;
