@@ -780,9 +780,9 @@ namespace FenveLin.Import
                     break;
                 case 103:
                     // This is a mid-rule action of rule 104, "33 Anon 24 Anon". At this point
-                    // token 33 sits three slots below the top of the stack and is added as the
-                    // first line.
-                    NeueZeile(ValueStack[ValueStack.Depth - 3].ZA);
+                    // token 24 sits at the top of the stack and is added after the token-33
+                    // line stored by action 102.
+                    NeueZeile(ValueStack[ValueStack.Depth - 1].ZA);
                     break;
                 case 104:
                     HochKnoten();
