@@ -490,9 +490,8 @@ namespace FenveLin.LoadStatistics
                                 {
                                     newGroup.TotalsRead = (tGaebTotals)item.Totals;
                                 }
-                                // RefLotNo is enumerated without a null check, so a group without
-                                // references throws and ends the enrichment through the outer
-                                // catch.
+                                // A group without references gets no lots added.
+                                if (item.RefLotNo != null)
                                 foreach (var refitem in item.RefLotNo)
                                 {
                                     // References whose IDRef is not a loaded category are skipped
