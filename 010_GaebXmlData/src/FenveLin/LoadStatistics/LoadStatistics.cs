@@ -449,8 +449,8 @@ namespace FenveLin.LoadStatistics
     [XmlElement(ElementName="Date")]
     public string DateString
     {
-      // Date and time are stored in one DateTime and written as two elements. Each setter parses
-      // on its own, so deserializing Time after Date replaces the date part with today's date.
+      // Date and time are stored in one DateTime and written as two elements. The Time setter
+      // keeps the date part already set and replaces only the time of day.
       get
       {
         return (CreationDateTime.ToString("yyyy-MM-dd"));
@@ -471,7 +471,7 @@ namespace FenveLin.LoadStatistics
       }
       set
       {
-        CreationDateTime = DateTime.Parse(value);
+        CreationDateTime = CreationDateTime.Date + DateTime.Parse(value).TimeOfDay;
       }
     }
 
