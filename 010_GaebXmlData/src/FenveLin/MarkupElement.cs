@@ -706,7 +706,8 @@ namespace FenveLin
             }
             else if (_type == ElementType.td)
             {
-                if (Children != null && Children.Count > 0)
+                existsHere = PageBreakCount > 0;
+                if (!existsHere && Children != null && Children.Count > 0)
                 {
                     foreach (var child in Children)
                     {
