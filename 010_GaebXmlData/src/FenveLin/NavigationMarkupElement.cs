@@ -78,8 +78,17 @@ namespace FenveLin
 
         private static void InitBimLinkChannel()
         {
-            _pipeClient = new NamedPipeClientStream("HighlightBimLink");
-            _pipeClient.Connect(20000);
+            var client = new NamedPipeClientStream("HighlightBimLink");
+            try
+            {
+                client.Connect(20000);
+            }
+            catch
+            {
+                client.Dispose();
+                throw;
+            }
+            _pipeClient = client;
 
             _pipeReader = new StreamReader(_pipeClient);
             _pipeWriter = new StreamWriter(_pipeClient);
