@@ -81,7 +81,7 @@ namespace FenveLin
 
 		public ParserGlobalsData()
 		{
-			AssemblyPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).AbsolutePath;
+			AssemblyPath = new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath;
 			// The statistics argument is null, so this log drops every line until a LoadStatistics
 			// is assigned to it.
 			FileLog = new StatisticsLogger(LogLevel.Blather, LogFormat.WithDateTimeAndLogLevel, false, null);
