@@ -195,7 +195,7 @@ namespace FenveLin
                     {
                         _sumPrice = 0.0M;
                         _altSumPrice = value;
-                        sumPriceStringVar = string.Format(AltSumPriceFormatString, value);
+                        sumPriceStringVar = string.Format(AltSumPriceFormatString ?? this._sumPriceFormatString, value);
                     }
                     else
                     {
