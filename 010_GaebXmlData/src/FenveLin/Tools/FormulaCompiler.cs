@@ -129,7 +129,7 @@ namespace FenveLin.Tools
          if (formulaMarkup.Contains("/"))
          {
             // Since this mechanism should only work with the FormulaEditor area this might be the central location to fix the problem.
-            string patternToFindInteger = "(?<pre>[^\\.]|\\A)(?<op1>\\d+)(?<post>[^\\.]|\\Z)";
+            string patternToFindInteger = "(?<pre>)(?<![\\.\\d])(?<op1>\\d+)(?![\\.\\d])(?<post>)";
             // Appends ".0" to integer literals, so "7/2" becomes "7.0/2.0" and the division yields
             // 3.5 instead of 3.
             string replaceString = "${pre}${op1}.0${post}";
@@ -137,8 +137,8 @@ namespace FenveLin.Tools
          }
 
 
-         formulaMarkup = formulaMarkup.Replace("Pi", "Math.PI");
          formulaMarkup = formulaMarkup.Replace("PI", "Math.PI");
+         formulaMarkup = formulaMarkup.Replace("Pi", "Math.PI");
          formulaMarkup = formulaMarkup.Replace("pi", "Math.PI");
          formulaMarkup = formulaMarkup.Replace("Pow(", "Math.Pow(");
 
