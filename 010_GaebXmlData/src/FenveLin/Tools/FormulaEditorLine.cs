@@ -129,6 +129,10 @@ namespace FenveLin.Tools
                         // only the failure shows.
                         SetFormulaMarkupXmlSrc(convertedForCompiler);
                         SetLineSumMarkupContent(result);
+                        if (SetSum != null)
+                        {
+                           SetSum(result);
+                        }
                         warning = null;
                      }
                   }
@@ -146,6 +150,10 @@ namespace FenveLin.Tools
                   result = "n.a.";
                   SetFormulaMarkupXmlSrc(convertedForCompiler);
                   SetLineSumMarkupContent(result);
+                  if (SetSum != null)
+                  {
+                     SetSum(result);
+                  }
                }
                if (warning == null)
                {
