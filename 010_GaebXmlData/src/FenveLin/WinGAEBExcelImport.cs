@@ -56,7 +56,7 @@ namespace FenveLin
                         int next0pos = retVal.IndexOf( '0', searchPos);
                         // next0pos == 0 handles the very first segment, which has no preceding
                         // dot; the check against Length - 1 keeps a trailing single zero.
-                        while ((next0pos == searchPos+1 || (next0pos == 0 && searchPos == 0))&& next0pos < retVal.Length - 1 && retVal[next0pos + 1] != '.')
+                        while (((searchPos > 0 && next0pos == searchPos+1) || (next0pos == 0 && searchPos == 0))&& next0pos < retVal.Length - 1 && retVal[next0pos + 1] != '.')
                         {
                             retVal = retVal.Remove(next0pos, 1);
                             next0pos = retVal.IndexOf('0', searchPos);
