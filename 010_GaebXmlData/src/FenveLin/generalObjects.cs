@@ -947,6 +947,8 @@ namespace FenveLin
             this._vatRateCenter = src._vatRateCenter;
             this.RequestLoaded = src.RequestLoaded;
             this.OfferLoaded = src.OfferLoaded;
+            this.OfferLoadedIsOwn = src.OfferLoadedIsOwn;
+            this.ConserveIDs = src.ConserveIDs;
             this._gaebTypeOfRequest = src._gaebTypeOfRequest;
             this._dp = src._dp;
             this._dp86Bill = src._dp86Bill;
