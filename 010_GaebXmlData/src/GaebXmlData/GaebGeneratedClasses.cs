@@ -135,9 +135,8 @@ namespace GaebXmlData {
         {
 
             			FenveLin.ParserGlobals.Instance.FileLog.LogException(FenveLin.Tools.LogLevel.Error, "tgGAEB_x83_backup::Serialize()", ex);
+            			throw;
         }
-
-            return "";
 
         }
 
