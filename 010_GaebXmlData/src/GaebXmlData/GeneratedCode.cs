@@ -130,9 +130,8 @@ namespace GaebXmlData {
             var markups = new List<FenveLin.MarkupElement>();
 
             string bid = null;
-            // The yes/no row follows the parser's global state, not the BidUpDown value read from
-            // the file. BidUpDown and BidUpDownSpecified are not read anywhere in this method.
-            if (FenveLin.ParserGlobals.Instance.CurrentState == FenveLin.State.UpDownBid) {
+            // The yes/no row follows the BidUpDown value read from the file.
+            if (this.BidUpDownSpecified && this.BidUpDown == tgYesNo.Yes) {
                 bid = "Ja";
             } else {
                 bid = "Nein";
