@@ -386,7 +386,7 @@ namespace GaebXmlData
 					case '8': result = instance.Substring(0, instance.Length - 1) + '9'; break;
 					// A trailing '9' carries into the prefix, so "129" becomes "130" and "199"
 					// becomes "200".
-					case '9': result = instance.Substring(0, instance.Length - 1).Increase() + '0'; break;
+					case '9': result = (instance.Length == 1 ? "1" : instance.Substring(0, instance.Length - 1).Increase()) + '0'; break;
 				}
 			}
 			return result;
@@ -549,7 +549,7 @@ namespace GaebXmlData
 				res = new string[2];
 				// The break goes at the last space at or before index maxLength+1, and the space
 				// itself is dropped. "hello world" with maxLength 7 gives ["hello","world"].
-				int pos = complete.LastIndexOf(' ', maxLength + 1);
+				int pos = complete.LastIndexOf(' ', Math.Min(maxLength + 1, complete.Length - 1));
 				// With no space, the text is cut hard at maxLength.
 				if (pos == -1) {
 					res[0] = complete.Substring(0, maxLength);
