@@ -918,8 +918,7 @@ namespace GaebXmlData
                         if (last)
                         {
                             // Closing quote and tail come off the last line's width; a single line
-                            // loses both. A non-positive width yields an empty fill-in, except
-                            // that Substring throws when withContent leaves a negative width.
+                            // loses both. A non-positive width yields an empty fill-in.
                             max -= afterBC.Length + 1;
                         }
                         if (withContent)
@@ -929,9 +928,9 @@ namespace GaebXmlData
                             {
                                 dots += ".";
                             }
-                            lineResult = lineString + dots;
+                            lineResult = (lineString == "'............'" ? lineString.Trim('\'') : lineString) + dots;
                             // Content longer than the width is cut off.
-                            lineResult = lineResult.Substring(0, max);
+                            lineResult = lineResult.Substring(0, Math.Max(max, 0));
                         }
                         else
                         {
