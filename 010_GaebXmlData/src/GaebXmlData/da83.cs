@@ -686,8 +686,8 @@ namespace GaebXmlData
             }
             else
             {
-                // A read-only node without an address leaves lWriteItems null. AddRange below
-                // would then throw ArgumentNullException.
+                // A read-only node without an address leaves lWriteItems null, and no markup is
+                // added below.
                 if (Address != null)
                 {
                     Address.AlwaysShowContact = false;
@@ -700,7 +700,8 @@ namespace GaebXmlData
                     lWriteItems = lWItems;
                 }
             }
-            rootMarkupElement.Children.AddRange((IEnumerable<MarkupElement>)lWriteItems);
+            if (lWriteItems != null)
+                rootMarkupElement.Children.AddRange((IEnumerable<MarkupElement>)lWriteItems);
 
 
             if (bEditable)
