@@ -42,6 +42,8 @@ namespace GaebXmlData
             {
                 this.acctNoField = src.acctNoField;
             }
+            this.BIC = src.BIC;
+            this.IBAN = src.IBAN;
         }
 
         /// <remarks/>
