@@ -478,9 +478,10 @@ namespace GaebXmlData
             var summaryMarkup = new MarkupElement(ElementType.Root);
             summaryNode.ElementType = DataElementType.HeaderInfo;
             summaryNode.Markup = summaryMarkup;
-            // BoQ is dereferenced here without a null check, while a later step in this method
-            // tests it for null. An award without a BoQ therefore fails at this point.
-            summaryMarkup.Children.AddRange(BoQ.TotalsMarkupElements(parentInfo, gaeb));
+            // BoQ is tested for null here as in a later step in this method. An award without a
+            // BoQ gets a summary node without totals.
+            if (BoQ != null)
+                summaryMarkup.Children.AddRange(BoQ.TotalsMarkupElements(parentInfo, gaeb));
 
             if (AddText != null && AddText.Length > 0)
             {
@@ -847,11 +848,11 @@ namespace GaebXmlData
             retDA31.DP = "31";
             // The returned DA31 and this award share the same QtyDetermInfo object, so the
             // contract number, date and method set below appear in both.
+            if (this.QtyDetermInfo == null) { this.QtyDetermInfo = new GaebXmlX31Data.tgQtyDetermInfo(); }
             retDA31.QtyDetermInfo = this.QtyDetermInfo;
             if (this.AwardInfo != null)
             {
-                // QtyDetermInfo is dereferenced here without a null check. It is expected to have
-                // been set, for example by Merge with a DA31.
+                // QtyDetermInfo is set by Merge with a DA31, or created empty above otherwise.
                 this.QtyDetermInfo.ContrNo = this.AwardInfo.ContrNo;
                 if (this.AwardInfo.ContrDateSpecified)
                 {
