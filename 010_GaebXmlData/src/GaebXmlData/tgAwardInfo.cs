@@ -985,10 +985,10 @@ namespace GaebXmlData
         /// <param name="value"></param>
         public void SetBidDate(string value)
         {
-            // If parsing fails, the flag keeps its earlier value, but TryParse has already
-            // overwritten the date with DateTime.MinValue.
-            if (DateTime.TryParse(value, out bidDateField))
+            // If parsing fails, the flag and the date keep their earlier values.
+            if (DateTime.TryParse(value, out DateTime parsedBidDate))
             {
+                bidDateField = parsedBidDate;
                 bidDateFieldSpecified = true;
             }
         }
