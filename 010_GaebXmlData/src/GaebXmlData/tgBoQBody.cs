@@ -1010,14 +1010,14 @@ namespace GaebXmlData
         /// </summary>
         public void Merge(GaebXmlX31Data.tgBoQBodyQD x31, FenveLin.InfoClass parentInfo)
         {
-            if (x31.Items != null)
+            if (x31.Items != null && Items != null)
             {
                 foreach (Object tmp in x31.Items)
                 {
                     GaebXmlX31Data.tgBoQCtgyQD tmpCtgyQD = tmp as GaebXmlX31Data.tgBoQCtgyQD;
                     if (tmpCtgyQD != null)
                     {
-                        // Items is a copy; if this body has no items this loop throws.
+                        // Items is a copy.
                         foreach (Object existent in Items)
                         {
                             tgBoQCtgy tmpBoQCtgy = existent as tgBoQCtgy;
