@@ -1085,9 +1085,11 @@ namespace GaebXmlData
                         }
                     }
 
-                    // This calls LblTx without a null check; a lot without a label throws here,
-                    // and the failure ends up in the catch as a fatal error.
-                    aLotNode.Text = StringHelper.StringListFusion(LblTx.Strings(loadStatistics, new LoadStatistics.tMessageSource(this._oz, null), tgspan.SuppressStrikeThrough.Suppress));
+                    // A lot without a label gets no text.
+                    if (LblTx != null)
+                    {
+                        aLotNode.Text = StringHelper.StringListFusion(LblTx.Strings(loadStatistics, new LoadStatistics.tMessageSource(this._oz, null), tgspan.SuppressStrikeThrough.Suppress));
+                    }
                 }
 
                 if (this.Totals != null && this.Totals.DiscountPcntSpecified)
