@@ -963,11 +963,10 @@ namespace GaebXmlData
             int realLevels = buildInfo.Levels;                                  // could be 0 for project with lots, only
             int realLevelsWithLots = realLevels + (buildInfo.Lots ? 1 : 0);
             // Example: with 3 levels and lots, the array has 4 entries: Lot, BoQLevel, BoQLevel,
-            // Item. With 0 levels and lots, the array has 1 entry, which none of the blocks below
-            // fills, so it stays null.
+            // Item. With 0 levels and lots, the array has 1 entry, which holds only the Lot level.
             this.boQBkdnField = new tgBoQBkdn[realLevelsWithLots];
 
-            if (realLevelsWithLots > 1 && buildInfo.Lots)                       // at least lots and one BoQLevel
+            if (realLevelsWithLots >= 1 && buildInfo.Lots)                      // lots, with or without further levels
             {
                 this.boQBkdnField[0] = new tgBoQBkdn();
                 // A lot level always has a length of 2 here and does not come from the mask.
