@@ -792,9 +792,9 @@ namespace GaebXmlData
             }
             else
             {
-                // This copies op.itemField, not op.Item1. When Item1 is null, the text of op is
-                // not taken over.
-                this.itemField = op.itemField;
+                // When Item1 is null, a copy of the text of op is taken over, so later Adds leave
+                // op unchanged.
+                this.item1Field = new tgDescription(op).item1Field;
             }
         }
 
