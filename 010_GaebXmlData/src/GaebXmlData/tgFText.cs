@@ -166,7 +166,13 @@ namespace GaebXmlData
 							itemsField[i++] = new tgul(ul);
 							continue;
 						}
-						// Entries of any other type, including tgTextComplement, are not copied:
+						tgTextComplement textComplement = o as tgTextComplement;
+						if (textComplement != null)
+						{
+							itemsField[i++] = new tgTextComplement(textComplement);
+							continue;
+						}
+						// Entries of any other type are not copied:
 						// the slot stays null. The index still advances so the copied names keep
 						// lining up with their items.
 						i++;
@@ -786,9 +792,8 @@ namespace GaebXmlData
 					{
 						if (p.HasBidderComplement(sID))
 						{
-							// This calls the same method with the same sID on this instance, not
-							// on the paragraph that was found.
-							result = GetBidderComplement(sID);
+							// The lookup is passed on to the paragraph that was found.
+							result = p.GetBidderComplement(sID);
 							break;
 						}
 					}
