@@ -155,7 +155,7 @@ namespace GaebXmlData
                     newQty.QTakeoff.RowFromEdit = content;
                     quanities.Add(newQty);
                     item1.QDetermItem = quanities.ToArray();
-                    var commentElement = EditableMarkupElement.FormulaTextSpan(newQty.QTakeoff.PrettyRow, newQty.QTakeoff.SetValue, GaebInputFieldType.BidderComment);
+                    var commentElement = EditableMarkupElement.FormulaTextSpan(newQty.QTakeoff.PrettyRow, newQty.QTakeoff.SetValue, GaebInputFieldType.Formula);
                     var qty = EditableMarkupElement.NumberSpan("{0:#,##0.00#}", new DecimalEx(decimal.Zero), NumberFormatType.eAmount, SetQty, null, GaebInputFieldType.Quantity);
                     newFormula = new FormulaEditorLine(commentElement, qty);
                     _formulaEditor.AddFormulaLineFromData(newFormula);
