@@ -872,7 +872,7 @@ namespace GaebXmlData
                 line.DiscountRelative = String.Format(CultureInfo.CurrentCulture, "{0:###0.00#}", (DiscountPcnt * -1));
             if (timeQuFieldSpecified)
             {
-                line.Time = timeQuField.ToString("DD.MM.YYYY", CultureInfo.CreateSpecificCulture("de-DE"));
+                line.Time = timeQuField.ToString("###0.0##", CultureInfo.CreateSpecificCulture("de-DE"));
             }
             else
             {
