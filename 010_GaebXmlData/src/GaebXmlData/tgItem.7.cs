@@ -217,9 +217,9 @@ namespace GaebXmlData
 					}
 				}
 				// The total is stored in cents as twelve digits. For example, 9999999999.99
-				// becomes 999999999999, the largest value that fits. Only the upper bound is
-				// checked here.
-				if (IT > 9999999999.99m)
+				// becomes 999999999999, the largest value that fits. A minus goes into the separate
+				// sign column, so a negative total has the same bound.
+				if (IT > 9999999999.99m || IT < (-9999999999.99m))
 				{
 					loadStatistics.AddWarning("Gesamtpreis zu groß negativ");
 					string warning = string.Format("Der Gesamtpreis der Position {0} von {1} ist zu groß für das GAEB 90 Dateiformat.", _gaeb90RawOz, IT);
