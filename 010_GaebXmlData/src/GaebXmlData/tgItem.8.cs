@@ -505,8 +505,7 @@ namespace GaebXmlData
 
                 // A reference is resolved first by the position number through the inverse map,
                 // otherwise by the ID. An unresolved reference is still written, with a
-                // placeholder text. If the reduced description is null, the call at the end throws
-                // and is caught below.
+                // placeholder text. If the reduced description is null, the text is not added.
                 if (Item != null)
                 {
                     string refItemDescription = null;
@@ -543,7 +542,7 @@ namespace GaebXmlData
                         }
                         refItemDescription = "Ausführung gemäß Ausführungsbeschreibung " + refOZnew;
                     }
-                    if (!string.IsNullOrEmpty(refItemDescription))
+                    if (!string.IsNullOrEmpty(refItemDescription) && reduced_tgItem.descriptionField != null)
                     {
                         reduced_tgItem.descriptionField.AddAsFirstLongTextLine(refItemDescription);
                     }
