@@ -360,6 +360,7 @@ namespace GaebXmlData {
             this.timeQuFieldSpecified = src.timeQuFieldSpecified;
             this.descriptionField = src.descriptionField;
             this.bidCommField = src.bidCommField;
+            this.bidCommFieldSpecified = src.bidCommFieldSpecified;
             this.sumDescrField = src.sumDescrField;
             this.sumDescrFieldSpecified = src.sumDescrFieldSpecified;
             this.subDescrField = src.subDescrField;
