@@ -537,9 +537,8 @@ namespace GaebXmlData {
             bool found = false;
 
             if (sOZ != null) {
-                // Items is read without a null check here; the inner list must not be null when a
-                // number is given.
-                foreach (object item in this.Items)
+                // A null inner list gives no match.
+                foreach (object item in this.Items ?? new object[0])
                 {
                     if (item is tgItem) {
                         if (((tgItem)item).HasOz(sOZ)) {
@@ -575,8 +574,8 @@ namespace GaebXmlData {
         public int AddNotFoundWarnings(FenveLin.LoadStatistics.LoadStatistics loadStatistics) {
             int retVal = 0;
 
-            // Items is read without a null check; the inner list must not be null.
-            foreach (object item in this.Items)
+            // A null inner list gives no warnings.
+            foreach (object item in this.Items ?? new object[0])
             {
                 if (item is tgItem) {
                     retVal++;
