@@ -1652,9 +1652,9 @@ namespace GaebXmlData
 		public bool ImportDA90Line(DA90ImportLine line, LoadStatistics loadStatistics)
 		{
 			bool result = false;
-			// Also accepts a line whose cleaned number is a suffix of this position's normalized
-			// number.
-			if (this._normalizedOz == line.CleanedOZ || this._normalizedOz.EndsWith(line.CleanedOZ))
+			// Also accepts a line whose cleaned number equals the trailing segments of this
+			// position's normalized number.
+			if (this._normalizedOz == line.CleanedOZ || this._normalizedOz.EndsWith("." + line.CleanedOZ))
 			{
 				loadStatistics.Statistics.IncreaseCounterQuote(CounterTypeEnum.PositionsTotal);
 				if (line.Addition != null && line.Addition.Length > 0)
