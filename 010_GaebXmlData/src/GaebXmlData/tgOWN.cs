@@ -49,7 +49,7 @@ namespace GaebXmlData {
             child1.ElementType = DataElementType.HeaderInfo;
             child1.Markup = root;
 
-            List<MarkupElement> motherElements = null;
+            List<MarkupElement> motherElements = new List<MarkupElement>();
             if(Address != null) {
                 Address.AlwaysShowContact = false;
                 List<MarkupElement> table = new List<MarkupElement>();
