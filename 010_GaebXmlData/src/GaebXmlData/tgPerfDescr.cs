@@ -748,10 +748,9 @@ namespace GaebXmlData {
                 {
                     newRemark.ID = tgGAEB.BuildAwardUniqueID("PerfNo." + this.PerfNo);
                 }
-                // Dictionary.Add throws when the key is already there, for example a second
-                // description without an ID under "noID". The catch below then turns this into a
-                // fatal error, after the ID has already been set on the remark.
-                parentInfo.RefIDs.Add(ID ?? "noID", PerfNo);
+                // The key is recorded only once; for example a second description without an ID
+                // under "noID" keeps the entry of the first one.
+                if (!parentInfo.RefIDs.ContainsKey(ID ?? "noID")) { parentInfo.RefIDs.Add(ID ?? "noID", PerfNo); }
                 if (!parentInfo.InverseRefIDsContainsKey(PerfNo))
                 {
                     parentInfo.InverseRefIDsAdd(PerfNo, ID ?? "noID");
