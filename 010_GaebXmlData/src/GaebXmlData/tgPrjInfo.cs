@@ -344,13 +344,13 @@ namespace GaebXmlData
 
         /// <summary>
         /// Builds a new instance carrying only the name and the BidCommPerm pair. When the name is
-        /// null, the label cut to its first 60 characters fills the name slot.
+        /// null or empty, the label cut to its first 60 characters fills the name slot.
         /// </summary>
         public tgPrjInfo GetReducedXML(LoadStatistics loadStatistics)
         {
             tgPrjInfo reducedPrjInfoGuarantyField = new tgPrjInfo();
 
-            if (namePrjField != null)
+            if (!String.IsNullOrEmpty(namePrjField))
             {
                 reducedPrjInfoGuarantyField.namePrjField = namePrjField;
             }
