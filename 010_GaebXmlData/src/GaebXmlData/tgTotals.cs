@@ -1301,7 +1301,7 @@ namespace GaebXmlData {
             if (TotalLSUMSpecified) {
                 DiscountPcnt = 0; DiscountPcntSpecified = false;
                 DiscountAmtSpecified = true; TotalLSUMSpecified = false;
-                DiscountAmt = TotalLSUM; DiscountAmt = 0;
+                DiscountAmt = TotalLSUM; TotalLSUM = 0;
             }
         }
 
