@@ -26,7 +26,7 @@ namespace GaebXmlData
         }
 
         /// <summary>
-        /// startField is not copied, so a cloned list numbers from 1 again.
+        /// startField is copied, so a cloned list keeps its numbering.
         /// </summary>
         public tgol(tgol src)
         {
@@ -58,6 +58,8 @@ namespace GaebXmlData
             {
                 this.styleField = src.styleField;
             }
+
+            this.startField = src.startField;
         }
 
         /// <summary>
