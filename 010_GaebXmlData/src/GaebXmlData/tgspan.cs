@@ -96,7 +96,8 @@ namespace GaebXmlData
                         // did not come from a file on disk. Without a usable file name the link
                         // text is checked as it stands.
                         if (!string.IsNullOrEmpty((parentInfo as InfoClass).File) &&
-                            !(parentInfo as InfoClass).File.StartsWith("string"))
+                            !(parentInfo as InfoClass).File.StartsWith("string") &&
+                            !(file.Length > 1 && file[1] == ':'))
                         {
                             var fi = new FileInfo((parentInfo as InfoClass).File);
                             path = fi.DirectoryName + pathSep + file;
