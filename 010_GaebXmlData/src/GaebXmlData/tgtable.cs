@@ -303,7 +303,7 @@ namespace GaebXmlData
                                                                 // The colspan is removed from the copied style,
                                                                 // because each entry of the width row stands for one
                                                                 // single column.
-                                                                var cleanStyle = Regex.Replace(td.Style, @"width:\d+;", tdStyle);
+                                                                var cleanStyle = Regex.Replace(td.Style, @"width:\s*\d+\s*(px|\*)?\s*;", tdStyle);
                                                                 cleanStyle = Regex.Replace(cleanStyle, @"colspan:\d+;", "");
 
                                                                 for (var c = 0; c < colspan; c++)
@@ -355,7 +355,7 @@ namespace GaebXmlData
                                             tableWidthRowStyles[i] = td.Style;
                                         }
                                     }
-                                    else if (td.Style.Contains("colspan"))
+                                    else if (td.Style != null && td.Style.Contains("colspan"))
                                     {
                                         if (GetKeyValuePairFromStyleString(td.Style, "colspan", out var kvp1))
                                         {
