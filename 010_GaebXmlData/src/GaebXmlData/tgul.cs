@@ -120,8 +120,8 @@ namespace GaebXmlData
             // prefix. Example: "" becomes "-", and one level deeper it becomes "--".
             var pre = prefix + "-";
 
-            // Items must not be null here; there is no null check, unlike MarkupElements.
-            foreach (var item in Items)
+            // A null Items is treated as an empty list, as in MarkupElements.
+            foreach (var item in Items ?? new object[0])
             {
                 if (item is tgli tgli)
                 {
