@@ -202,8 +202,8 @@ namespace GaebXmlX31Data
         }
 
         /// <summary>
-        /// Serialize returns an empty string on failure, so this can write an almost empty file and
-        /// still return true.
+        /// Serialize returns an empty string on failure; the file is then left untouched and false
+        /// is returned.
         /// </summary>
         public virtual Boolean SaveToFile(String fileName, out System.Exception exception)
         {
@@ -212,6 +212,11 @@ namespace GaebXmlX31Data
             try
             {
                 String xmlString = this.Serialize();
+
+                if (String.IsNullOrEmpty(xmlString))
+                {
+                    throw new InvalidOperationException("Serialization produced no output.");
+                }
 
                 FileInfo fi = new FileInfo(fileName);
 
