@@ -86,10 +86,12 @@ public class tgQtyDetermInfo {
                 return this.serviceProvisionStartDateField.ToString("yyyy-MM-dd", ci);
             }
             set {
-                // TryParse uses the current culture. Parsing fills the field and sets the flag; a
+                // The stored form yyyy-MM-dd is read culture-free first; other text, such as a date
+                // picker's display, is read in the current culture. Parsing fills the field and sets the flag; a
                 // failure, including null, clears both to MinValue and false, so bad input drops
                 // the element instead of throwing.
-                if (DateTime.TryParse(value, out this.serviceProvisionStartDateField))
+                if (DateTime.TryParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out this.serviceProvisionStartDateField)
+                    || DateTime.TryParse(value, out this.serviceProvisionStartDateField))
                 {
                     this.serviceProvisionStartDateSpecifiedField = true;
                 }
@@ -144,7 +146,8 @@ public class tgQtyDetermInfo {
             }
             set
             {
-                if (DateTime.TryParse(value, out this.serviceProvisionEndDateField))
+                if (DateTime.TryParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out this.serviceProvisionEndDateField)
+                    || DateTime.TryParse(value, out this.serviceProvisionEndDateField))
                 {
                     this.serviceProvisionEndDateSpecifiedField = true;
                 }
