@@ -164,6 +164,7 @@ namespace WinGAEB {
                 CurrentAdditionalFile = null;
                 LastLoadedAdditionalFile = null;
                 CurrentAdditionalFileInfo = null;
+                return erg;
               }
             } else if( this._myGAEB.IsDA84() == true ) {
               string msg = "Interner Fehler beim erneuten Öffnen der Datei \"" + CurrentMainFile + "\"[nl]Die Datei ist als X84 gekennzeichent war aber als X83 geladen.[nl]Dieser Fall ist nicht implementiert.";
@@ -176,9 +177,10 @@ namespace WinGAEB {
               CurrentAdditionalFile = null;
               LastLoadedAdditionalFile = null;
               CurrentAdditionalFileInfo = null;
+              return erg;
             }
-            // Reached after every non-null load in this branch, including the two error branches
-            // above, which clear the file references but do not leave the block.
+            // Reached after every non-null load in this branch, except the two error branches
+            // above, which clear the file references and return.
             DataContext.Edited = false;
 
             WinGAEBGlobals.FileLog.LogInfo( "File open success!", CurrentMainFile );
@@ -273,21 +275,23 @@ namespace WinGAEB {
           WinGAEB.LoadStatistics.tMessage m1061 = new WinGAEB.LoadStatistics.tMessage( "E1061", "GAEB_XML_Handler", "GAEB_XML_Handler", "OpenDA86File()", "Error", "Ladefehler", msg, null );
           erg.MessagesAward.AddError( m1061 );
         } else {
-          // The load writes straight into _myGAEB, so the previously open document is replaced
-          // before any of the checks below run. The rejection paths leave CurrentMainFile
+          // The load writes into a local, so the previously open document is replaced only
+          // after the checks below accept the file. The rejection paths leave CurrentMainFile
           // unchanged.
-          tgGAEB.LoadFromFile( filePath, out _myGAEB, out ex, erg );
+          tgGAEB loadedGAEB;
+          tgGAEB.LoadFromFile( filePath, out loadedGAEB, out ex, erg );
           if( ex != null ) {
             string msg = "Fehler beim Öffnen der Datei \"" + filePath + "\"[nl]" + GaebXmlData.StringHelper.Message( ex, 3 );
             erg.AddFatalError( "Ladefehler" );
             erg.AddFatalError( msg );
             WinGAEB.LoadStatistics.tMessage m1062 = new WinGAEB.LoadStatistics.tMessage( "E1062", "GAEB_XML_Handler", "GAEB_XML_Handler", "OpenDA86File()", "Error", "Ladefehler", msg, null );
             erg.MessagesAward.AddError( m1062 );
-          } else if( this._myGAEB != null ) {
-            if( this._myGAEB.IsDA86() == true ) {
+          } else if( loadedGAEB != null ) {
+            if( loadedGAEB.IsDA86() == true ) {
               // Only an X86 without the bill marker is accepted. A marked file and any other DA
               // are rejected without touching the file references.
-              if( !this._myGAEB.ContainsX86BillMarker() ) {
+              if( !loadedGAEB.ContainsX86BillMarker() ) {
+                this._myGAEB = loadedGAEB;
                 CurrentMainFile = filePath;
                 CurrentMainFileInfo = new FileInfo( filePath );
                 CurrentAdditionalFile = null;
