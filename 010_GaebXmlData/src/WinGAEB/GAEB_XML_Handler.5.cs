@@ -599,13 +599,18 @@ using System.ComponentModel;
                 loadStatistics = null;
                 Exception e = null;
 
-                _myGAEB.GetGAEB90Export(
+                var root = _myGAEB.GetGAEB90Export(
                     _vatRateCenter, InfoClassObject.TopLevelAreLots, 
                     out loadStatistics);
+                string tempFile = System.IO.Path.GetTempFileName();
+                if (!loadStatistics.HasFatalErrors() && root.SaveToGAEB90File(tempFile, out e, loadStatistics))
+                {
+                    input = System.IO.File.ReadAllText(tempFile, Encoding.GetEncoding("CP850"));
+                }
+                System.IO.File.Delete(tempFile);
 
                 // This assumes GetGAEB90Export always supplies a statistics object. If the export
-                // throws, the catch below only logs, and loadStatistics keeps whatever value it
-                // had.
+                // throws, the catch below logs and records a fatal error in loadStatistics.
                 if (loadStatistics.HasFatalErrors())
                 {
                     // The OnTop variants put the headline above the messages the export itself
@@ -663,6 +668,15 @@ using System.ComponentModel;
             {
                 WinGAEBGlobals.FileLog.LogException(LogLevel.Error,
                     "GAEB_XML_Handler::GetAsGAEB90String()", ex);
+
+                input = null;
+                if (loadStatistics == null)
+                {
+                    loadStatistics = new LoadStatistics.LoadStatistics();
+                }
+                loadStatistics.AddFatalErrorOnTop("Konvertierung");
+                loadStatistics.AddFatalErrorOnTop("Schwerer Fehler beim Konvertieren der Ausschreibung."
+                    + "[nl]" + StringHelper.Message(ex, 3));
             }
 
             return input;
