@@ -87,7 +87,7 @@ namespace WinGAEB.Import
                                 if (_baum.OzMask == "000000000")
                                 {
                                     _baum.OzMask = "112234PPI";
-                                    _zeile = _zeile.Replace("000000000", "112234PPI");
+                                    _zeile = _zeile.Substring(0, 62) + "112234PPI" + _zeile.Substring(71);
                                     yylval.ZA = _zeile;
                                 }
                                 return (int)Tokens.P00;
@@ -224,13 +224,12 @@ namespace WinGAEB.Import
         /// </summary>
         private string ReadLine()
         {
-            if (!string.IsNullOrEmpty(this._nextLine))
+            string value = this._nextLine;
+            _nextLine = null;
+            if (string.IsNullOrEmpty(value))
             {
-                string sxx = _nextLine;
-                _nextLine = null;
-                return sxx;
+                value = this._quelle.ReadLine();
             }
-            string value = this._quelle.ReadLine();
             if (value == null)
             {
                 return value;
