@@ -184,15 +184,14 @@ namespace WinGAEB.Tools
             // "7.0/2.0".
             if (ret.Contains("/"))
             {
-                String replacePattern = @"(?<pre>[^\.]|\A)(?<op1>\d+)(?<post>[^\.]|\Z)";
-                String substitutePattern = @"${pre}${op1}.0${post}";
+                String replacePattern = @"(?<![\d\.])(?<op1>\d+)(?![\d\.])";
+                String substitutePattern = @"${op1}.0";
                 ret = Regex.Replace(ret, replacePattern, substitutePattern);
             }
 
-            // "PI" is also contained in "Math.PI" produced by the line before, so a typed "Pi"
-            // ends up doubly prefixed.
-            ret = ret.Replace("Pi", "Math.PI");
+            // "PI" is also contained in "Math.PI", so it is replaced before the other spellings.
             ret = ret.Replace("PI", "Math.PI");
+            ret = ret.Replace("Pi", "Math.PI");
             ret = ret.Replace("pi", "Math.PI");
 
             ret = ret.Replace("Pow(", "Math.Pow(");
