@@ -15,7 +15,7 @@ namespace WinGAEB
         /// </summary>
         public static readonly String TEMP_PATH = Path.GetTempPath().ToLower();
         public static readonly String WINGAEB_TEMP_PATH = Path.Combine(TEMP_PATH, "wingaeb xml");
-        public static readonly String ASSEMBLY_PATH = new System.Uri(Assembly.GetExecutingAssembly().CodeBase).AbsolutePath;
+        public static readonly String ASSEMBLY_PATH = new System.Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath;
         public static readonly String WINGAEB_PERSONAL_DATA_PATH = Environment.GetFolderPath(Environment.SpecialFolder.Personal)+Path.DirectorySeparatorChar+"WinGAEB"+Path.DirectorySeparatorChar;
         public static readonly String WINGAEB_DATA_ROOT_PATH = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)+ @"\SchnittstelleBAU\wingaeb xml\";
         public static readonly String WINGAEB_LOG_PATH = WINGAEB_DATA_ROOT_PATH+@"Log\";
