@@ -29,9 +29,10 @@ namespace WinGAEBConsole
 
         public int CompareTo(object obj)
         {
-            // The argument must be a string style name; any other type throws
+            // The argument must be a string style name or another style info; any other type throws
             // InvalidCastException, so sorting compares by name only.
-            string name = (string)obj;
+            GAEBWPFStyleInfo other = obj as GAEBWPFStyleInfo;
+            string name = other != null ? other.StyleName : (string)obj;
             return _GAEBStyleName.CompareTo(name);
         }
 
