@@ -135,6 +135,8 @@ namespace WinGAEBConsole
                                         myPrinter.QuickPrintCommandHandler(ResolveOutputFileName(app._pdfSavePath),
                                             app._pdfPrinterName);
                                     }
+                                    else
+                                        help = (int)CreationReturnCodes.exceptionOccurred;
                                 }
                                 
                             }
@@ -147,9 +149,12 @@ namespace WinGAEBConsole
 
                                 if (xlsxStream != null)
                                 {
-                                    app.SaveStreamToFile(xlsxStream,
-                                        ResolveOutputFileName(app._xlsxFileToCreate), out Exception ex2);
+                                    if (!app.SaveStreamToFile(xlsxStream,
+                                        ResolveOutputFileName(app._xlsxFileToCreate), out Exception ex2))
+                                        help = (int)CreationReturnCodes.destinationFileExceptionOccurred;
                                 }
+                                else
+                                    help = (int)CreationReturnCodes.destinationFileExceptionOccurred;
                             }
                         }
                     }
@@ -179,6 +184,8 @@ namespace WinGAEBConsole
                                             myPrinter.QuickPrintCommandHandler(ResolveOutputFileName(app._pdfSavePath),
                                                 app._pdfPrinterName);
                                         }
+                                        else
+                                            help = (int)CreationReturnCodes.exceptionOccurred;
                                     }
                                 }
 
@@ -192,9 +199,12 @@ namespace WinGAEBConsole
 
                                 if (xlsxStream != null)
                                 {
-                                    app.SaveStreamToFile(xlsxStream,
-                                        ResolveOutputFileName(app._xlsxFileToCreate), out Exception ex2);
+                                    if (!app.SaveStreamToFile(xlsxStream,
+                                        ResolveOutputFileName(app._xlsxFileToCreate), out Exception ex2))
+                                        help = (int)CreationReturnCodes.destinationFileExceptionOccurred;
                                 }
+                                else
+                                    help = (int)CreationReturnCodes.destinationFileExceptionOccurred;
                             }
                         }
                     }
@@ -485,6 +495,10 @@ namespace WinGAEBConsole
                                     returnCode = (int)CreationReturnCodes.exceptionOccurred;
                             }
                         }
+                        else if (returnCode == (int)CreationReturnCodes.ok)
+                        {
+                            returnCode = (int)CreationReturnCodes.fileNotExisting;
+                        }
                     }
                     else
                     {
@@ -630,6 +644,12 @@ namespace WinGAEBConsole
                             SaveStringToFile(reducedFileContent, outputFileName, out ex);
                             if (ex != null)
                                 returnCode = (int)CreationReturnCodes.destinationFileExceptionOccurred;
+                        }
+                        else if (returnCode == (int)CreationReturnCodes.ok)
+                        {
+                            returnCode = fileContent1 == null
+                                ? (int)CreationReturnCodes.fileNotExisting
+                                : (int)CreationReturnCodes.fileNotExisting2;
                         }
                     }
                     else
