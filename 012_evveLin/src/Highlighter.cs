@@ -83,7 +83,7 @@ namespace evveLin
                              {
                                  sw.WriteLine("nack");
                              }
-                             else if (Highlight(gaebId))
+                             else if (TryHighlight(gaebId))
                              {
                                  sw.WriteLine("ack");
                              }
@@ -105,8 +105,23 @@ namespace evveLin
                      // Reached on every exit from the loop, because all exceptions are caught
                      // above.
                      _serverRunning = 0;
+                     pipeServer.Dispose();
                  }
                  );
+        }
+
+
+        private static bool TryHighlight(string gaebId)
+        {
+            try
+            {
+                return Highlight(gaebId);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+                return false;
+            }
         }
 
 
