@@ -52,7 +52,12 @@ namespace WinGAEB.Controls
             var node = (BindableRun)d;
 
             // The setter saves the old text, and this callback saves again after Text takes the
-            // new value. While PrintView is 2 neither save happens.
+            // new value. While PrintView is 2 the dots stay and only the saved text takes the new value.
+            if (node.PrintView == 2)
+            {
+                node.savedText = (string)e.NewValue;
+                return;
+            }
             node.Text = (string)e.NewValue;
             ((BindableRun)d).SaveText();
         }
