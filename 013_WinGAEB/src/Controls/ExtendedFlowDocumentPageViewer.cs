@@ -49,13 +49,13 @@ namespace WinGAEB.Controls
 
                     // Trims the options submenu from the end down to two entries; entries named
                     // OptionsWholeWordMenuItem or OptionsCaseMenuItem are never removed.
-                    while(menuItem.Items.Count>2)
+                    for(int i = menuItem.Items.Count-1; i >= 0 && menuItem.Items.Count>2; i--)
                     {
-                        MenuItem remove = menuItem.Items[menuItem.Items.Count-1] as MenuItem;
+                        MenuItem remove = menuItem.Items[i] as MenuItem;
                         if(remove.Name != "OptionsWholeWordMenuItem" &&
                            remove.Name != "OptionsCaseMenuItem")
                         {
-                            menuItem.Items.RemoveAt(menuItem.Items.Count-1);
+                            menuItem.Items.RemoveAt(i);
                         }
                     }
                 }
