@@ -142,13 +142,13 @@ namespace WinGAEB.Controls
                         id >= 0 && id < currentParent.Items.Count) //valid item index
                     {
                         ItemsControl parentContainer = null;
-                        while (parentContainer == null)
+                        if (parentContainer == null)
                         {
                             wasFrozen = true;
                             object datacontext = spanel.DataContext;
                             // BringIndexIntoView generates the container; the Send-priority Invoke
-                            // then reads it from the generator. Repeats until the container
-                            // exists.
+                            // then reads it from the generator. If no container exists, the
+                            // walk stops below.
                             spanel.GetType().GetMethod("BringIndexIntoView", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(spanel, parameters);
                             this.Dispatcher.Invoke(DispatcherPriority.Send, new DispatcherOperationCallback(delegate { parentContainer = (ItemsControl)currentParent.ItemContainerGenerator.ContainerFromIndex(id); return null; }), null);
                         }
