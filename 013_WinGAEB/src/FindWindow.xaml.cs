@@ -168,7 +168,7 @@ namespace WinGAEB
         /// </summary>
         private void SearchText_KeyUp(object sender, KeyEventArgs e)
         {
-            if(! bFirstSearch)
+            if(! bFirstSearch && e.Key != Key.Return)
             {
                 bFirstSearch=true;
                 SearchButton.Content="Finden";
