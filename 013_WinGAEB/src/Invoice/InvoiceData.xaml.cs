@@ -478,8 +478,8 @@ namespace WinGAEB.Invoice
             try
             {
                 // The data is written only after validation passes or the user accepts the values.
-                // Any exception that FillMyData throws is swallowed, and the dialog then stays
-                // open without a result.
+                // Any exception that FillMyData throws is shown to the user, and the dialog then
+                // stays open without a result.
                 if (Validation() == true)
                 {
                     FillMyData();
@@ -487,7 +487,10 @@ namespace WinGAEB.Invoice
                     Close();
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, "Fehler", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         /// <summary>
