@@ -527,7 +527,8 @@ namespace WinGAEB.LVView
                 {
                     // Math.Max avoids dividing by zero when every column has a width but some are
                     // still below 5.
-                    colLength = new GridLength((CurrentMaxWidth - sumGridsWidths) / Math.Max(columnsWithNoWidth, 1), GridUnitType.Pixel);
+                    double sharedWidth = (CurrentMaxWidth - sumGridsWidths) / Math.Max(columnsWithNoWidth, 1);
+                    colLength = sharedWidth >= 0 ? new GridLength(sharedWidth, GridUnitType.Pixel) : gridColum.Width;
                 }
                 else
                 {
@@ -536,8 +537,8 @@ namespace WinGAEB.LVView
 
                 try
                 {
-                    // A negative result, when the fixed widths go beyond the panel, makes the
-                    // GridLength constructor throw; the column then keeps its default star width.
+                    // A negative result, when the fixed widths go beyond the panel, leaves the
+                    // column at its default star width.
                     gridColum.Width = colLength;
                 }
                 catch (Exception)
@@ -586,7 +587,7 @@ namespace WinGAEB.LVView
 
                         // compute the width for the current cell
                         // set the width of the inner panel to its parents width
-                        double width = returnGrid.ColumnDefinitions[columncount].Width.Value;
+                        double width = returnGrid.ColumnDefinitions[Math.Min(columncount, returnGrid.ColumnDefinitions.Count - 1)].Width.Value;
                         KeyValuePair<string, string> pair;
 
                         // figure out the number of cells this cell needs to span
