@@ -32,8 +32,11 @@ namespace WinGAEB.LVView
 
                     UILVItemBuilder itemBuilder = LVItemBuilderManager.CurrentItemBuilder as UILVItemBuilder;
 
-                    this.MaxWidth = itemBuilder.MaxWidth;
-                    this.MinWidth = itemBuilder.MaxWidth;
+                    if(itemBuilder != null)
+                    {
+                        this.MaxWidth = itemBuilder.MaxWidth;
+                        this.MinWidth = itemBuilder.MaxWidth;
+                    }
                     // This runs even when the current builder is not a UILVItemBuilder.
                     // CreateUIElements then does nothing for a null builder.
                     CreateUIElements((MarkupElement)args.NewValue, itemBuilder);
