@@ -54,8 +54,8 @@ public partial class LoaderWindow : System.Windows.Window, INotifyPropertyChange
   void Window_Loaded(object sender, RoutedEventArgs e) {
     int positionsWithQu = 0;
 
-    // Only info or warnings open the message list. Errors or fatal errors alone do not.
-    _showStats = _loadStatistics != null && (_loadStatistics.HasInfo() || _loadStatistics.HasWarnings());
+    // Info, warnings, errors or fatal errors open the message list.
+    _showStats = _loadStatistics != null && (_loadStatistics.HasInfo() || _loadStatistics.HasWarnings() || _loadStatistics.HasErrors() || _loadStatistics.HasFatalErrors());
 
     int loadedPosStructureCount = 0;
     // CountPositions fills _allPositions, which the total label and the progress maximum below
