@@ -388,7 +388,6 @@ namespace WinGAEB.Print
       /// <param name="path"></param>
       public void SaveLVDocument(string path)
       {
-         path = @"C:\Temp\printtest.xps";
          if(File.Exists(path))
          {
             File.Delete(path);
