@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Xml.Serialization;
@@ -486,9 +487,8 @@ namespace WinGAEB.Settings
 
             if (CurrenciesStrings != null && newSettings.CurrenciesStrings != null)
             {
-                // Only the number of items is compared, so a list of the same length with
-                // different currencies is not taken over.
-                if (this.CurrenciesStrings.Count != newSettings.CurrenciesStrings.Count)
+                // The items are compared in order, so any differing list is taken over.
+                if (!this.CurrenciesStrings.SequenceEqual(newSettings.CurrenciesStrings))
                 {
                     CurrenciesStrings.Clear();
                     foreach (CurrencyStrings cSt in newSettings.CurrenciesStrings)
