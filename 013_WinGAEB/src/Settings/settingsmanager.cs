@@ -281,17 +281,32 @@ namespace WinGAEB.Settings
                     catch (Exception) // Einstellungsdatei defekt, backup anlegen
                     {
                         string defectFileName = DefaultSettingsPath + ".defect";
-                        if (File.Exists(defectFileName))
-                        {// existierende Datei löschen, bevor es verwendet wird.
-                            // File.Move throws if the target already exists, so an older backup is
-                            // removed first and only the latest broken file is kept.
-                            File.Delete(defectFileName);
+                        try
+                        {
+                            if (File.Exists(defectFileName))
+                            {// existierende Datei löschen, bevor es verwendet wird.
+                                // File.Move throws if the target already exists, so an older backup is
+                                // removed first and only the latest broken file is kept.
+                                File.Delete(defectFileName);
+                            }
+                            // Moving the file away, rather than copying it, keeps the recursive
+                            // LoadSettings call below from reading it again. Without a per-user file,
+                            // that call then falls through to built-in defaults.
+                            File.Move(DefaultSettingsPath, defectFileName);
+                            defectFile = true;
                         }
-                        // Moving the file away, rather than copying it, keeps the recursive
-                        // LoadSettings call below from reading it again. Without a per-user file,
-                        // that call then falls through to built-in defaults.
-                        File.Move(DefaultSettingsPath, defectFileName);
-                        defectFile = true;
+                        catch (Exception)
+                        {
+                            // The template cannot be moved aside, so the built-in defaults and the
+                            // licenses beside the exe apply directly, as with no template.
+                            SetWinGAEBApplicationSettingsDefault();
+                            ApplicationSettings AdditionalLicences = LoadAdditionalLicenses();
+                            if (AdditionalLicences != null)
+                            {
+                                _winGAEBSettings.AddLicenses(AdditionalLicences);
+                            }
+                            SaveApplicationSettings();
+                        }
                         MessageBoxMessage = "Die Einstellungsdatei ist defekt und kann nicht geladen werden. Es werden die Standardeinstellungen verwendet.";
                         MessageBoxCaption = "Fehler";
                     }
