@@ -135,7 +135,7 @@ namespace WinGAEB
                             // recipient and the user enters one.
                             if( WinGAEBGlobals.Instance.SettingsManager.WinGAEBApplicationSettings.UseMailAddressFromAward == true )
                             {
-                                string mailto = _myDataHandler.MyGAEB.MailToAddress;
+                                string mailto = _myDataHandler.MyGAEB?.MailToAddress;
 
                                 if( mailto != null && mailto.Length > 0 )
                                 {
