@@ -118,7 +118,7 @@ public class Gaeb90Lexer : QUT.Gppg.AbstractScanner<ValueType, QUT.Gppg.LexLocat
                             if (_baum.OzMask.Equals("000000000"))
                             {
                                 _baum.OzMask = "112234PPI";
-                                _zeile = _zeile.Replace("000000000", "112234PPI");
+                                _zeile = _zeile.Substring(0, 62) + "112234PPI" + _zeile.Substring(62 + MASK_LENGTH);
                                 yylval.ZA = _zeile;
                             }
                 			return (int)Gaeb90Token.ZA00;
@@ -281,15 +281,12 @@ public class Gaeb90Lexer : QUT.Gppg.AbstractScanner<ValueType, QUT.Gppg.LexLocat
     // Einlesen einer Zeile
     private string ReadLine()
     {
-        // A line held back by an earlier repair attempt is returned before anything new is read.
-        if (!string.IsNullOrEmpty(_nextLine))
-        {
-          string result = _nextLine;
-          _nextLine = null;
-          return result;
-        }
-
-        string line = _quelle.ReadLine();
+        // A line held back by an earlier repair attempt is taken before anything new is read, and
+        // is cut or joined like a new one.
+        string line = _nextLine;
+        _nextLine = null;
+        if (string.IsNullOrEmpty(line))
+          line = _quelle.ReadLine();
         if (line == null)
           return line;
 
