@@ -570,7 +570,10 @@ namespace FenveLin
                 }
                 else
                 {
-                    GaebXmlData.tgGAEB.LoadFromFile(filePath, out this._myGAEB, out theException, theLoadStatistics);
+                    // The file is loaded into a local, so the open document is replaced only once
+                    // the checks below accept it.
+                    GaebXmlData.tgGAEB loadedGAEB;
+                    GaebXmlData.tgGAEB.LoadFromFile(filePath, out loadedGAEB, out theException, theLoadStatistics);
                     if (theException != null)
                     {
                         string errmsg =
@@ -585,15 +588,16 @@ namespace FenveLin
 
                         theLoadStatistics.MessagesAward.AddError(theErrorMessage);
                     }
-                    else if (this._myGAEB != null)
+                    else if (loadedGAEB != null)
                     {
-                        if (this._myGAEB.IsDA86() == true)
+                        if (loadedGAEB.IsDA86() == true)
                         {
                             // A quantity-billing file that already carries the bill marker is
                             // refused here. Only unmarked files are opened for entering
                             // quantities.
-                            if (!this._myGAEB.ContainsX86BillMarker())
+                            if (!loadedGAEB.ContainsX86BillMarker())
                             {
+                                this._myGAEB = loadedGAEB;
                                 // Any bid link is dropped, because a billing file stands alone
                                 // with no additional file.
                                 this.CurrentMainFile = filePath;
