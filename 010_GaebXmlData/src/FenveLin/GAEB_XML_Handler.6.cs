@@ -372,8 +372,8 @@ namespace FenveLin
 		#region SaveToString
 
 		/// <summary>
-		/// Requires a loaded _myGAEB. If the export throws, the exception is only logged and
-		/// loadStatistics stays null, so callers must test it for null before use.
+		/// Requires a loaded _myGAEB. If the export throws, the exception is logged and recorded as
+		/// a fatal error in loadStatistics.
 		/// </summary>
 		public string GetAsGAEB90String(out LoadStatistics.LoadStatistics loadStatistics)
 		{
@@ -425,6 +425,14 @@ namespace FenveLin
 			catch (Exception ex)
 			{
 				ParserGlobals.Instance.FileLog.LogException(FenveLin.Tools.LogLevel.Error, "GAEB_XML_Handler::GetAsGAEB90String()", ex);
+				result = null;
+				if (loadStatistics == null)
+				{
+					loadStatistics = new LoadStatistics.LoadStatistics();
+				}
+				loadStatistics.AddFatalErrorOnTop("Konvertierung");
+				loadStatistics.AddFatalErrorOnTop("Schwerer Fehler beim Konvertieren der Ausschreibung."
+					+ "[nl]" + GaebXmlData.StringHelper.Message(ex, 3));
 			}
 			return result;
 		}
