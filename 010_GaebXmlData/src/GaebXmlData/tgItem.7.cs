@@ -473,14 +473,14 @@ namespace GaebXmlData
 		
 		/// <summary>
 		/// Applies one legacy price line to this item. The match is by number, or by a normalized
-		/// number that ends with the line's number, for lines in a contingency import. Returns true
+		/// number whose trailing segments equal the line's number, for lines in a contingency import. Returns true
 		/// if a quantity or price was taken, and updates the quote counters.
 		/// </summary>
 		public bool ImportDA90Line(DA90ImportLine line, LoadStatistics loadStatistics)
 		{
 			bool imported = false;
 			bool standardLeistungBeschreibung = false;
-			if (HasOz(line.CleanedOZ) || _normalizedOz.EndsWith(line.CleanedOZ))
+			if (HasOz(line.CleanedOZ) || _normalizedOz.EndsWith("." + line.CleanedOZ))
 			{
 				// Normale Positionsbeschreibung oder Position in Bedarfsposimport
 				if (null == line.Ub)
