@@ -33,6 +33,7 @@ namespace GaebXmlData
         private string rNoIndexField;
 
         /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("RefItem")]
         public tgRefItem[] RefItem
         {
             get
