@@ -76,8 +76,7 @@ namespace FenveLin.ImExport
 
         /// <summary>
         /// Returns fifteen rows in a fixed order, each made of "KD", path, name and value joined by
-        /// tabs. The separator argument is not used, so the tab is always the delimiter. Null
-        /// values produce an empty last field.
+        /// the given separator. Null values produce an empty last field.
         /// </summary>
         public List<string> HeaderLines(char separator)
         {
@@ -85,65 +84,65 @@ namespace FenveLin.ImExport
             string headerLine;
 
             headerLine =
-                $"KD\t{GAEBInfoVersionPath}\t{GAEBInfoVersionName}\t{GAEBInfoVersion}";
+                $"KD{separator}{GAEBInfoVersionPath}{separator}{GAEBInfoVersionName}{separator}{GAEBInfoVersion}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{GAEBInfoVersDatePath}\t{GAEBInfoVersDateName}\t{GAEBInfoVersDate}";
+                $"KD{separator}{GAEBInfoVersDatePath}{separator}{GAEBInfoVersDateName}{separator}{GAEBInfoVersDate}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{GAEBInfoDatePath}\t{GAEBInfoDateName}\t{GAEBInfoDate}";
+                $"KD{separator}{GAEBInfoDatePath}{separator}{GAEBInfoDateName}{separator}{GAEBInfoDate}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{GAEBInfoTimePath}\t{GAEBInfoTimeName}\t{GAEBInfoTime}";
+                $"KD{separator}{GAEBInfoTimePath}{separator}{GAEBInfoTimeName}{separator}{GAEBInfoTime}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{GAEBInfoProgSystemPath}\t{GAEBInfoProgSystemName}\t{GAEBInfoProgSystem}";
+                $"KD{separator}{GAEBInfoProgSystemPath}{separator}{GAEBInfoProgSystemName}{separator}{GAEBInfoProgSystem}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{GAEBInfoProgNamePath}\t{GAEBInfoProgNameName}\t{GAEBInfoProgName}";
+                $"KD{separator}{GAEBInfoProgNamePath}{separator}{GAEBInfoProgNameName}{separator}{GAEBInfoProgName}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{AwardInfoCurPath}\t{AwardInfoCurName}\t{AwardInfoCur}";
+                $"KD{separator}{AwardInfoCurPath}{separator}{AwardInfoCurName}{separator}{AwardInfoCur}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{AwardInfoBidDatePath}\t{AwardInfoBidDateName}\t{AwardInfoBidDate}";
+                $"KD{separator}{AwardInfoBidDatePath}{separator}{AwardInfoBidDateName}{separator}{AwardInfoBidDate}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{AwardDpPath}\t{AwardDpName}\t{AwardDp}";
+                $"KD{separator}{AwardDpPath}{separator}{AwardDpName}{separator}{AwardDp}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{CTRAddressName1Path}\t{CTRAddressName1Name}\t{CTRAddressName1}";
+                $"KD{separator}{CTRAddressName1Path}{separator}{CTRAddressName1Name}{separator}{CTRAddressName1}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{CTRAddressStreetPath}\t{CTRAddressStreetName}\t{CTRAddressStreet}";
+                $"KD{separator}{CTRAddressStreetPath}{separator}{CTRAddressStreetName}{separator}{CTRAddressStreet}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{CTRAddressPcodePath}\t{CTRAddressPcodeName}\t{CTRAddressPcode}";
+                $"KD{separator}{CTRAddressPcodePath}{separator}{CTRAddressPcodeName}{separator}{CTRAddressPcode}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{CTRAddressCityPath}\t{CTRAddressCityName}\t{CTRAddressCity}";
+                $"KD{separator}{CTRAddressCityPath}{separator}{CTRAddressCityName}{separator}{CTRAddressCity}";
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD\t{OWNAwardNoPath}\t{OWNAwardNoName}\t{OWNAwardNo}";
+                $"KD{separator}{OWNAwardNoPath}{separator}{OWNAwardNoName}{separator}{OWNAwardNo}";
             headerLines.Add(headerLine);
 
             // PositionsTotal is an int, so this row always shows a number, 0 when it was never
             // set, and never an empty field.
             headerLine =
-                $"KD\t{PositionsTotalPath}\t{PositionsTotalName}\t{PositionsTotal}";
+                $"KD{separator}{PositionsTotalPath}{separator}{PositionsTotalName}{separator}{PositionsTotal}";
             headerLines.Add(headerLine);
 
             return headerLines;
