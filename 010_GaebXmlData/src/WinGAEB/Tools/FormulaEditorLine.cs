@@ -117,6 +117,10 @@ namespace WinGAEB.Tools
                                 MessageBox.Show(errorString, "Berechnungsfehler");
                                 SetFormulaMarkupXmlSrc(sourceToBeCalculated);
                                 SetLineSumMarkupContent(sumResult);
+                                if (SetSum != null)
+                                {
+                                    SetSum(sumResult);
+                                }
                                 tip = null;
                             }
                         }
@@ -130,6 +134,10 @@ namespace WinGAEB.Tools
                         sumResult = "n.a.";
                         SetFormulaMarkupXmlSrc(sourceToBeCalculated);
                         SetLineSumMarkupContent(sumResult);
+                        if (SetSum != null)
+                        {
+                            SetSum(sumResult);
+                        }
                     }
 
                     // The tooltip is restored whenever there is no warning or an error occurred.
