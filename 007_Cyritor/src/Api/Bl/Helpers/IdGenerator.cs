@@ -37,7 +37,7 @@ internal class IdGenerator
                 {
                     // Writing the property index keeps identical values under different properties
                     // from hashing the same.
-                    writer.Write(index++);
+                    writer.Write(index++); writer.Write(';');
 
                     switch (prop.Type)
                     {
@@ -54,13 +54,13 @@ internal class IdGenerator
                             {
                                 // Doubles are cut to float, so tiny numeric differences do not
                                 // change the id.
-                                writer.Write((float)vec);
+                                writer.Write((float)vec); writer.Write(';');
                             }
                             break;
                         case OwlProperty.OwlPropertyType.STRING:
                         case OwlProperty.OwlPropertyType.DOUBLE:
                         case OwlProperty.OwlPropertyType.BOOLEAN:
-                            writer.Write(prop.Value);
+                            writer.Write(prop.Value); writer.Write(';');
                             break;
                     }
                 }
