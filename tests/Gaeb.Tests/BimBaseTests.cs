@@ -49,6 +49,18 @@ namespace Gaeb.Tests
         }
 
         [Fact]
+        public void OpenBimFile_SkipsAModelWithoutData()
+        {
+            var multiModel = MultiModel.Replace("<ApplicationModel id=\"bim1\"", "<ApplicationModel id=\"bim0\" modelType=\"Building Model\"/><ApplicationModel id=\"bim1\"");
+            var path = MakeContainer(("MultiModel.xml", multiModel), ("links.xml", Links),
+                ("tender.x83", "<GAEB/>"), ("house.ifc", "ISO-10303-21;"));
+            var handler = new BimFileHandler();
+
+            Assert.True(handler.OpenBimFile(path, out _));
+            Assert.Equal("house.ifc", handler.SelectedIfcFile.FileName);
+        }
+
+        [Fact]
         public void OpenBimFile_WithoutMultiModel_ReportsIt()
         {
             var path = MakeContainer(("links.xml", Links), ("tender.x83", "<GAEB/>"));
