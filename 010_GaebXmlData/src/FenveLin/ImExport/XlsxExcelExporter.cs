@@ -304,9 +304,11 @@ namespace FenveLin.ImExport
                         currentGroup.SubGroups.Add(newGroup);
                         currentGroup = newGroup;
                     }
-                    else if (groupLevel < currentGroup.Level)
+                    else
                     {
-                        // A shallower level is attached to the nearest ancestor with a lower level.
+                        // The same or a shallower level is attached to the nearest ancestor with a
+                        // lower level, so a sibling of the same level shares the current group's
+                        // parent, and becomes the current group.
                         var parentGroup = currentGroup.Parent;
                         while (parentGroup.Level >= groupLevel)
                         {
@@ -314,13 +316,6 @@ namespace FenveLin.ImExport
                         }
                         parentGroup.SubGroups.Add(newGroup);
                         newGroup.Parent = parentGroup;
-                        currentGroup = newGroup;
-                    }
-                    else
-                    {
-                        // At the same level a sibling is added and becomes the current group.
-                        currentGroup.Parent.SubGroups.Add(newGroup);
-                        newGroup.Parent = currentGroup.Parent;
                         currentGroup = newGroup;
                     }
                 }
