@@ -299,13 +299,7 @@ namespace WinGAEB.Settings
                         {
                             // The template cannot be moved aside, so the built-in defaults and the
                             // licenses beside the exe apply directly, as with no template.
-                            SetWinGAEBApplicationSettingsDefault();
-                            ApplicationSettings AdditionalLicences = LoadAdditionalLicenses();
-                            if (AdditionalLicences != null)
-                            {
-                                _winGAEBSettings.AddLicenses(AdditionalLicences);
-                            }
-                            SaveApplicationSettings();
+                            SetDefaultSettingsWithAdditionalLicenses();
                         }
                         MessageBoxMessage = "Die Einstellungsdatei ist defekt und kann nicht geladen werden. Es werden die Standardeinstellungen verwendet.";
                         MessageBoxCaption = "Fehler";
@@ -315,15 +309,7 @@ namespace WinGAEB.Settings
                 {
                     // With no template either, the built-in defaults apply. Licenses from the file
                     // beside the exe are still merged in.
-                    SetWinGAEBApplicationSettingsDefault();
-
-                    ApplicationSettings AdditionalLicences = LoadAdditionalLicenses();
-
-                    if (AdditionalLicences != null)
-                    {
-                        _winGAEBSettings.AddLicenses(AdditionalLicences);
-                    }
-                    SaveApplicationSettings();
+                    SetDefaultSettingsWithAdditionalLicenses();
                 }
             }
 			
@@ -425,6 +411,23 @@ namespace WinGAEB.Settings
         }
 
 		
+
+        /// <summary>
+        /// Sets the built-in defaults, merges the licenses from the file beside the exe and saves
+        /// the result as the per-user settings file.
+        /// </summary>
+        private void SetDefaultSettingsWithAdditionalLicenses()
+        {
+            SetWinGAEBApplicationSettingsDefault();
+
+            ApplicationSettings AdditionalLicences = LoadAdditionalLicenses();
+
+            if (AdditionalLicences != null)
+            {
+                _winGAEBSettings.AddLicenses(AdditionalLicences);
+            }
+            SaveApplicationSettings();
+        }
 
         /// <summary>
         /// Versucht die Lizenzdatei zu lesen.
