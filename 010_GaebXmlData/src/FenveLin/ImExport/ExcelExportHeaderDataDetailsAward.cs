@@ -139,42 +139,42 @@ namespace FenveLin.ImExport
          List<string> sh_XSHE_GAEBInfo = new List<string>();
          // Each row is "KD", path, name and value joined by the given separator; a null value leaves the last
          // field empty.
-         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoVersionPath, GAEBInfoVersionName, GAEBInfoVersion));
-         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoVersDatePath, GAEBInfoVersDateName, GAEBInfoVersDate));
-         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoDatePath, GAEBInfoDateName, GAEBInfoDate));
-         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoTimePath, GAEBInfoTimeName, GAEBInfoTime));
-         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoProgSystemPath, GAEBInfoProgSystemName, GAEBInfoProgSystem));
-         sh_XSHE_GAEBInfo.Add(Row(separator, GAEBInfoProgNamePath, GAEBInfoProgNameName, GAEBInfoProgName));
+         sh_XSHE_GAEBInfo.Add(ExcelExportHeaderData.Row(separator, GAEBInfoVersionPath, GAEBInfoVersionName, GAEBInfoVersion));
+         sh_XSHE_GAEBInfo.Add(ExcelExportHeaderData.Row(separator, GAEBInfoVersDatePath, GAEBInfoVersDateName, GAEBInfoVersDate));
+         sh_XSHE_GAEBInfo.Add(ExcelExportHeaderData.Row(separator, GAEBInfoDatePath, GAEBInfoDateName, GAEBInfoDate));
+         sh_XSHE_GAEBInfo.Add(ExcelExportHeaderData.Row(separator, GAEBInfoTimePath, GAEBInfoTimeName, GAEBInfoTime));
+         sh_XSHE_GAEBInfo.Add(ExcelExportHeaderData.Row(separator, GAEBInfoProgSystemPath, GAEBInfoProgSystemName, GAEBInfoProgSystem));
+         sh_XSHE_GAEBInfo.Add(ExcelExportHeaderData.Row(separator, GAEBInfoProgNamePath, GAEBInfoProgNameName, GAEBInfoProgName));
 
          List<string> sh_XSHE_AwardInfo = new List<string>();
-         sh_XSHE_AwardInfo.Add(Row(separator, AwardInfoCurPath, AwardInfoCurName, AwardInfoCur));
+         sh_XSHE_AwardInfo.Add(ExcelExportHeaderData.Row(separator, AwardInfoCurPath, AwardInfoCurName, AwardInfoCur));
 
          List<string> sh_XSHE_PrjInfo = new List<string>();
-         sh_XSHE_PrjInfo.Add(Row(separator, AwardDpPath, AwardDpName, AwardDp));
-         sh_XSHE_PrjInfo.Add(Row(separator, PrjInfoNamePrjPath, PrjInfoNamePrjName, PrjInfoNamePrj));
-         sh_XSHE_PrjInfo.Add(Row(separator, PrjInfoLblPrjPath, PrjInfoLblPrjName, PrjInfoLblPrj));
+         sh_XSHE_PrjInfo.Add(ExcelExportHeaderData.Row(separator, AwardDpPath, AwardDpName, AwardDp));
+         sh_XSHE_PrjInfo.Add(ExcelExportHeaderData.Row(separator, PrjInfoNamePrjPath, PrjInfoNamePrjName, PrjInfoNamePrj));
+         sh_XSHE_PrjInfo.Add(ExcelExportHeaderData.Row(separator, PrjInfoLblPrjPath, PrjInfoLblPrjName, PrjInfoLblPrj));
 
          List<string> sh_XSHE_Address = new List<string>();
-         sh_XSHE_Address.Add(Row(separator, OWNAddressName1Path, OWNAddressName1Name, OWNAddressName1));
-         sh_XSHE_Address.Add(Row(separator, OWNAddressStreetPath, OWNAddressStreetName, OWNAddressStreet));
-         sh_XSHE_Address.Add(Row(separator, OWNAddressPcodePath, OWNAddressPcodeName, OWNAddressPcode));
-         sh_XSHE_Address.Add(Row(separator, OWNAddressCityPath, OWNAddressCityName, OWNAddressCity));
+         sh_XSHE_Address.Add(ExcelExportHeaderData.Row(separator, OWNAddressName1Path, OWNAddressName1Name, OWNAddressName1));
+         sh_XSHE_Address.Add(ExcelExportHeaderData.Row(separator, OWNAddressStreetPath, OWNAddressStreetName, OWNAddressStreet));
+         sh_XSHE_Address.Add(ExcelExportHeaderData.Row(separator, OWNAddressPcodePath, OWNAddressPcodeName, OWNAddressPcode));
+         sh_XSHE_Address.Add(ExcelExportHeaderData.Row(separator, OWNAddressCityPath, OWNAddressCityName, OWNAddressCity));
 
 
          List<string> sh_XSHE_OWN = new List<string>();
-         sh_XSHE_OWN.Add(Row(separator, OWNAwardNoPath, OWNAwardNoName, OWNAwardNo));
+         sh_XSHE_OWN.Add(ExcelExportHeaderData.Row(separator, OWNAwardNoPath, OWNAwardNoName, OWNAwardNo));
 
 
          List<string> sh_XSHE_BoQInfo = new List<string>();
-         sh_XSHE_BoQInfo.Add(Row(separator, BoQInfoNamePath, BoQInfoNameName, BoQInfoName));
-         sh_XSHE_BoQInfo.Add(Row(separator, BoQInfoLblBoQPath, BoQInfoLblBoQName, BoQInfoLblBoQ));
-         sh_XSHE_BoQInfo.Add(Row(separator, BoQInfoBoQBkdnPath, BoQInfoBoQBkdnName, BoQInfoBoQBkdn));
-         sh_XSHE_BoQInfo.Add(Row(separator, BoQInfoDatePath, BoQInfoDateName, BoQInfoDate));
-         sh_XSHE_BoQInfo.Add(Row(separator, NoUPCompsPath, NoUPCompsName, NoUPComps));
+         sh_XSHE_BoQInfo.Add(ExcelExportHeaderData.Row(separator, BoQInfoNamePath, BoQInfoNameName, BoQInfoName));
+         sh_XSHE_BoQInfo.Add(ExcelExportHeaderData.Row(separator, BoQInfoLblBoQPath, BoQInfoLblBoQName, BoQInfoLblBoQ));
+         sh_XSHE_BoQInfo.Add(ExcelExportHeaderData.Row(separator, BoQInfoBoQBkdnPath, BoQInfoBoQBkdnName, BoQInfoBoQBkdn));
+         sh_XSHE_BoQInfo.Add(ExcelExportHeaderData.Row(separator, BoQInfoDatePath, BoQInfoDateName, BoQInfoDate));
+         sh_XSHE_BoQInfo.Add(ExcelExportHeaderData.Row(separator, NoUPCompsPath, NoUPCompsName, NoUPComps));
 
          List<string> sh_XSHE_wingaeb = new List<string>();
-         sh_XSHE_wingaeb.Add(Row(separator, ElementsTotalPath, ElementsTotalName, ElementsTotal));
-         sh_XSHE_wingaeb.Add(Row(separator, PositionsTotalPath, PositionsTotalName, PositionsTotal));
+         sh_XSHE_wingaeb.Add(ExcelExportHeaderData.Row(separator, ElementsTotalPath, ElementsTotalName, ElementsTotal));
+         sh_XSHE_wingaeb.Add(ExcelExportHeaderData.Row(separator, PositionsTotalPath, PositionsTotalName, PositionsTotal));
 
 
          // Group order is fixed: GAEB info, award info, project, address, owner, bill of
@@ -189,11 +189,6 @@ namespace FenveLin.ImExport
          Lines.AddRange(sh_XSHE_wingaeb);
 
          return Lines;
-      }
-
-      private static string Row(char separator, string path, string name, object value)
-      {
-         return "KD" + separator + path + separator + name + separator + value;
       }
    }
 }

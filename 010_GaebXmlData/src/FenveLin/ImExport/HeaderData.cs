@@ -84,65 +84,65 @@ namespace FenveLin.ImExport
             string headerLine;
 
             headerLine =
-                $"KD{separator}{GAEBInfoVersionPath}{separator}{GAEBInfoVersionName}{separator}{GAEBInfoVersion}";
+                ExcelExportHeaderData.Row(separator, GAEBInfoVersionPath, GAEBInfoVersionName, GAEBInfoVersion);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{GAEBInfoVersDatePath}{separator}{GAEBInfoVersDateName}{separator}{GAEBInfoVersDate}";
+                ExcelExportHeaderData.Row(separator, GAEBInfoVersDatePath, GAEBInfoVersDateName, GAEBInfoVersDate);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{GAEBInfoDatePath}{separator}{GAEBInfoDateName}{separator}{GAEBInfoDate}";
+                ExcelExportHeaderData.Row(separator, GAEBInfoDatePath, GAEBInfoDateName, GAEBInfoDate);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{GAEBInfoTimePath}{separator}{GAEBInfoTimeName}{separator}{GAEBInfoTime}";
+                ExcelExportHeaderData.Row(separator, GAEBInfoTimePath, GAEBInfoTimeName, GAEBInfoTime);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{GAEBInfoProgSystemPath}{separator}{GAEBInfoProgSystemName}{separator}{GAEBInfoProgSystem}";
+                ExcelExportHeaderData.Row(separator, GAEBInfoProgSystemPath, GAEBInfoProgSystemName, GAEBInfoProgSystem);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{GAEBInfoProgNamePath}{separator}{GAEBInfoProgNameName}{separator}{GAEBInfoProgName}";
+                ExcelExportHeaderData.Row(separator, GAEBInfoProgNamePath, GAEBInfoProgNameName, GAEBInfoProgName);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{AwardInfoCurPath}{separator}{AwardInfoCurName}{separator}{AwardInfoCur}";
+                ExcelExportHeaderData.Row(separator, AwardInfoCurPath, AwardInfoCurName, AwardInfoCur);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{AwardInfoBidDatePath}{separator}{AwardInfoBidDateName}{separator}{AwardInfoBidDate}";
+                ExcelExportHeaderData.Row(separator, AwardInfoBidDatePath, AwardInfoBidDateName, AwardInfoBidDate);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{AwardDpPath}{separator}{AwardDpName}{separator}{AwardDp}";
+                ExcelExportHeaderData.Row(separator, AwardDpPath, AwardDpName, AwardDp);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{CTRAddressName1Path}{separator}{CTRAddressName1Name}{separator}{CTRAddressName1}";
+                ExcelExportHeaderData.Row(separator, CTRAddressName1Path, CTRAddressName1Name, CTRAddressName1);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{CTRAddressStreetPath}{separator}{CTRAddressStreetName}{separator}{CTRAddressStreet}";
+                ExcelExportHeaderData.Row(separator, CTRAddressStreetPath, CTRAddressStreetName, CTRAddressStreet);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{CTRAddressPcodePath}{separator}{CTRAddressPcodeName}{separator}{CTRAddressPcode}";
+                ExcelExportHeaderData.Row(separator, CTRAddressPcodePath, CTRAddressPcodeName, CTRAddressPcode);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{CTRAddressCityPath}{separator}{CTRAddressCityName}{separator}{CTRAddressCity}";
+                ExcelExportHeaderData.Row(separator, CTRAddressCityPath, CTRAddressCityName, CTRAddressCity);
             headerLines.Add(headerLine);
 
             headerLine =
-                $"KD{separator}{OWNAwardNoPath}{separator}{OWNAwardNoName}{separator}{OWNAwardNo}";
+                ExcelExportHeaderData.Row(separator, OWNAwardNoPath, OWNAwardNoName, OWNAwardNo);
             headerLines.Add(headerLine);
 
             // PositionsTotal is an int, so this row always shows a number, 0 when it was never
             // set, and never an empty field.
             headerLine =
-                $"KD{separator}{PositionsTotalPath}{separator}{PositionsTotalName}{separator}{PositionsTotal}";
+                ExcelExportHeaderData.Row(separator, PositionsTotalPath, PositionsTotalName, PositionsTotal);
             headerLines.Add(headerLine);
 
             return headerLines;
@@ -214,6 +214,15 @@ namespace FenveLin.ImExport
                 str += separator + "Nachlass (%)" + separator + "Nachlass (EUR)" + separator + "Nachlass gesamt" + separator + "GB (EUR)";
 
             return str;
+        }
+
+        /// <summary>
+        /// One header row of the award or the offer: "KD", path, name and value joined by the
+        /// separator. A null value leaves the last field empty.
+        /// </summary>
+        internal static string Row(char separator, string path, string name, object value)
+        {
+            return "KD" + separator + path + separator + name + separator + value;
         }
 
         public List<string> HeaderLines(ExportType toExport, char separator)
