@@ -127,11 +127,13 @@ namespace WinGAEB
 
                 // An open document is closed first through the normal close path, so the user
                 // still gets the chance to save unsaved edits. If the user cancels that save
-                // prompt, the new file is opened anyway.
+                // prompt, or the save fails, the document stays open and nothing is loaded.
                 if (_myDataHandler.IsFileOpen)
                 {
                     RoutedEventArgs routedEventArgsAlt = new(WinGAEBMainWindow.NullEvent);
                     this.CloseCommandHandler(null, routedEventArgsAlt);
+                    if (!routedEventArgsAlt.Handled)
+                        return returnCode;
                 }
 
                 this._loadStatistics = _myDataHandler.OpenDA86File(filePath);

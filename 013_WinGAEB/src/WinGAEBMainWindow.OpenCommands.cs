@@ -339,12 +339,14 @@ namespace WinGAEB
                     // not-found error; nothing is reset here.
                     return _loadStatistics;
                 }
-                // No cancel check follows here, unlike in the command handlers; the new load goes
-                // ahead whatever the close reported.
+                // As in the command handlers, a close that the user cancels, or whose save fails,
+                // keeps the open document and loads nothing.
                 if (_myDataHandler.IsFileOpen)
                 {
                     RoutedEventArgs dummy = new RoutedEventArgs(WinGAEBMainWindow.NullEvent);
                     CloseCommandHandler(null, dummy);
+                    if (!dummy.Handled)
+                        return _loadStatistics;
                 }
                 _loadStatistics = _myDataHandler.OpenDA83File(filePath);
                 // Bidder comments are kept only when the licence allows them and the loaded file

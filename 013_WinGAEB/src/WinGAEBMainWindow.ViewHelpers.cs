@@ -235,10 +235,10 @@ namespace WinGAEB {
             base.OnKeyUp(e);
             if (e == null) {
                 // do nothing
-            } else if (e.Key == Key.F6) {
+            } else if (e.Key == Key.F6 && _markupSerializer?.Count > 0) {
                 // F6 scrolls the tree to the parent of the item ten positions from the end of the
-                // serializer.
-                LeftTree.ScrollIntoView(_markupSerializer[_markupSerializer.Count-10].ValidDataParent);
+                // serializer, or of its first item when it holds fewer.
+                LeftTree.ScrollIntoView(_markupSerializer[Math.Max(0, _markupSerializer.Count-10)].ValidDataParent);
 				
             } else if (e.Key == Key.F3) {
                 // F3 is passed on only while the find window is open, so the key does nothing when
@@ -336,12 +336,12 @@ namespace WinGAEB {
             else {
                 VirtualizingPanel.SetIsVirtualizing(LVView, true);
             }
-            // These filter buttons are read from the cache that is active before the switch below.
+            // Wechsel auf andere Anzeige
+            _currentVisibilityCache = _visibilityCaches[cacheType];
+            // These filter buttons are read from the cache that is active after the switch.
             OpenEntriesBtn.IsChecked = _currentVisibilityCache.IsFilterActive(SingleVisibilityCache.Filter.OpenEntries);
             BidderDataIndexBtn.IsChecked = _currentVisibilityCache.IsFilterActive(SingleVisibilityCache.Filter.BidderDataIndex);
             FilledEntriesBtn.IsChecked = _currentVisibilityCache.IsFilterActive(SingleVisibilityCache.Filter.FilledEntries);
-            // Wechsel auf andere Anzeige
-            _currentVisibilityCache = _visibilityCaches[cacheType];
 
             if (cacheType == SingleVisibilityCache.CacheTypeEnum.Grouping) {
                 // Damit die Kopfpositionen nicht aus Versehen geändert werden.

@@ -53,5 +53,26 @@ namespace Gaeb.Tests
             Assert.Equal(Bill(tender), Bill(readBack));
             File.Delete(file);
         }
+
+        [Fact]
+        public void LotTotalsLine_KeepsItsWidthWhenASumIsCleared()
+        {
+            string LotTotals(string sum, string gross)
+            {
+                var lot = new GAEB90ExportLosNode();
+                lot.AddChild(new GAEB90ExportLVGruppeNode());
+                lot.SumPrice = sum;
+                lot.SumPriceGross = gross;
+                var text = new MemoryStream();
+                using (var writer = new StreamWriter(text))
+                {
+                    lot.SaveToD84File(writer, new ExportHelper(null, "84"));
+                }
+                return Encoding.UTF8.GetString(text.ToArray()).Split('\n').Single(l => l.StartsWith("33"));
+            }
+
+            // a gross sum of 13 digits is too long for its field and is cleared
+            Assert.Equal(LotTotals("000000012345", "000000012345").Length, LotTotals(null, "1234567890123").Length);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using FenveLin;
@@ -166,6 +167,123 @@ namespace Gaeb.Tests
             handler = Load("tender.x83");
             Assert.True(handler.C_LoadAdditionalOffer(Read("old2000.p83"), Path("old2000.p83")).HasFatalErrors());
             Assert.True(handler.C_LoadAdditionalOffer(Read("notgaeb.xml"), Path("notgaeb.xml")).HasFatalErrors());
+        }
+
+        [Fact]
+        public void ReadTwoFiles_LumpSumOfZeroEmptiesTheGroup()
+        {
+            var offer = Read("offer.x84");
+            var handler = Load("tender.x83");
+            handler.C_LoadAdditionalOffer(offer.Insert(offer.LastIndexOf("</Totals>"), "<TotalLSUM>0</TotalLSUM>"));
+
+            var group = Node(Node(handler.DataContext, "Leistungsverzeichnis"), "01 Erdarbeiten");
+            Assert.Equal(3162.50M, group.SumPrices.TreePriceFullAsDecimal);
+            Assert.Equal(0M, group.SumPrices.TreePriceDiscounted.NetSum);
+        }
+
+        [Fact]
+        public void ReadTwoFiles_OfferWithoutLotLevelGoesIntoTheFirstLot()
+        {
+            var tender = Read("tender.x83").Replace("<BoQBkdn><Type>BoQLevel", "<BoQBkdn><Type>Lot</Type><Length>1</Length><Num>Yes</Num></BoQBkdn><BoQBkdn><Type>BoQLevel");
+            int start = tender.IndexOf("<BoQCtgy"), end = tender.IndexOf("</BoQCtgy>") + "</BoQCtgy>".Length;
+            string group = tender.Substring(start, end - start);
+            string Lot(string no, string content) =>
+                $"<BoQCtgy ID=\"L{no}\" RNoPart=\"{no}\"><LblTx><p><span>Los {no}</span></p></LblTx><BoQBody>{content}</BoQBody></BoQCtgy>";
+            var handler = new GAEB_XML_Handler(null);
+            handler.C_ReadGaebXmlString(tender.Substring(0, start) + Lot("1", group) + Lot("2", group.Replace("ID=\"", "ID=\"Z")) + tender.Substring(end), ".x83");
+
+            Assert.False(handler.C_LoadAdditionalOffer(Read("offer.x84")).HasFatalErrors());
+            var lots = Node(handler.DataContext, "Leistungsverzeichnis").Children.Where(c => !string.IsNullOrEmpty(c.Oz)).ToArray();
+            Assert.Equal(new[] { 12.50M, 20.00M }, lots[0].Children.Single().Children.Select(c => c.OwnPrice.SinglePrice));
+            Assert.Equal(new[] { 0M, 0M }, lots[1].Children.Single().Children.Select(c => c.OwnPrice.SinglePrice));
+        }
+
+        [Fact]
+        public void LoadAdditionalFile_RefusedForAnotherStructure_LeavesUnsavedEditsFlagged()
+        {
+            static string OtherStructure(string gaeb) =>
+                gaeb.Replace("<BoQBkdn><Type>Item", "<BoQBkdn><Type>BoQLevel</Type><Length>2</Length><Num>Yes</Num></BoQBkdn><BoQBkdn><Type>Item");
+
+            // an offer for the tender
+            var handler = Load("tender.x83");
+            handler.DataContext.Edited = true;
+            Assert.True(handler.C_LoadAdditionalOffer(OtherStructure(Read("offer.x84"))).HasFatalErrors());
+            Assert.True(handler.DataContext.Edited);
+
+            // a change order for the order taken for quantities
+            handler = Load("order.x86");
+            handler.DataContext.Edited = true;
+            ParserGlobals.Instance.CurrentState = State.EditingQuantities;
+            try
+            {
+                Assert.True(handler.C_LoadAdditionalOffer(OtherStructure(Read("order2.x86"))).HasFatalErrors());
+            }
+            finally
+            {
+                ParserGlobals.Instance.CurrentState = State.ReadOnlyFileOpen;
+            }
+            Assert.True(handler.DataContext.Edited);
+            Assert.Null(handler.CurrentAdditionalFile);
+        }
+
+        [Fact]
+        public void LoadAdditionalD84_OfAnotherStructure_IsWarnedOf()
+        {
+            var handler = Load("tender.x83");
+            var offer = Read("tender.d83").Replace("00        83", "00        84").Replace("11PPPP000", "1122PPPP0");
+
+            var statistics = handler.C_LoadAdditionalOffer(offer);
+
+            Assert.False(statistics.HasFatalErrors());
+            Assert.Contains(statistics.MessagesQuote.Warnings, w => w.ErrorNumber == "W2181");
+        }
+
+        [Fact]
+        public void GaebXml83And84ToReducedX84_KeepsHourlyWageGroups()
+        {
+            var reduced = XDocument.Parse(new GAEB_XML_Handler(null).C_GaebXml83And84ToReducedX84(Read("tender.x83").Replace("</Itemlist>", "<MastAgrItems /></Itemlist>"), Read("offer.x84")));
+
+            Assert.Single(reduced.Descendants(Ns(reduced) + "MastAgrItems"));
+        }
+
+        [Fact]
+        public void SaveX84ToFile_ShowsTheSavedOfferAsCreated()
+        {
+            IEnumerable<MarkupElement> Spans(MarkupElement m) => new[] { m }.Concat(m.Children.SelectMany(Spans));
+            IEnumerable<DataClass> Nodes(DataClass d) => new[] { d }.Concat(d.Children.SelectMany(Nodes));
+            string Created(GAEB_XML_Handler h) =>
+                Nodes(h.DataContext).Where(d => d.Markup != null).SelectMany(d => Spans(d.Markup)).Single(m => m.Content.Contains(" erstellt ")).Content;
+            var handler = Load("tender.x83");
+            var file = System.IO.Path.GetTempFileName();
+
+            Assert.True(handler.SaveX84ToFile(file, false));
+            Assert.StartsWith("X84 Angebotsabgabe erstellt am", Created(handler));
+            System.IO.File.Delete(file);
+        }
+
+        [Fact]
+        public void BidderComplementIds_AreAllListed()
+        {
+            // bidder complements are merged while prices are edited
+            ParserGlobals.Instance.CurrentState = State.EditingPrices;
+            var paragraph = new GaebXmlData.tgp
+            {
+                Items = new object[]
+                {
+                    new GaebXmlData.tgTextComplement { Kind = GaebXmlData.tgTextComplementKind.Bidder, MarkLbl = "1" },
+                    new GaebXmlData.tgTextComplement { Kind = GaebXmlData.tgTextComplementKind.Bidder, MarkLbl = "2" },
+                }
+            };
+
+            Assert.Equal(new[] { "1", "2" }, paragraph.IdsOfBidderComplements());
+        }
+
+        [Fact]
+        public void HexOfAString_ReadsBackWithOrWithoutThePreamble()
+        {
+            var utf8 = System.Text.Encoding.UTF8;
+            Assert.Equal("Äb", GAEB_XML_Handler.ConvertHexToString(GAEB_XML_Handler.ConvertStringToHex("Äb", utf8), utf8));
+            Assert.Equal("Äb", GAEB_XML_Handler.ConvertHexToString("EFBBBF" + GAEB_XML_Handler.ConvertStringToHex("Äb", utf8), utf8));
         }
     }
 }

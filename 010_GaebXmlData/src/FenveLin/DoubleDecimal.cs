@@ -383,11 +383,12 @@ namespace FenveLin
 
             if (discountNonZero == false)
             {
-                // Either nothing todo or result is unlikely to change based on calculation below.
+                // A sum of zero empties both pools.
+                absoluteResult.LowVatNet = 0.0M;
+                absoluteResult.HighVatNet = 0.0M;
                 return (absoluteResult);
             }
 
-            // A zero argument returns the copy unchanged, so a sum of zero cannot be set here.
             if (LowVatNet == 0.0M && HighVatNet != 0.0M)
                 absoluteResult.HighVatNet = absoluteDiscount;
             else if (LowVatNet != 0.0M && HighVatNet == 0.0M)

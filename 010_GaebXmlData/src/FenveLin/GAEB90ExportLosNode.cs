@@ -93,8 +93,8 @@ namespace FenveLin
         }
 
         /// <summary>
-        /// Only an exact 12-character value is kept; anything else is cleared and formats as
-        /// nothing, which shortens the fixed-width line.
+        /// Only an exact 12-character value is kept; anything else is cleared and written as
+        /// blanks.
         /// </summary>
         public string SumPriceGross
         {
@@ -197,11 +197,9 @@ namespace FenveLin
             }
 
             oz          = _line33.OZ;
-            // Summe and SumPriceGross have no fallback, so a cleared value shortens line 33 and
-            // shifts every field after it.
-            string summe       = _line33.Summe;
+            string summe       = _line33.Summe ?? "            ";
             string vat  = _line33.Vat ?? "    ";
-            string sumPriceGross = _line33.SumPriceGross;
+            string sumPriceGross = _line33.SumPriceGross ?? "            ";
             lineNumber  = exportHelper.GetAndIncreaseLineNumber();
             string aufabfak      = _line33.Aufabfak ?? "       ";
             string aufabdm       = _line33.Aufabdm ?? "            "; 
@@ -243,9 +241,9 @@ namespace FenveLin
             }
 
             oz          = _line33.OZ;
-            string summe       = _line33.Summe;
+            string summe       = _line33.Summe ?? "            ";
             string vat  = _line33.Vat ?? "    ";
-            string sumPriceGross = _line33.SumPriceGross;
+            string sumPriceGross = _line33.SumPriceGross ?? "            ";
             lineNumber = exportHelper.GetAndIncreaseLineNumber();
             
             string aufabfak      = _line33.Aufabfak ?? "       ";

@@ -79,15 +79,6 @@ namespace FenveLin
                 }
                 else if (x86 != null)
                 {
-                    // The merged data did not come from a file, so a fixed pseudo name is stored
-                    // and the file info is cleared.
-                    CurrentAdditionalFile = "String.x86";
-                    LastLoadedAdditionalFile = "String.x86";
-                    CurrentAdditionalFileInfo = null;
-                    // This is reset before the merge, so edits made by the merge later in this
-                    // method come after the reset.
-                    DataContext.Edited = false;
-
                     // The result counts the items found in the changed order. The warnings after
                     // the merge compare it with Positions_loaded, the count actually taken over.
                     int stringLines = x86.BuildOZ(loadStats);
@@ -210,6 +201,15 @@ namespace FenveLin
                             loadStats.MessagesQuote.AddWarning(warnMsg);
                         }
 
+                        // The merged data did not come from a file, so a fixed pseudo name is
+                        // stored and the file info is cleared. This and the Edited reset happen
+                        // only when the checks above passed, and before the merge, so edits made
+                        // by the merge come after the reset.
+                        CurrentAdditionalFile = "String.x86";
+                        LastLoadedAdditionalFile = "String.x86";
+                        CurrentAdditionalFileInfo = null;
+                        DataContext.Edited = false;
+
                         // The pre-step, the merge and the post-step run in this order on the open
                         // order. The post-step gets the merge statistics before they are folded
                         // into loadStats.
@@ -281,14 +281,14 @@ namespace FenveLin
                         {
                             loadStats.AddInfo("Zugeordnete Daten", string.Format("Es wurden Daten in {0} Positionen übernommen.", loadStats.Positions_loaded));
                         }
-                    }
 
-                    // State and data context are updated for every x86 that was read, including
-                    // ones rejected by the checks above.
-                    ParserGlobals.Instance.CurrentState = State.EditingQuantities;
-                    ParserGlobals.Instance.MainFileType = _myGAEB.MainFileType;
-                    // This passes the x31 load type, not an x86 one.
-                    UpdateDataContext(loadStats, "String.x86", _myGAEB.MainFileType, InfoClass.FileLoadedType.x31, _myGAEB.GaebFormatType);
+                        // State and data context are updated only after a merge; a rejected x86
+                        // leaves the open order's tree and its Edited flag as they were.
+                        ParserGlobals.Instance.CurrentState = State.EditingQuantities;
+                        ParserGlobals.Instance.MainFileType = _myGAEB.MainFileType;
+                        // This passes the x31 load type, not an x86 one.
+                        UpdateDataContext(loadStats, "String.x86", _myGAEB.MainFileType, InfoClass.FileLoadedType.x31, _myGAEB.GaebFormatType);
+                    }
                 }
                 else // (x86 == null) => should not happen
                 {

@@ -58,12 +58,17 @@ namespace FenveLin
                             loadStatistics.Statistics.SetCounterQuote(LoadStatistics.CounterTypeEnum.PositionsInFile, personOutputContentLinesCount);
 
                             Import.OzMask lbOzMask = da90ImportData.OzMask;
-                            // The returned comparison result is not used here, so a structure
-                            // difference does not stop the import at this point.
-                            Import.OzMask.SameStructure(
-                                Import.OzMask.FromGaebXMLBoQBkdn(this._myGAEB.Award.BoQ.BoQInfo.BoQBkdn),
-                                lbOzMask
-                                ); // Struktur vergleichen
+                            // As for the file, a structure difference does not stop the import; it
+                            // is reported as a warning.
+                            Import.OzMask awardOzMask = Import.OzMask.FromGaebXMLBoQBkdn(this._myGAEB.Award.BoQ.BoQInfo.BoQBkdn);
+                            if (Import.OzMask.SameStructure(awardOzMask, lbOzMask) == GaebXmlData.tgGAEB.SameStructureReturn.different) // Struktur vergleichen
+                            {
+                                String msg = "Die OZ-Struktur des Angebots passt nicht zum Leistungsverzeichnis.[nl]OZ Struktur Anfrage: " + awardOzMask.AsStringWithDotsAndLot
+                                    + "[nl]OZ Struktur Angebot: " + lbOzMask.AsStringWithDotsAndLot + "[nl]Es wurde dennoch versucht, Angebotsdaten zuzuordnen.";
+                                loadStatistics.AddWarning(msg);
+                                loadStatistics.MessagesQuote.AddWarning(new LoadStatistics.tMessage(
+                                    "W2181", "GAEB_XML_Handler", "GAEB_XML_Handler", "OpenD84String()", "Warning", "Struktur abweichend", msg));
+                            }
 
                             // The fixed-line data is merged into the open bill before any check of
                             // fatal errors. The state and data-context updates below only run when
@@ -240,9 +245,6 @@ namespace FenveLin
                     this.SaveAsNeeded = true;
                 }
 
-
-                DataContext.Edited = false;
-
                 ParserGlobals.Instance.FileLog.LogInfo("Open x84 string success!", "string");
                 // BuildOZ creates the position hierarchy that SameStructure needs. It has to run
                 // before the structure comparison below.
@@ -386,6 +388,10 @@ namespace FenveLin
                         geb84.AddLotLevel(this._myGAEB.GetOzOfFirstLot());
                         geb84.BuildOZ(loadStatistics);
                     }
+
+                    // Only a bid that is merged marks the bill unedited; a rejected one leaves
+                    // unsaved edits flagged.
+                    DataContext.Edited = false;
 
                     // The merge reports into its own statistics object. Those statistics are
                     // folded into the result afterwards.

@@ -454,16 +454,15 @@ namespace FenveLin
 			return sbBytes.ToString();
 		}
 		/// <summary>
-		/// The input must start with the hex of the encoding's preamble, because that many
-		/// characters are skipped unread. With Encoding.UTF8 (a 3-byte preamble), 6 characters are
-		/// skipped, so "EFBBBF4162" gives "Ab".
+		/// A leading hex of the encoding's preamble is skipped unread. With Encoding.UTF8 (a 3-byte
+		/// preamble), "EFBBBF4162" and "4162" both give "Ab".
 		/// </summary>
 		public static string ConvertHexToString(string hexInput, Encoding encoding)
 		{
 			int numberChars = hexInput.Length;
 			byte[] preamble = encoding.GetPreamble();
 			int preambleByte = 0;
-			if (preamble != null && preamble.Length > 0)
+			if (preamble != null && preamble.Length > 0 && hexInput.StartsWith(BitConverter.ToString(preamble).Replace("-", ""), StringComparison.OrdinalIgnoreCase))
 			{
 				// Each preamble byte takes two hex characters.
 				preambleByte = preamble.Length * 2;

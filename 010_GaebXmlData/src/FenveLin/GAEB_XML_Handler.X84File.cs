@@ -76,8 +76,6 @@ else
 {
 SaveAsNeeded = true;
 }
-// The whole content is newly loaded, so it is not marked as edited.
-DataContext.Edited = false; // gesamte Datei neu
 
 ParserGlobals.Instance.FileLog.LogInfo("Open x84 file success!", filePath);
 // setze OZs aller eingelesden Datenelementze von Angebot passend zur gelesenen Struktur,
@@ -297,6 +295,9 @@ result.MessagesQuote.AddWarning(m0);
 gaeb.AddLotLevel(_myGAEB.GetOzOfFirstLot());
 gaeb.BuildOZ(result);
 }
+// The whole content is newly merged, so it is not marked as edited; a rejected offer leaves unsaved
+// edits flagged.
+DataContext.Edited = false; // gesamte Datei neu
 // The merge writes into its own fresh statistics object, which is then folded into the result. Its
 // messages therefore only reach the caller through AddAllStats.
 InfoClass oz = new InfoClass(new LoadStatistics.LoadStatistics(), null, _myGAEB.MainFileType, InfoClass.FileLoadedType.x84, InfoClass.GAEBType.none);

@@ -540,8 +540,7 @@ namespace GaebXmlData {
         {
             if (_createdTextSpan != null)
             {
-                _createdTextSpan = null;
-                _createdTextSpan = FenveLin.MarkupElement.Span(newInfo);
+                _createdTextSpan.Content = newInfo;
             }
         }
 

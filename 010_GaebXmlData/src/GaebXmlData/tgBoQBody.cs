@@ -1302,8 +1302,7 @@ namespace GaebXmlData
         }
 
         /// <summary>
-        /// Returns the RNoPart of the last category, not the first, because the loop never breaks.
-        /// It returns null when there is no category.
+        /// Returns the RNoPart of the first category, or null when there is no category.
         /// </summary>
         public string GetOzOfFirstLot()
         {
@@ -1313,7 +1312,10 @@ namespace GaebXmlData
                 foreach (Object tmp in this.Items)
                 {
                     if (tmp is tgBoQCtgy)
+                    {
                         res = ((tgBoQCtgy)tmp).RNoPart;
+                        break;
+                    }
                 }
             }
             return res;

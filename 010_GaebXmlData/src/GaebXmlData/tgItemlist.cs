@@ -476,6 +476,11 @@ namespace GaebXmlData {
                             x84Items.Add(x84Item);
                         }
                     }
+                    else if (item is tgMastAgrItems) {
+                        // Hourly-wage item groups hold no tree or price state of their own and
+                        // are taken over as they are.
+                        x84Items.Add(item);
+                    }
                     else {
                         loadStatistics.AddWarning("Falsches Objekt");
                         string text = "Falsches Objekt in tgItemList";

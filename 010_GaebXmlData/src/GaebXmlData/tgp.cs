@@ -675,9 +675,7 @@ namespace GaebXmlData
                     {
                         if (complement.WantMerge())
                         {
-                            // Because of the break, this list holds at most one id.
                             list.Add(complement.MarkLbl);
-                            break;
                         }
                     }
                 }

@@ -66,14 +66,6 @@ namespace WinGAEB
 
                 if (xmlBlatt != null)
                 {
-                    // The source is a string rather than a file, so a fixed name stands in and the
-                    // file info is cleared. These fields and the Edited flag are set before the
-                    // checks below, so they stay changed even when a check aborts the merge.
-                    this.CurrentAdditionalFile = "String.x86";
-                    this.LastLoadedAdditionalFile = "String.x86";
-                    this.CurrentAdditionalFileInfo = null;
-                    this.DataContext.Edited = false;
-                    
                     // The count of positions read is kept for the warnings after the merge.
                     int lvNewNum = xmlBlatt.BuildOZ(loadStats);     // check ob doppelte ordnungszahlen vorhanden sind und bereitet sie auf
 
@@ -157,6 +149,14 @@ namespace WinGAEB
                             loadStats.AddWarning(msg3);
                             loadStats.MessagesQuote.AddWarning(new LoadStatistics.tMessage("W2024", "GAEB_XML_Handler", "GAEB_XML_Handler", "OpenChangedX86String()", "Warning", "OZ Masken Problem", msg3, null));
                         }
+
+                        // The source is a string rather than a file, so a fixed name stands in
+                        // and the file info is cleared. These fields and the Edited flag are set
+                        // only after the checks above passed, so an aborted merge leaves them.
+                        this.CurrentAdditionalFile = "String.x86";
+                        this.LastLoadedAdditionalFile = "String.x86";
+                        this.CurrentAdditionalFileInfo = null;
+                        this.DataContext.Edited = false;
 
                         // Preprocessing and postprocessing bracket the merge. The merge statistics
                         // go to postprocessing first and are then appended to loadStats.

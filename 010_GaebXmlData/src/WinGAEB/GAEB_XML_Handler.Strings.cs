@@ -706,9 +706,8 @@ using System.ComponentModel;
         }
 
         /// <summary>
-        /// Expects the hex text to start with the encoding's preamble, which is skipped and not
-        /// decoded. For UTF-8 with a BOM, the preamble is 3 bytes, so the first 6 hex characters
-        /// are dropped.
+        /// A leading hex of the encoding's preamble is skipped and not decoded. For UTF-8 with a
+        /// BOM, the preamble is 3 bytes, so "EFBBBF" at the start is dropped.
         /// </summary>
         public static String ConvertHexToString(
             String hexInput, Encoding encoding)
@@ -718,7 +717,7 @@ using System.ComponentModel;
             byte[] preamble = encoding.GetPreamble();
             int iPreambleLength = 0;
 
-            if (preamble != null && preamble.Length > 0)
+            if (preamble != null && preamble.Length > 0 && hexInput.StartsWith(BitConverter.ToString(preamble).Replace("-", ""), StringComparison.OrdinalIgnoreCase))
             {
                 // Each preamble byte takes two hex characters in the input.
                 iPreambleLength = preamble.Length * 2;

@@ -86,7 +86,6 @@ namespace WinGAEB
                         {
                             SaveAsNeeded = true;
                         }
-                        DataContext.Edited = false;
 
                         WinGAEBGlobals.FileLog.LogInfo(
                         "Open x84 string success!",
@@ -203,6 +202,10 @@ namespace WinGAEB
                                 addfile.AddLotLevel(_myGAEB.GetOzOfFirstLot());
                                 addfile.BuildOZ(stats);
                             }
+
+                            // Only an offer that is taken over marks the bill unedited; a refused one
+                            // leaves unsaved edits flagged.
+                            DataContext.Edited = false;
 
                             // import
                             // replaces all prices in A83 (incl. LP fix)
