@@ -57,7 +57,8 @@ namespace Gaeb.Tests
         [Fact]
         public void LotTotalsLine_KeepsItsWidthWhenASumIsCleared()
         {
-            string LotTotals(string sum, string gross)
+            var mask = FenveLin.Import.OzMask.FromGaebXMLBoQBkdn(Load("tender.x83").MyGAEB.Award.BoQ.BoQInfo.BoQBkdn);
+            string LotTotals(string sum, string gross, bool d84)
             {
                 var lot = new GAEB90ExportLosNode();
                 lot.AddChild(new GAEB90ExportLVGruppeNode());
@@ -66,13 +67,17 @@ namespace Gaeb.Tests
                 var text = new MemoryStream();
                 using (var writer = new StreamWriter(text))
                 {
-                    lot.SaveToD84File(writer, new ExportHelper(null, "84"));
+                    if (d84)
+                        lot.SaveToD84File(writer, new ExportHelper(mask, "84"));
+                    else
+                        lot.SaveToGAEB90File(writer, new ExportHelper(mask, "83"), new FenveLin.LoadStatistics.LoadStatistics());
                 }
                 return Encoding.UTF8.GetString(text.ToArray()).Split('\n').Single(l => l.StartsWith("33"));
             }
 
             // a gross sum of 13 digits is too long for its field and is cleared
-            Assert.Equal(LotTotals("000000012345", "000000012345").Length, LotTotals(null, "1234567890123").Length);
+            foreach (var d84 in new[] { true, false })
+                Assert.Equal(LotTotals("000000012345", "000000012345", d84).Length, LotTotals(null, "1234567890123", d84).Length);
         }
     }
 }
