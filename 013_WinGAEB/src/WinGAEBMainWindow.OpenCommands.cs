@@ -340,13 +340,18 @@ namespace WinGAEB
                     return _loadStatistics;
                 }
                 // As in the command handlers, a close that the user cancels, or whose save fails,
-                // keeps the open document and loads nothing.
+                // keeps the open document and loads nothing. The lock that the caller moved to the
+                // new file goes back to the open document.
                 if (_myDataHandler.IsFileOpen)
                 {
                     RoutedEventArgs dummy = new RoutedEventArgs(WinGAEBMainWindow.NullEvent);
                     CloseCommandHandler(null, dummy);
                     if (!dummy.Handled)
+                    {
+                        _myDataHandler._openFileMutex?.CreateMutex(_myDataHandler.CurrentMainFile ?? _myDataHandler.CurrentAdditionalFile);
+                        _myDataHandler._openFileMutex?.GetMutexOwnership();
                         return _loadStatistics;
+                    }
                 }
                 _loadStatistics = _myDataHandler.OpenDA83File(filePath);
                 // Bidder comments are kept only when the licence allows them and the loaded file

@@ -55,29 +55,32 @@ namespace Gaeb.Tests
         }
 
         [Fact]
-        public void LotTotalsLine_KeepsItsWidthWhenASumIsCleared()
+        public void TotalsLines_KeepTheirWidthWhenASumIsCleared()
         {
             var mask = FenveLin.Import.OzMask.FromGaebXMLBoQBkdn(Load("tender.x83").MyGAEB.Award.BoQ.BoQInfo.BoQBkdn);
-            string LotTotals(string sum, string gross, bool d84)
+            string Totals(GAEB90ExportLVGruppeNode node, string sum, string gross, bool d84)
             {
-                var lot = new GAEB90ExportLosNode();
-                lot.AddChild(new GAEB90ExportLVGruppeNode());
-                lot.SumPrice = sum;
-                lot.SumPriceGross = gross;
+                node.AddChild(new GAEB90ExportLVGruppeNode());
+                node.SumPrice = sum;
+                if (node is GAEB90ExportLosNode lot)
+                    lot.SumPriceGross = gross;
                 var text = new MemoryStream();
                 using (var writer = new StreamWriter(text))
                 {
                     if (d84)
-                        lot.SaveToD84File(writer, new ExportHelper(mask, "84"));
+                        node.SaveToD84File(writer, new ExportHelper(mask, "84"));
                     else
-                        lot.SaveToGAEB90File(writer, new ExportHelper(mask, "83"), new FenveLin.LoadStatistics.LoadStatistics());
+                        node.SaveToGAEB90File(writer, new ExportHelper(mask, "86"), new FenveLin.LoadStatistics.LoadStatistics());
                 }
-                return Encoding.UTF8.GetString(text.ToArray()).Split('\n').Single(l => l.StartsWith("33"));
+                return Encoding.UTF8.GetString(text.ToArray()).Split('\n').Last(l => l.StartsWith(node is GAEB90ExportLosNode ? "33" : "32"));
             }
 
-            // a gross sum of 13 digits is too long for its field and is cleared
+            // a sum or gross sum too long for its field is cleared
             foreach (var d84 in new[] { true, false })
-                Assert.Equal(LotTotals("000000012345", "000000012345", d84).Length, LotTotals(null, "1234567890123", d84).Length);
+            {
+                Assert.Equal(Totals(new GAEB90ExportLosNode(), "000000012345", "000000012345", d84).Length, Totals(new GAEB90ExportLosNode(), null, "1234567890123", d84).Length);
+                Assert.Equal(Totals(new GAEB90ExportLVGruppeNode(), "000000012345", null, d84).Length, Totals(new GAEB90ExportLVGruppeNode(), "00000000123456", null, d84).Length);
+            }
         }
     }
 }

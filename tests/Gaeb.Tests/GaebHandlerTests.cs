@@ -264,18 +264,22 @@ namespace Gaeb.Tests
         [Fact]
         public void BidderComplementIds_AreAllListed()
         {
-            // bidder complements are merged while prices are edited
-            ParserGlobals.Instance.CurrentState = State.EditingPrices;
-            var paragraph = new GaebXmlData.tgp
+            GaebXmlData.tgp Paragraph(params string[] ids) => new GaebXmlData.tgp
             {
-                Items = new object[]
-                {
-                    new GaebXmlData.tgTextComplement { Kind = GaebXmlData.tgTextComplementKind.Bidder, MarkLbl = "1" },
-                    new GaebXmlData.tgTextComplement { Kind = GaebXmlData.tgTextComplementKind.Bidder, MarkLbl = "2" },
-                }
+                Items = ids.Select(id => (object)new GaebXmlData.tgTextComplement { Kind = GaebXmlData.tgTextComplementKind.Bidder, MarkLbl = id }).ToArray()
             };
-
-            Assert.Equal(new[] { "1", "2" }, paragraph.IdsOfBidderComplements());
+            // bidder complements are merged while prices are edited
+            var state = ParserGlobals.Instance.CurrentState;
+            ParserGlobals.Instance.CurrentState = State.EditingPrices;
+            try
+            {
+                Assert.Equal(new[] { "1", "2" }, Paragraph("1", "2").IdsOfBidderComplements());
+                Assert.Equal(new[] { "1", "2", "3" }, new GaebXmlData.tgFText { Items = new object[] { Paragraph("1", "2"), Paragraph("3") } }.IdsOfBidderComplements());
+            }
+            finally
+            {
+                ParserGlobals.Instance.CurrentState = state;
+            }
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace FenveLin
 
         /// <summary>
         /// Accepts 12 or 13 characters; a 13-character value has a leading sign character that is
-        /// dropped, and the line is marked "-". Any other length clears both fields.
+        /// dropped, and the line is marked "-". Any other length blanks both fields.
         /// </summary>
         public virtual string SumPrice
         {
@@ -60,8 +60,8 @@ namespace FenveLin
                 }
                 else
                 {
-                    _line32.Summe = null; 
-                    _line32.Summin = null; 
+                    _line32.Summe = "            ";
+                    _line32.Summin = " ";
                 }
             }
         }

@@ -941,14 +941,10 @@ namespace GaebXmlData
 				if (item is tgp && (item as tgp).WantMerge())
 				{
 					result.AddRange((item as tgp).IdsOfBidderComplements());
-					// Stops after the first item that wants merging, so only the ids of that one
-					// paragraph or complement are returned.
-					break;
 				}
 				else if (item is tgTextComplement && (item as tgTextComplement).WantMerge())
 				{
 					result.Add((item as tgTextComplement).MarkLbl);
-					break;
 				}
 			}
 			return result;

@@ -73,7 +73,7 @@ namespace WinGAEB
                     // with E1022. Any other result, including false, is treated as an offer.
                     if (addfile.IsDA83() != true)
                     {
-                        // Set object clean because of new loaded A84OrAva
+                        // Additional file and save settings of the new loaded A84OrAva
                         CurrentAdditionalFile = "string";
                         SaveDA84FileAsCompound = false;
                         // An offer that carries its own GAEBBackup needs no "save as". Without one
