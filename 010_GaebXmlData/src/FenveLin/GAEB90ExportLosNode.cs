@@ -86,15 +86,14 @@ namespace FenveLin
                 }
                 else
                 {
-                    _line33.Summe = null; 
-                    _line33.Summin = null; 
+                    _line33.Summe = "            ";
+                    _line33.Summin = " ";
                 }
             }
         }
 
         /// <summary>
-        /// Only an exact 12-character value is kept; anything else is cleared and written as
-        /// blanks.
+        /// Only an exact 12-character value is kept; anything else leaves the field blank.
         /// </summary>
         public string SumPriceGross
         {
@@ -106,7 +105,7 @@ namespace FenveLin
                 }
                 else
                 {
-                    _line33.SumPriceGross = null; 
+                    _line33.SumPriceGross = "            ";
                 }
             }
         }
@@ -197,9 +196,9 @@ namespace FenveLin
             }
 
             oz          = _line33.OZ;
-            string summe       = _line33.Summe ?? "            ";
+            string summe       = _line33.Summe;
             string vat  = _line33.Vat ?? "    ";
-            string sumPriceGross = _line33.SumPriceGross ?? "            ";
+            string sumPriceGross = _line33.SumPriceGross;
             lineNumber  = exportHelper.GetAndIncreaseLineNumber();
             string aufabfak      = _line33.Aufabfak ?? "       ";
             string aufabdm       = _line33.Aufabdm ?? "            "; 
@@ -241,9 +240,9 @@ namespace FenveLin
             }
 
             oz          = _line33.OZ;
-            string summe       = _line33.Summe ?? "            ";
+            string summe       = _line33.Summe;
             string vat  = _line33.Vat ?? "    ";
-            string sumPriceGross = _line33.SumPriceGross ?? "            ";
+            string sumPriceGross = _line33.SumPriceGross;
             lineNumber = exportHelper.GetAndIncreaseLineNumber();
             
             string aufabfak      = _line33.Aufabfak ?? "       ";
